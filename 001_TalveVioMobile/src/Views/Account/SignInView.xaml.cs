@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TalveVio.Mobile.Views.Account
+{
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+
+    public partial class SignInView : ContentPage
+	{
+
+        public SignInView()
+		{
+			// Builds the XAML-defined controls; named elements stay null until this runs.
+			InitializeComponent();
+        }
+    }
+}
