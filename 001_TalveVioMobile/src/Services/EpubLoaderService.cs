@@ -60,9 +60,9 @@ namespace TalveVio.Mobile.Services
 
             var contentElements = new List<EpubContentElement>();
             Dictionary<string, string> images = new();
-            var imageDictionary = epubBook.Content.Images.ToDictionary(imageFile => imageFile.Key, imageFile => imageFile.Value.Content);
-            var styleSheets = epubBook.Content.Css.ToDictionary(cssFile => cssFile.Key, cssFile => HtmlHelper.MinifyCss(cssFile.Value.Content));
-            Dictionary<string, byte[]> fonts = epubBook.Content.Fonts.ToDictionary(fontFile => fontFile.Key, fontFile => fontFile.Value.Content);
+            var imageDictionary = epubBook.Content.Images.Local.ToDictionary(imageFile => imageFile.Key, imageFile => imageFile.Content);
+            var styleSheets = epubBook.Content.Css.Local.ToDictionary(cssFile => cssFile.Key, cssFile => HtmlHelper.MinifyCss(cssFile.Content));
+            Dictionary<string, byte[]> fonts = epubBook.Content.Fonts.Local.ToDictionary(fontFile => fontFile.Key, fontFile => fontFile.Content);
 
             var sections = new List<EbookSection>();
 
@@ -87,12 +87,12 @@ namespace TalveVio.Mobile.Services
                 string body = HtmlHelper.GetHtmlBodyContent(HtmlHelper.ReplaceImages(content, images));
                 contentElements.Add(new EpubContentElement {
                     HtmlContent = body,
-                    FilePath = item.FileName
+                    FilePath = item.Key
                 });
                 
                 sections.Add(new EbookSection()
                 {
-                     ContentId = item.FileName,
+                     ContentId = item.Key,
                      CharacterCountStart = characterCountStart,
                      CharacterCountLength = characterCountLength,
                 });
@@ -148,7 +148,7 @@ namespace TalveVio.Mobile.Services
         }
 
         /// <summary>
-        /// Recursive, so the result mirrors the nesting depth of the book's navigation. Category
+        /// Recursive, so the result mirrors the nesting depth of the book's navigation. Header
         /// items carry no link, so only they are built without a file name and anchor.
         /// </summary>
         private List<EPubNavigationItem> GetNavigationItems(List<EpubNavigationItem> epubNavigationItems)
@@ -159,10 +159,10 @@ namespace TalveVio.Mobile.Services
                 List<EPubNavigationItem> nestedItems = GetNavigationItems(epubNavigationItem.NestedItems);
 
                 EPubNavigationItem epubNavigationItemResult;
-                if (epubNavigationItem.Type == EpubNavigationItemType.Category) {
+                if (epubNavigationItem.Type == EpubNavigationItemType.HEADER) {
                     epubNavigationItemResult = new EPubNavigationItem(epubNavigationItem.Title, nestedItems);
                 } else {
-                    epubNavigationItemResult = new EPubNavigationItem(epubNavigationItem.Title, epubNavigationItem.Link.ContentFileName, epubNavigationItem.Link.Anchor, nestedItems);
+                    epubNavigationItemResult = new EPubNavigationItem(epubNavigationItem.Title, epubNavigationItem.Link.ContentFileUrl, epubNavigationItem.Link.Anchor, nestedItems);
                 }
                 epubNavigationItemCollection.Add(epubNavigationItemResult);
             }

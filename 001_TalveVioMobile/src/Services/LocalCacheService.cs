@@ -31,7 +31,7 @@ namespace TalveVio.Mobile.Services
         {
             // Every type other than EBook maps to the audiobook extension. Id "42" as EBook gives
             // "42.epub", and any other type gives "42.m4b".
-            return File.Exists(Path.Combine(LocalDownloadsPath, id + (type == BookType.EBook ? EBookMediaExt : AudioBookMediaExt)));
+            return File.Exists(Path.Combine(LocalDownloadsPath, id + (type == BookType.Ebook ? EBookMediaExt : AudioBookMediaExt)));
         }
 
         public async Task CleanLocalTempDirectory()
@@ -125,7 +125,7 @@ namespace TalveVio.Mobile.Services
 
         public string GetLocalFilePathById(string id, BookType type)
         {
-            return Path.Combine(LocalDownloadsPath, id + (type == BookType.EBook ? EBookMediaExt : AudioBookMediaExt));
+            return Path.Combine(LocalDownloadsPath, id + (type == BookType.Ebook ? EBookMediaExt : AudioBookMediaExt));
         }
 
         /// <summary>

@@ -1,0 +1,7 @@
+namespace TalveVio.Mobile.Core
+{
+    public interface IDeviceInfoService
+    {
+        string DeviceID { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TalveVio.Mobile.Core
+{
+    public interface IFullScreenUI
+    {
+        void EnterFullScreenUI();
+
+        void ExitFullScreenUI();
+    }
+}

@@ -1,0 +1,7 @@
+namespace TalveVio.Mobile.Core
+{
+    public interface IStatusBarThemeChangeService
+    {
+        void SetStatusBarColor(System.Drawing.Color color, bool darkStatusBarTint = false);
+    }
+}

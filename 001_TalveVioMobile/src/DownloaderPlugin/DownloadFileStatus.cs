@@ -1,0 +1,13 @@
+namespace TalveVio.DownloaderPlugin
+{
+    public enum DownloadFileStatus
+    {
+        Pending,
+        Queued,
+        Running,
+        Paused,
+        Completed,
+        Canceled,
+        Failed
+    }
+}

@@ -1,0 +1,9 @@
+namespace TalveVio.Mobile.Models
+{
+    public enum BookType
+    {
+        Ebook,
+        Audio,
+        Magazine
+    }
+}

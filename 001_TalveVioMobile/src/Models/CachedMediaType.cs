@@ -1,0 +1,9 @@
+namespace TalveVio.Mobile.Models
+{
+    public enum CachedMediaType
+    {
+        Audio,
+        EBook,
+        Magazine
+    }
+}

@@ -1,0 +1,14 @@
+namespace TalveVio.Mobile.Models
+{
+    /// <summary>
+    /// A book's price in one currency.
+    /// </summary>
+    public class PriceInfo
+    {
+        public string CurrencyType { get; set; }
+
+        public decimal Price { get; set; }
+
+        public string PriceDisplay { get; set; }
+    }
+}

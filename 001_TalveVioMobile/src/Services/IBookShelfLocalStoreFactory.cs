@@ -1,0 +1,7 @@
+namespace TalveVio.Mobile.Services
+{
+    public interface IBookShelfLocalStoreFactory
+    {
+        IBookShelfLocalStore Create(bool UseInMemoryBookShelfStore);
+    }
+}

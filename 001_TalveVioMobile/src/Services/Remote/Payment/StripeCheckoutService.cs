@@ -1,0 +1,38 @@
+using System.Threading.Tasks;
+using TalveVio.Mobile.Models;
+using TalveVio.Mobile.Utilities;
+
+namespace TalveVio.Mobile.Services.Remote.Payment
+{
+    /// <summary>
+    /// Card payments through a hosted Stripe checkout: the server opens a session for the book and
+    /// currency, the user pays on its page, and the session then tells whether it is paid.
+    /// </summary>
+    public class StripeCheckoutService : ICheckoutService
+    {
+        private const string CheckoutApiUrl = "ws/checkout";
+
+        private readonly ISettingService settingService;
+        private readonly IWebRequestProvider webRequestProvider;
+
+        public StripeCheckoutService(ISettingService settingService, IWebRequestProvider webRequestProvider)
+        {
+            this.settingService = settingService;
+            this.webRequestProvider = webRequestProvider;
+        }
+
+        public async Task<CheckoutSession> CreateCheckoutSessionAsync(CreateCheckoutSessionRequest request)
+        {
+            var uri = UriHelper.CombineUri(settingService.CheckoutEndPoint, $"{CheckoutApiUrl}/create-session");
+
+            return await webRequestProvider.PostAsync<CreateCheckoutSessionRequest, CheckoutSession>(uri, request).ConfigureAwait(false);
+        }
+
+        public async Task<CheckoutSession> GetCheckoutSessionAsync(string sessionId)
+        {
+            var uri = UriHelper.CombineUri(settingService.CheckoutEndPoint, $"{CheckoutApiUrl}/session?sessionId={sessionId}");
+
+            return await webRequestProvider.GetAsync<CheckoutSession>(uri).ConfigureAwait(false);
+        }
+    }
+}
