@@ -73,7 +73,7 @@ namespace TalveVio.Mobile.Services.Remote
             var jwtToken = new JwtSecurityTokenHandler().ReadToken(token) as JwtSecurityToken;
 
             // The token counts as valid only inside its not-before and expiry window.
-            return jwtToken != null && jwtToken.ValidTo > DateTime.Now && jwtToken.ValidFrom <= DateTime.Now;
+            return jwtToken != null && jwtToken.ValidTo > DateTime.UtcNow && jwtToken.ValidFrom <= DateTime.UtcNow;
         }
 
         public async Task<LogInResponse> LoginAsync(string userName, string password)
