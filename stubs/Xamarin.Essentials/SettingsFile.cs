@@ -17,7 +17,7 @@ namespace Xamarin.Essentials
             this.fileName = fileName;
         }
 
-        private string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), fileName);
+        private string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), fileName);
 
         public string Get(string key)
         {

@@ -1,0 +1,7 @@
+// Stand-in for Prism (not the real library).
+namespace Prism.Ioc
+{
+    public interface IContainerExtension : IContainerRegistry, IContainerProvider
+    {
+    }
+}

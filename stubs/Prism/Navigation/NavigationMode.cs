@@ -1,0 +1,9 @@
+// Stand-in for Prism (not the real library).
+namespace Prism.Navigation
+{
+    public enum NavigationMode
+    {
+        Back,
+        New
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Xamarin.CommunityToolkit.ObjectModel.IAsyncCommand (not the real library).
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+namespace Xamarin.CommunityToolkit.ObjectModel
+{
+    public interface IAsyncCommand : ICommand
+    {
+        Task ExecuteAsync();
+
+        void RaiseCanExecuteChanged();
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Xamarin.CommunityToolkit.ObjectModel.IAsyncCommand<T> (not the real library).
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+namespace Xamarin.CommunityToolkit.ObjectModel
+{
+    public interface IAsyncCommand<T> : ICommand
+    {
+        Task ExecuteAsync(T parameter);
+
+        void RaiseCanExecuteChanged();
+    }
+}
