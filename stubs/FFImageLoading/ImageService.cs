@@ -13,5 +13,9 @@ namespace FFImageLoading
         {
             return Task.CompletedTask;
         }
+
+        public void InvalidateMemoryCache()
+        {
+        }
     }
 }
