@@ -12,5 +12,7 @@ namespace TalveVio.Mobile.Models
         public TimeSpan StartTime { get; set; }
 
         public TimeSpan EndTime { get; set; }
+
+        public TimeSpan Duration => EndTime - StartTime;
     }
 }

@@ -10,5 +10,7 @@ namespace TalveVio.Mobile.Models
         public decimal Price { get; set; }
 
         public string PriceDisplay { get; set; }
+
+        public decimal Tax { get; set; }
     }
 }

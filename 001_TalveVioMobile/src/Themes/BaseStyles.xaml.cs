@@ -1,7 +1,6 @@
 namespace TalveVio.Mobile.Themes
 {
     [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    [global::Xamarin.Forms.Xaml.XamlFilePath("Themes\\BaseStyles.xaml")]
     [global::Xamarin.Forms.Internals.Preserve(AllMembers = true)]
     public partial class BaseStyles : global::Xamarin.Forms.ResourceDictionary
     {
@@ -11,6 +10,12 @@ namespace TalveVio.Mobile.Themes
             // Loads the styles declared in the XAML file; without this call the dictionary stays
             // empty.
             this.InitializeComponent();            
+        }
+
+        private void __InitComponentRuntime()
+        {
+            // Parses this type's XAML at runtime to fill the dictionary with its styles.
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::TalveVio.Mobile.Themes.BaseStyles));
         }
     }
 }

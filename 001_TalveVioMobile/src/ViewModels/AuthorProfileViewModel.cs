@@ -248,7 +248,7 @@ namespace TalveVio.Mobile.ViewModels
 
             IsBusy = true;
 
-            await navigationService.NavigateAsync(nameof(Views.SignInView));
+            await navigationService.NavigateAsync(nameof(Views.Account.SignInView));
 
             IsBusy = false;
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using TalveVio.Mobile.Components.Navigation;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;

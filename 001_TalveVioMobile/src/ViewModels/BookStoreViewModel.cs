@@ -1,8 +1,5 @@
 using Acr.UserDialogs;
-using TalveVio.Mobile.Extensions;
-using TalveVio.Mobile.Helpers;
 using TalveVio.Mobile.Models;
-using TalveVio.Mobile.Resources;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using Prism.Navigation;

@@ -1,4 +1,3 @@
-using TalveVio.Mobile.Helpers;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
 using Prism.Navigation;

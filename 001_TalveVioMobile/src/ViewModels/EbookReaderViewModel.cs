@@ -1,9 +1,6 @@
-using TalveVio.Mobile.Enumerations;
-using TalveVio.Mobile.Exceptions;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
-using TalveVio.Mobile.Utilities.Constants;
 using TalveVio.Mobile.Views;
 using Prism.Commands;
 using Prism.Navigation;
@@ -440,8 +437,8 @@ namespace TalveVio.Mobile.ViewModels
 
                 if (requestedFilename.Contains("#"))
                 {
-                    chapterFilename = requestedFilename.Split("#").First();
-                    sectionMarker = requestedFilename.Split("#").Last();
+                    chapterFilename = requestedFilename.Split('#').First();
+                    sectionMarker = requestedFilename.Split('#').Last();
                 }
 
                 // Sections are matched on the last segment of ContentId, ignoring case.

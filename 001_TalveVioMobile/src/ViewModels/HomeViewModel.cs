@@ -10,6 +10,7 @@ using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.Views;
+using TalveVio.Mobile.Views.Account;
 using Prism.AppModel;
 using Prism.Navigation;
 using Prism.Navigation.TabbedPages;

@@ -51,7 +51,7 @@ namespace TalveVio.Mobile.ViewModels
 
             // Sent after the size is saved, so listeners and later reads agree. ChangeCanExecute
             // then re-applies the limits to the buttons.
-            MessagingCenter.Send(this, "UpdateFontSize", newSize);
+            MessagingCenter.Send<ViewModelBase, int>(this, "UpdateFontSize", newSize);
 
             ((Command<bool>)ChangeFontSizeCommand)?.ChangeCanExecute();
         }

@@ -1,4 +1,3 @@
-using TalveVio.Mobile.Helpers;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.Services;
@@ -10,7 +9,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using TalveVio.Mobile.Entities;
 using Prism.Services.Dialogs;
 using Prism.Commands;
 using Prism.Navigation.Xaml;
@@ -253,7 +251,7 @@ namespace TalveVio.Mobile.ViewModels
                     var fileDownloadTask = downloadManager.GetDownloadTaskById(CurrentEbook.Id);
                     // A task left running from an earlier visit puts the screen back into the
                     // downloading state, which keeps download, open and rate disabled.
-                    if (!(fileDownloadTask is null) && fileDownloadTask.Status != DownloadFileStatus.COMPLETED)
+                    if (!(fileDownloadTask is null) && fileDownloadTask.Status != DownloadFileStatus.Completed)
                     {
                         IsDownloading = true;
                     }
@@ -355,7 +353,7 @@ namespace TalveVio.Mobile.ViewModels
                 else
                 {
                     // A task that already completed clears the flag instead of restarting.
-                    IsDownloading = fileDownloadTask.Status != DownloadFileStatus.COMPLETED;
+                    IsDownloading = fileDownloadTask.Status != DownloadFileStatus.Completed;
                 }
             }
             catch (WebServiceAuthenticationException wsAuth)
@@ -563,7 +561,7 @@ namespace TalveVio.Mobile.ViewModels
                                 });
                                 // Statuses other than COMPLETED and FAILED leave the book's
                                 // download flags unchanged.
-                                if (fileDownloadTask.Status == DownloadFileStatus.COMPLETED)
+                                if (fileDownloadTask.Status == DownloadFileStatus.Completed)
                                 {
                                     CurrentEbook.BookInfo.BookFileLocalPath = filePath;
                                     CurrentEbook.IsAlreadyDownloaded = true;
@@ -572,7 +570,7 @@ namespace TalveVio.Mobile.ViewModels
                                     MessagingCenter.Send(this as ViewModelBase,
                                                          "RefreshShelf");
                                 }
-                                else if(fileDownloadTask.Status == DownloadFileStatus.FAILED)
+                                else if(fileDownloadTask.Status == DownloadFileStatus.Failed)
                                 {
                                     CurrentEbook.IsAlreadyDownloaded = false;
                                     CurrentEbook.IsDownloaded = false;

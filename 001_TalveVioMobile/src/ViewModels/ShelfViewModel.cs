@@ -696,7 +696,7 @@ namespace TalveVio.Mobile.ViewModels
             {
                 var navigationParams = new NavigationParameters
                 {
-                    { "selectedBook", vmItem.BookInfo }
+                    { "selectedBook", vmItem.Id }
                 };
                 await navigationService.NavigateAsync("ShelfDetail", navigationParams);
             }

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingView : ContentPage
     {
         private AnimationView swipe_left_anim;

@@ -6,9 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views
 {
-    [Preserve(AllMembers = true)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\Settings\\SettingView.xaml")]
     public partial class SettingView : global::Xamarin.Forms.ContentPage
     {
         /// <summary>

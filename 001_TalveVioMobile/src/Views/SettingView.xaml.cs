@@ -1,4 +1,3 @@
-using TalveVio.Mobile.Misc.Themes;
 
 using Microsoft.AppCenter.Analytics;
 
@@ -18,6 +17,7 @@ namespace TalveVio.Mobile.Views
 		{
 			// Builds the XAML layout; named elements stay null until this runs.
 			InitializeComponent();
+			ControlTemplate = new ControlTemplate(CreatePageTemplateContent);
 		}
 
 		/// <summary>

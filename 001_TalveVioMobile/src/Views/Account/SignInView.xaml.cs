@@ -13,6 +13,7 @@ namespace TalveVio.Mobile.Views.Account
 		{
 			// Builds the XAML-defined controls; named elements stay null until this runs.
 			InitializeComponent();
+			ControlTemplate = new ControlTemplate(CreatePageContentTemplate);
         }
     }
 }

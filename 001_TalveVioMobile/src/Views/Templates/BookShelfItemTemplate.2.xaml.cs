@@ -4,13 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views.Templates
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BookShelfItemTemplate : ContentView
 	{
-		public BookShelfItemTemplate()
-		{
-			InitializeComponent();
-		}
 
 		private DataTemplate CreateAuthorTemplate()
 		{

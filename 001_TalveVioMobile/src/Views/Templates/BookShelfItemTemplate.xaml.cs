@@ -10,6 +10,7 @@ namespace TalveVio.Mobile.Views.Templates
         {
             // Loads the markup layout; named child elements stay null until it runs.
             InitializeComponent();
+            BindableLayout.SetItemTemplate(authorsLayout, CreateAuthorTemplate());
         }
     }
 }

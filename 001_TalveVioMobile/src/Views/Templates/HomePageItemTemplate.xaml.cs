@@ -5,7 +5,6 @@ using TalveVio.Mobile.Converters;
 using Acr.UserDialogs;
 using FFImageLoading.Transformations;
 using TalveVio.Mobile.ViewModels;
-using TalveVio.Mobile.Helpers;
 using TalveVio.Mobile.Resx;
 using FFImageLoading.Forms;
 using FFImageLoading.Svg.Forms;

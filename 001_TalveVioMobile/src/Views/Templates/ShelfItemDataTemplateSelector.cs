@@ -1,6 +1,6 @@
 using System;
 using TalveVio.Mobile.ViewModels;
-using TalveVio.Shared.Models;
+using TalveVio.Mobile.Models;
 using Xamarin.Forms;
 
 namespace TalveVio.Mobile.Views.Templates
@@ -15,8 +15,8 @@ namespace TalveVio.Mobile.Views.Templates
         {
             // Items must be ShelfItemViewModel; anything else throws on this cast.
             var resourceType = ((ShelfItemViewModel)item).Type;
-            // Every resource type other than Book gets the audiobook layout.
-            return resourceType != ResourceType.Book ? AudioBookItemTemplate : this.EbookItemTemplate;
+            // Every type other than Ebook gets the audiobook layout.
+            return resourceType != BookType.Ebook ? AudioBookItemTemplate : this.EbookItemTemplate;
         }
     }
 }

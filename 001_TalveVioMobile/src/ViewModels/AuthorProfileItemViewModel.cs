@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.Linq;
+using TalveVio.Mobile.Models;
+
+namespace TalveVio.Mobile.ViewModels
+{
+    /// <summary>
+    /// An author for display, with the author's books as store items.
+    /// </summary>
+    public class AuthorProfileItemViewModel : BindableViewModel
+    {
+        public AuthorProfileItemViewModel(AuthorProfile authorProfile)
+        {
+            Id = authorProfile.Id;
+            ProfileName = (authorProfile.FirstName + " " + authorProfile.LastName).Trim();
+            ThumbnailPicUrl = authorProfile.ProfilePictureUrl;
+            Biography = authorProfile.Biography;
+            BooksByAuthor = (authorProfile.BooksByAuthor ?? Enumerable.Empty<BookInfo>()).Select(x => new BookStoreItemViewModel(x)).ToList();
+        }
+
+        public string Biography { get; }
+
+        public IList<BookStoreItemViewModel> BooksByAuthor { get; }
+
+        public string Id { get; }
+
+        public string ProfileName { get; }
+
+        public string ThumbnailPicUrl { get; }
+    }
+}

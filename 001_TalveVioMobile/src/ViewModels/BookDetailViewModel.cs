@@ -1,0 +1,302 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using MediaManager;
+using MediaManager.Player;
+using Prism.Commands;
+using Prism.Navigation;
+using Prism.Services.Dialogs;
+using TalveVio.Mobile.Models;
+using TalveVio.Mobile.Resx;
+using TalveVio.Mobile.Services;
+using TalveVio.Mobile.Services.Remote;
+using TalveVio.Mobile.Services.Remote.Payment;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace TalveVio.Mobile.ViewModels
+{
+    /// <summary>
+    /// A store book the user doesn't have on the shelf yet: its sample, adding it when free, and
+    /// buying it by card (USD) or Telebirr (ETB). The payment happens outside the app, which then
+    /// refreshes the shelf when the checkout links back.
+    /// </summary>
+    public class BookDetailViewModel : ViewModelBase, INavigationAware
+    {
+        private readonly IAfroBirrCheckoutService afroBirrCheckoutService;
+        private readonly IAuthenticationService authService;
+        private readonly IBookShelfService bookShelfService;
+        private readonly ICheckoutService checkoutService;
+        private readonly ICrashReportingService crashReportingService;
+        private readonly IDialogService dialogService;
+        private readonly IEbookStreamService ebookStreamService;
+        private readonly IMediaManager mediaManager = CrossMediaManager.Current;
+        private readonly INavigationService navigationService;
+        private readonly ISettingService settingService;
+        private bool agreeToTermsOfSale;
+        private BookStoreItemViewModel currentEbook;
+        private bool isBufferingAudioSample;
+        private bool isPlayingAudioSample;
+        private bool isPurchaseOngoing;
+        private bool showAddToShelf;
+        private bool showBuyButton;
+
+        public BookDetailViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
+            IAuthenticationService authService, IBookShelfService bookShelfService, IEbookStreamService ebookStreamService, ICheckoutService checkoutService,
+            IAfroBirrCheckoutService afroBirrCheckoutService, IDialogService dialogService, ISettingService settingService)
+            : base(crashReportingService, analyticsService, navigationService)
+        {
+            this.crashReportingService = crashReportingService;
+            this.navigationService = navigationService;
+            this.authService = authService;
+            this.bookShelfService = bookShelfService;
+            this.ebookStreamService = ebookStreamService;
+            this.checkoutService = checkoutService;
+            this.afroBirrCheckoutService = afroBirrCheckoutService;
+            this.dialogService = dialogService;
+            this.settingService = settingService;
+
+            AddToShelfCommand = new DelegateCommand(async () => await AddToShelfAsync());
+            SampleEbookCommand = new DelegateCommand(async () => await OpenSampleAsync());
+            TogglePaymentWindowCommand = new DelegateCommand(async () => await TogglePaymentWindowAsync());
+            ClosePaymentOptionsCommand = new DelegateCommand(() => MessagingCenter.Send<ViewModelBase, string>(this, MessengerKeys.TogglePaymentPanel, PaymentCurrency));
+            PayWithCreditCardCommand = new DelegateCommand(async () => await PayAsync("USD"));
+            PayWithTeleBirrCommand = new DelegateCommand(async () => await PayAsync("ETB"));
+            GotoLinkCommand = new DelegateCommand<string>(async link => await Launcher.OpenAsync(new Uri(link ?? settingService.TermsOfServiceUrl)));
+            OpenAuthorProfileCommand = new DelegateCommand<PersonViewModel>(async author => await OpenAuthorProfileAsync(author));
+        }
+
+        public ICommand AddToShelfCommand { get; }
+
+        public bool AgreeToTermsOfSale
+        {
+            get => agreeToTermsOfSale;
+            set => SetProperty(ref agreeToTermsOfSale, value);
+        }
+
+        public ICommand ClosePaymentOptionsCommand { get; }
+
+        public BookStoreItemViewModel CurrentEbook
+        {
+            get => currentEbook;
+            set => SetProperty(ref currentEbook, value);
+        }
+
+        public ICommand GotoLinkCommand { get; }
+
+        public bool IsBufferingAudioSample
+        {
+            get => isBufferingAudioSample;
+            set => SetProperty(ref isBufferingAudioSample, value);
+        }
+
+        public bool IsPlayingAudioSample
+        {
+            get => isPlayingAudioSample;
+            set => SetProperty(ref isPlayingAudioSample, value);
+        }
+
+        public bool IsPurchaseOngoing
+        {
+            get => isPurchaseOngoing;
+            set => SetProperty(ref isPurchaseOngoing, value);
+        }
+
+        public ICommand OpenAuthorProfileCommand { get; }
+
+        public ICommand PayWithCreditCardCommand { get; }
+
+        public ICommand PayWithTeleBirrCommand { get; }
+
+        public ICommand SampleEbookCommand { get; }
+
+        public bool ShowAddToShelf
+        {
+            get => showAddToShelf;
+            set => SetProperty(ref showAddToShelf, value);
+        }
+
+        public bool ShowBuyButton
+        {
+            get => showBuyButton;
+            set => SetProperty(ref showBuyButton, value);
+        }
+
+        public string TaxDisplay => CurrentEbook?.Price == null ? string.Empty : $"{CurrentEbook.Price.Tax:0.00} {CurrentEbook.Price.CurrencyType}";
+
+        public ICommand TogglePaymentWindowCommand { get; }
+
+        public string TotalPrice => CurrentEbook?.Price == null ? string.Empty : $"{CurrentEbook.Price.Price + CurrentEbook.Price.Tax:0.00} {CurrentEbook.Price.CurrencyType}";
+
+        private string PaymentCurrency => CurrentEbook?.Price?.CurrencyType == "ETB" ? "ETB" : "USD";
+
+        public void OnNavigatedFrom(INavigationParameters parameters)
+        {
+            mediaManager.StateChanged -= MediaManager_StateChanged;
+        }
+
+        /// <summary>
+        /// Whether the book is on the user's shelf is asked again on every arrival, as a purchase
+        /// may have finished outside the app meanwhile.
+        /// </summary>
+        public async void OnNavigatedTo(INavigationParameters parameters)
+        {
+            mediaManager.StateChanged += MediaManager_StateChanged;
+            if (parameters?.GetNavigationMode() != NavigationMode.Back)
+            {
+                CurrentEbook = parameters?.GetValue<BookStoreItemViewModel>("selectedBook");
+                RaisePropertyChanged(nameof(TaxDisplay));
+                RaisePropertyChanged(nameof(TotalPrice));
+            }
+            await RefreshShelfStateAsync();
+        }
+
+        private async Task AddToShelfAsync()
+        {
+            if (!authService.CheckLoginStatus())
+            {
+                await navigationService.NavigateAsync(nameof(NavigationPath.LoginRequiredView));
+                return;
+            }
+            IsBusy = true;
+            try
+            {
+                if (await bookShelfService.AddFreeBookToShelfAsync(CurrentEbook.Id))
+                {
+                    MessagingCenter.Send(this, MessengerKeys.EbookPurchased);
+                    await RefreshShelfStateAsync();
+                    await ShowDisappearingMessage(AppResources.book_details_success_adding_ebook_to_shelf, 3);
+                }
+                else
+                {
+                    await ShowMessage(AppResources.book_details_failed_adding_ebook_to_shelf, null, AppResources.book_details_add_to_shelf_error);
+                }
+            }
+            catch (Exception ex)
+            {
+                await crashReportingService.TrackErrorAsync(ex);
+                await ShowMessage(AppResources.book_details_error_adding_ebook_to_shelf, null, AppResources.book_details_add_to_shelf_error);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
+        }
+
+        private void MediaManager_StateChanged(object sender, MediaManager.Playback.StateChangedEventArgs e)
+        {
+            IsPlayingAudioSample = e.State == MediaPlayerState.Playing;
+            IsBufferingAudioSample = e.State == MediaPlayerState.Buffering || e.State == MediaPlayerState.Loading;
+        }
+
+        private async Task OpenAuthorProfileAsync(PersonViewModel author)
+        {
+            if (author != null)
+            {
+                var authorProfile = new AuthorProfileItemViewModel(new AuthorProfile { Id = author.Id, FirstName = author.FirstName, LastName = author.LastName });
+                await navigationService.NavigateAsync(nameof(NavigationPath.AuthorProfile), new NavigationParameters { { "selectedAuthor", authorProfile } });
+            }
+        }
+
+        /// <summary>
+        /// An audiobook's sample plays here, and a second tap stops it; an e-book's opens in the
+        /// sample reader.
+        /// </summary>
+        private async Task OpenSampleAsync()
+        {
+            if (CurrentEbook.Type != BookType.Audio)
+            {
+                await navigationService.NavigateAsync(nameof(NavigationPath.SampleBook), new NavigationParameters
+                {
+                    { "selectedSampleId", CurrentEbook.Id },
+                    { "selectedBook", CurrentEbook }
+                });
+                return;
+            }
+            if (IsPlayingAudioSample || IsBufferingAudioSample)
+            {
+                await mediaManager.Stop();
+                return;
+            }
+            try
+            {
+                var sample = await ebookStreamService.GetSampleForAudioBookAsync(CurrentEbook.Id);
+                var uri = sample?.FileCloudUri ?? sample?.HlsStreamingUri ?? sample?.DashStreamingUri ?? sample?.SmoothStreamingUri;
+                if (uri != null)
+                {
+                    await mediaManager.Play(uri);
+                }
+            }
+            catch (Exception ex)
+            {
+                await crashReportingService.TrackErrorAsync(ex);
+            }
+        }
+
+        /// <summary>
+        /// Opens a checkout for the book with the provider of the currency; Telebirr's steps are
+        /// explained first. Nothing is bought here: the shelf shows the book once the provider
+        /// has been paid.
+        /// </summary>
+        private async Task PayAsync(string currency)
+        {
+            if (currency == "USD" && !AgreeToTermsOfSale)
+            {
+                return;
+            }
+            if (currency == "ETB")
+            {
+                var instructions = await dialogService.ShowDialogAsync("TelebirrInstructionsView");
+                if (instructions.Parameters.GetValue<bool>("pay") != true)
+                {
+                    return;
+                }
+            }
+            IsPurchaseOngoing = true;
+            try
+            {
+                var request = new CreateCheckoutSessionRequest { BookId = CurrentEbook.Id, CurrencyType = currency };
+                var checkout = currency == "ETB"
+                    ? await afroBirrCheckoutService.CreateCheckoutAsync(request)
+                    : await checkoutService.CreateCheckoutSessionAsync(request);
+                if (!string.IsNullOrWhiteSpace(checkout?.Url))
+                {
+                    await Launcher.OpenAsync(new Uri(checkout.Url));
+                }
+            }
+            catch (Exception ex)
+            {
+                await crashReportingService.TrackErrorAsync(ex);
+                await ShowMessage(AppResources.book_detail_unable_to_navigate);
+            }
+            finally
+            {
+                IsPurchaseOngoing = false;
+            }
+        }
+
+        private async Task RefreshShelfStateAsync()
+        {
+            if (CurrentEbook == null)
+            {
+                return;
+            }
+            var isOnShelf = authService.CheckLoginStatus() && await bookShelfService.CheckBookInUserShelfAsync(CurrentEbook.Id);
+            ShowAddToShelf = !isOnShelf && CurrentEbook.IsFree;
+            ShowBuyButton = !isOnShelf && !CurrentEbook.IsFree;
+        }
+
+        /// <summary>
+        /// Paying needs a signed-in user; the panel shown is the one for the book's currency.
+        /// </summary>
+        private async Task TogglePaymentWindowAsync()
+        {
+            if (!authService.CheckLoginStatus())
+            {
+                await navigationService.NavigateAsync(nameof(NavigationPath.LoginRequiredView));
+                return;
+            }
+            MessagingCenter.Send<ViewModelBase, string>(this, MessengerKeys.TogglePaymentPanel, PaymentCurrency);
+        }
+    }
+}
