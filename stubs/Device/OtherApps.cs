@@ -1,0 +1,75 @@
+// The stand-in for the phone's renderer and touch screen: the apps the app opens (a browser, mail,
+// the store) come to the front as on a phone, and the app's activity pauses and stops behind
+// them; back returns to the app, which starts and resumes again.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Xamarin.Essentials;
+using Xamarin.Forms.Platform.Android;
+
+namespace TalveVio.Device
+{
+    internal sealed class OtherApps
+    {
+        private readonly List<string> inFront = new List<string>();
+        private int seenUris;
+        private int seenActivities;
+
+        /// <summary>What is in front of the app, oldest first.</summary>
+        public IReadOnlyList<string> InFront => this.inFront;
+
+        /// <summary>Takes in the links and activities the app opened since the last look (on the UI thread).</summary>
+        public void Update()
+        {
+            var opened = new List<string>();
+            var uris = Launcher.OpenedUris;
+            opened.AddRange(uris.Skip(this.seenUris).Select(x => Describe(x.ToString())));
+            this.seenUris = uris.Count;
+            var activities = Context.StartedActivities;
+            opened.AddRange(activities.Skip(this.seenActivities).Select(x => x.Data != null ? Describe(x.Data.ToString()) : $"app: {x.Action}"));
+            this.seenActivities = activities.Count;
+            if (opened.Count == 0)
+            {
+                return;
+            }
+            if (this.inFront.Count == 0 && ActivityHost.Current != null)
+            {
+                ActivityHost.Pause();
+            }
+            this.inFront.AddRange(opened);
+        }
+
+        /// <summary>The back button in the app in front: it closes, and the app returns when none is left.</summary>
+        public bool Back()
+        {
+            if (this.inFront.Count == 0)
+            {
+                return false;
+            }
+            this.inFront.RemoveAt(this.inFront.Count - 1);
+            if (this.inFront.Count == 0 && ActivityHost.Current != null)
+            {
+                ActivityHost.Resume();
+            }
+            return true;
+        }
+
+        private static string Describe(string uri)
+        {
+            if (uri.StartsWith("http:", StringComparison.OrdinalIgnoreCase) || uri.StartsWith("https:", StringComparison.OrdinalIgnoreCase))
+            {
+                return "browser: " + uri;
+            }
+            if (uri.StartsWith("mailto:", StringComparison.OrdinalIgnoreCase))
+            {
+                return "mail: " + uri;
+            }
+            if (uri.StartsWith("market:", StringComparison.OrdinalIgnoreCase))
+            {
+                return "store: " + uri;
+            }
+            return "opened: " + uri;
+        }
+    }
+}

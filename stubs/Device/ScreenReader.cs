@@ -1,0 +1,713 @@
+// The stand-in for the phone's renderer and touch screen: draws what the app shows as text. It
+// goes through the pages on screen in visual-tree order (following control templates), makes the
+// views of list items through their templates as list renderers do, marks the views as having a
+// platform so Xamarin.Forms lays them out at the phone's size, and puts dialogs, popups, alerts
+// and other apps on top. It runs on the UI thread.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using Acr.UserDialogs;
+using Lottie.Forms;
+using Prism.Services.Dialogs;
+using Rg.Plugins.Popup.Services;
+using Sharpnado.Tabs;
+using Syncfusion.SfRating.XForms;
+using Xam.Plugin.WebView.Abstractions;
+using Xam.Plugin.WebView.Abstractions.Enumerations;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+
+namespace TalveVio.Device
+{
+    internal sealed class ScreenReader
+    {
+        private const int WebTextLength = 1500;
+        private const string Indentation = "   ";
+
+        private readonly ItemViews itemViews = new ItemViews();
+        private readonly IconNames icons = new IconNames();
+        private readonly OtherApps otherApps;
+        private readonly HashSet<Page> laidOut = new HashSet<Page>();
+
+        private List<ScreenNode> nodes;
+        private List<ListEntry> entries;
+        private List<ScreenLayer> layers;
+        private List<View> dialogs;
+        private bool enabledNow;
+
+        public ScreenReader(OtherApps otherApps)
+        {
+            this.otherApps = otherApps;
+        }
+
+        /// <summary>The picker whose choices are open (a tap on a picker opens them).</summary>
+        public Picker OpenPicker { get; set; }
+
+        public IconNames Icons => this.icons;
+
+        public Screen Read()
+        {
+            this.otherApps.Update();
+            this.nodes = new List<ScreenNode>();
+            this.entries = new List<ListEntry>();
+            this.layers = new List<ScreenLayer>();
+            this.dialogs = new List<View>();
+            this.itemViews.Begin();
+            var pickerShown = false;
+
+            var application = Application.Current;
+            if (application?.MainPage == null)
+            {
+                AddLine(null, "(the app shows nothing yet)");
+            }
+            else
+            {
+                var pages = PageLifecycle.PagesOnScreen(application);
+                var page = pages[pages.Count - 1];
+                var pageLayer = AddLayer(LayerKind.Page, page);
+                Prepare(pages[0]);
+                ShowBars(pages, pageLayer);
+                WalkChildren(page, 0, pageLayer, null);
+                foreach (var dialog in this.dialogs)
+                {
+                    var layer = AddLayer(LayerKind.Dialog, dialog);
+                    AddLine(layer, "-- dialog --");
+                    Walk(dialog, 0, layer, null);
+                }
+                foreach (var popup in PopupNavigation.Instance.PopupStack)
+                {
+                    var layer = AddLayer(LayerKind.Popup, popup);
+                    Prepare(popup);
+                    AddLine(layer, string.IsNullOrWhiteSpace(popup.Title) ? "-- popup --" : $"-- popup: {popup.Title} --");
+                    WalkChildren(popup, 0, layer, null);
+                }
+                pickerShown = ShowPicker();
+            }
+            if (!pickerShown)
+            {
+                OpenPicker = null;
+            }
+            ShowUserDialogs();
+            foreach (var app in this.otherApps.InFront)
+            {
+                AddLine(AddLayer(LayerKind.OtherApp, app), $"-- in front of the app: {app} (back returns) --");
+            }
+            this.itemViews.End();
+            if (this.enabledNow)
+            {
+                this.enabledNow = false;
+                foreach (var page in this.laidOut)
+                {
+                    page.ForceLayout();
+                }
+            }
+            return new Screen(Text(), this.nodes, this.entries, this.layers);
+        }
+
+        private static IEnumerable<object> Items(IEnumerable source)
+        {
+            var items = new List<object>();
+            if (source == null)
+            {
+                return items;
+            }
+            try
+            {
+                foreach (var item in source)
+                {
+                    items.Add(item);
+                }
+            }
+            catch (InvalidOperationException)
+            {
+                // The collection changed while it was read; the next pass reads it again.
+            }
+            return items;
+        }
+
+        private static bool IsDialogHost(Grid grid)
+        {
+            return grid.Parent is ContentPage && grid.Children.Count == 3 && grid.Children[1] is BoxView
+                && grid.Children[2].BindingContext is IDialogAware;
+        }
+
+        private static string Name(Element element)
+        {
+            return string.IsNullOrEmpty(element.StyleId) ? (string.IsNullOrEmpty(element.AutomationId) ? null : element.AutomationId) : element.StyleId;
+        }
+
+        private static string Transform(string text, TextTransform transform)
+        {
+            switch (transform)
+            {
+                case TextTransform.Uppercase:
+                    return text?.ToUpperInvariant();
+                case TextTransform.Lowercase:
+                    return text?.ToLowerInvariant();
+                default:
+                    return text;
+            }
+        }
+
+        private static string Unescape(string script)
+        {
+            // The HTML sits in a string literal of the script: undo its escapes.
+            return Regex.Replace(script, @"\\(u[0-9a-fA-F]{4}|.)", match =>
+            {
+                var escaped = match.Groups[1].Value;
+                switch (escaped[0])
+                {
+                    case 'u':
+                        return ((char)int.Parse(escaped.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture)).ToString();
+                    case 'n':
+                    case 'r':
+                    case 't':
+                        return " ";
+                    default:
+                        return escaped;
+                }
+            });
+        }
+
+        private static string HtmlText(string html)
+        {
+            var text = Regex.Replace(html, @"<(script|style|head)\b.*?</\1\s*>", " ", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, "<[^>]*>", " ");
+            text = Regex.Replace(WebUtility.HtmlDecode(text), @"\s+", " ").Trim();
+            return text.Length > WebTextLength ? text.Substring(0, WebTextLength) + " ..." : text;
+        }
+
+        private ScreenLayer AddLayer(LayerKind kind, object source)
+        {
+            var layer = new ScreenLayer(kind, source);
+            this.layers.Add(layer);
+            return layer;
+        }
+
+        private ScreenNode Add(Element element, ScreenLayer layer, ListEntry entry, int indent)
+        {
+            var node = new ScreenNode(element, layer, entry, indent);
+            this.nodes.Add(node);
+            return node;
+        }
+
+        private void AddLine(ScreenLayer layer, string line)
+        {
+            Add(null, layer, null, 0).Line = line;
+        }
+
+        /// <summary>
+        /// Gives the views a platform, as renderers do when they draw them, and lays the page out
+        /// at the phone's size once it is on screen; Xamarin.Forms lays it out again on changes.
+        /// </summary>
+        private void Prepare(Page page)
+        {
+            EnableTree(page);
+            if (this.laidOut.Add(page))
+            {
+                var size = Xamarin.Forms.Device.Info.ScaledScreenSize;
+                page.Layout(new Rectangle(0, 0, size.Width, size.Height));
+            }
+        }
+
+        private void EnableTree(Element element)
+        {
+            Enable(element);
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                EnableTree(child);
+            }
+        }
+
+        private void Enable(Element element)
+        {
+            if (element is VisualElement visual)
+            {
+                IVisualElementController controller = visual;
+                if (!controller.IsPlatformEnabled)
+                {
+                    controller.IsPlatformEnabled = true;
+                    this.enabledNow = true;
+                }
+            }
+        }
+
+        private void ShowBars(IReadOnlyList<Page> pages, ScreenLayer layer)
+        {
+            var page = pages[pages.Count - 1];
+            AddLine(layer, $"== {(string.IsNullOrWhiteSpace(page.Title) ? "(" + page.GetType().Name + ")" : this.icons.Show(page.Title))} ==");
+
+            var toolbar = new List<string>();
+            foreach (var item in pages.SelectMany(x => x.ToolbarItems).Distinct())
+            {
+                var text = this.icons.Show(item.Text) ?? ImageName(item.IconImageSource) ?? Name(item);
+                Add(item, layer, null, 0).Text = text;
+                toolbar.Add(item.IsEnabled ? $"[{text}]" : $"[{text}] (disabled)");
+            }
+            if (toolbar.Count > 0)
+            {
+                AddLine(layer, "toolbar: " + string.Join(" ", toolbar));
+            }
+
+            foreach (var tabbedPage in pages.OfType<TabbedPage>())
+            {
+                var titles = new List<string>();
+                foreach (var child in tabbedPage.Children)
+                {
+                    var title = this.icons.Show(child.Title) ?? ImageName(child.IconImageSource) ?? child.GetType().Name;
+                    Add(child, layer, null, 0).Text = title;
+                    titles.Add(child == tabbedPage.CurrentPage ? $"*{title}*" : title);
+                }
+                AddLine(layer, "tabs: " + string.Join(" | ", titles));
+            }
+        }
+
+        private void WalkChildren(Element element, int indent, ScreenLayer layer, ListEntry entry)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+            {
+                Walk(child, indent, layer, entry);
+            }
+        }
+
+        private void Walk(Element element, int indent, ScreenLayer layer, ListEntry entry)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+            {
+                return;
+            }
+            if (element is Page)
+            {
+                WalkChildren(element, indent, layer, entry);
+                return;
+            }
+            Enable(element);
+            var node = Add(element, layer, entry, indent);
+            var name = Name(element);
+            switch (element)
+            {
+                case Grid grid when IsDialogHost(grid):
+                    Walk(grid.Children[0], indent, layer, entry);
+                    this.dialogs.Add(grid.Children[2]);
+                    return;
+                case Label label:
+                    ShowLabel(node, label);
+                    return;
+                case Button button:
+                    node.Text = this.icons.Show(Transform(button.Text, button.TextTransform)) ?? ImageName(button.ImageSource) ?? name;
+                    node.Line = $"[{node.Text}]" + (button.IsEnabled ? string.Empty : " (disabled)");
+                    return;
+                case ImageButton imageButton:
+                    node.Text = ImageName(imageButton.Source) ?? name;
+                    node.Line = $"[image: {node.Text}]" + (imageButton.IsEnabled ? string.Empty : " (disabled)");
+                    return;
+                case RadioButton radioButton:
+                    node.Text = this.icons.Show(radioButton.Content as string ?? TextIn(radioButton.Content as View) ?? radioButton.Value?.ToString()) ?? name;
+                    node.Line = (radioButton.IsChecked ? "(*) " : "( ) ") + node.Text;
+                    return;
+                case Entry entryView:
+                    node.Text = entryView.Placeholder;
+                    node.Line = $"{entryView.Placeholder ?? name ?? "entry"}: {(entryView.IsPassword ? new string('*', entryView.Text?.Length ?? 0) : entryView.Text)}";
+                    return;
+                case Editor editor:
+                    node.Text = editor.Placeholder;
+                    node.Line = $"{editor.Placeholder ?? name ?? "editor"}: {editor.Text}";
+                    return;
+                case SearchBar searchBar:
+                    node.Text = searchBar.Placeholder;
+                    node.Line = $"{searchBar.Placeholder ?? name ?? "search"}: {searchBar.Text}";
+                    return;
+                case Switch switchView:
+                    node.Line = $"{name ?? "switch"}: {(switchView.IsToggled ? "on" : "off")}";
+                    return;
+                case CheckBox checkBox:
+                    node.Line = $"{name ?? "checkbox"}: {(checkBox.IsChecked ? "on" : "off")}";
+                    return;
+                case Picker picker:
+                    node.Text = picker.Title;
+                    var selected = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : string.Empty;
+                    node.Line = $"{picker.Title ?? name ?? "picker"}: {selected}";
+                    return;
+                case Image image:
+                    var source = ImageName(image.Source);
+                    node.Line = source == null ? null : "image: " + source;
+                    return;
+                case Slider slider:
+                    node.Line = string.Format(CultureInfo.InvariantCulture, "{0}: {1:0.##} of {2:0.##}", name ?? "slider", slider.Value, slider.Maximum);
+                    return;
+                case ProgressBar progressBar:
+                    node.Line = string.Format(CultureInfo.InvariantCulture, "progress: {0:0}%", progressBar.Progress * 100);
+                    return;
+                case ActivityIndicator indicator:
+                    node.Line = indicator.IsRunning ? "(busy)" : null;
+                    return;
+                case AnimationView animation:
+                    node.Line = animation.Animation == null ? null : "animation: " + animation.Animation;
+                    return;
+                case SfRating rating:
+                    node.Line = string.Format(CultureInfo.InvariantCulture, "{0}: {1:0.#} of {2}", name ?? "rating", rating.Value, rating.ItemCount);
+                    return;
+                case FormsWebView webView:
+                    node.Line = "web: " + WebText(webView);
+                    return;
+                case TabHostView tabHost:
+                    ShowTabHost(tabHost, indent, layer, entry);
+                    return;
+                case ListView listView:
+                    ShowListView(listView, indent, layer, entry);
+                    return;
+                case ItemsView itemsView:
+                    ShowItems(itemsView, indent, layer, entry);
+                    return;
+                case Layout layout when BindableLayout.GetItemsSource(layout) != null:
+                    ShowBindableItems(layout, indent, layer, entry);
+                    return;
+            }
+            WalkChildren(element, indent, layer, entry);
+        }
+
+        private void ShowLabel(ScreenNode node, Label label)
+        {
+            var spans = label.FormattedText?.Spans;
+            var text = spans != null ? string.Concat(spans.Select(x => Transform(x.Text, x.TextTransform))) : label.Text;
+            node.Text = this.icons.Show(Transform(text, label.TextTransform));
+            node.Line = node.Text;
+            if (spans == null)
+            {
+                return;
+            }
+            foreach (var span in spans.Where(x => x.GestureRecognizers.OfType<TapGestureRecognizer>().Any()))
+            {
+                var spanNode = Add(label, node.Layer, node.Entry, node.Indent);
+                spanNode.Text = this.icons.Show(span.Text);
+                spanNode.Span = span;
+            }
+        }
+
+        private string TextIn(View view)
+        {
+            if (view == null)
+            {
+                return null;
+            }
+            var texts = new Element[] { view }.Concat(view.Descendants()).OfType<Label>().Where(x => x.IsVisible).Select(x => this.icons.Show(x.Text)).Where(x => x != null);
+            var joined = string.Join(" ", texts);
+            return joined.Length > 0 ? joined : null;
+        }
+
+        private string ImageName(ImageSource source)
+        {
+            switch (source)
+            {
+                case null:
+                    return null;
+                case FileImageSource file:
+                    return string.IsNullOrEmpty(file.File) ? null : file.File;
+                case UriImageSource uri:
+                    return uri.Uri?.ToString();
+                case FontImageSource font:
+                    return string.IsNullOrEmpty(font.Glyph) ? null : "icon " + this.icons.Name(font.Glyph.Trim());
+                default:
+                    return source.GetType().Name;
+            }
+        }
+
+        private string WebText(FormsWebView webView)
+        {
+            var scripts = webView.InjectedScripts;
+            for (var i = scripts.Count - 1; i >= 0; i--)
+            {
+                if (Regex.IsMatch(scripts[i], @"<[A-Za-z!/]"))
+                {
+                    return HtmlText(Unescape(scripts[i]));
+                }
+            }
+            if (webView.ContentType == WebViewContentType.StringData && webView.Source != null)
+            {
+                return HtmlText(webView.Source);
+            }
+            return webView.Source;
+        }
+
+        private void ShowTabHost(TabHostView tabHost, int indent, ScreenLayer layer, ListEntry entry)
+        {
+            var titles = new List<string>();
+            foreach (var tab in tabHost.Tabs.Where(x => x.IsVisible))
+            {
+                Enable(tab);
+                var title = this.icons.Show((tab as UnderlinedTabItem)?.Label) ?? TextIn(tab) ?? Name(tab) ?? "tab";
+                Add(tab, layer, entry, indent).Text = title;
+                titles.Add(tab.IsSelected ? $"*{title}*" : title);
+            }
+            Add(tabHost, layer, entry, indent).Line = "tabs: " + string.Join(" | ", titles);
+        }
+
+        private void ShowItems(ItemsView itemsView, int indent, ScreenLayer layer, ListEntry entry)
+        {
+            var structured = itemsView as StructuredItemsView;
+            if (structured != null)
+            {
+                ShowExtra(itemsView, "header", structured.Header, structured.HeaderTemplate, indent, layer, entry);
+            }
+            var shown = false;
+            if (itemsView is GroupableItemsView groupable && groupable.IsGrouped)
+            {
+                var groupIndex = 0;
+                foreach (var group in Items(itemsView.ItemsSource))
+                {
+                    ShowExtra(itemsView, "group", group, groupable.GroupHeaderTemplate, indent, layer, entry);
+                    var index = 0;
+                    foreach (var item in Items(group as IEnumerable))
+                    {
+                        ShowItem(itemsView, item, index++, groupIndex, itemsView.ItemTemplate, indent, layer);
+                        shown = true;
+                    }
+                    groupIndex++;
+                }
+            }
+            else
+            {
+                var index = 0;
+                foreach (var item in Items(itemsView.ItemsSource))
+                {
+                    ShowItem(itemsView, item, index++, -1, itemsView.ItemTemplate, indent, layer);
+                    shown = true;
+                }
+            }
+            if (!shown)
+            {
+                ShowExtra(itemsView, "empty", itemsView.EmptyView, itemsView.EmptyViewTemplate, indent, layer, entry);
+            }
+            if (structured != null)
+            {
+                ShowExtra(itemsView, "footer", structured.Footer, structured.FooterTemplate, indent, layer, entry);
+            }
+        }
+
+        /// <summary>A header, footer, group header or empty view: a view, an object through a template, or text.</summary>
+        private void ShowExtra(ItemsView itemsView, string role, object value, DataTemplate template, int indent, ScreenLayer layer, ListEntry entry)
+        {
+            if (value is View view)
+            {
+                if (view.Parent == null)
+                {
+                    itemsView.AddLogicalChild(view);
+                }
+                Walk(view, indent, layer, entry);
+                return;
+            }
+            if (value == null)
+            {
+                return;
+            }
+            var made = this.itemViews.Get(itemsView, (role, value), value, template, itemsView.ItemTemplate);
+            if (made != null)
+            {
+                Walk(made is ViewCell cell ? cell.View : made, indent, layer, entry);
+            }
+            else if (!(value is IEnumerable) || value is string)
+            {
+                Add(itemsView, layer, entry, indent).Line = this.icons.Show(value.ToString());
+            }
+        }
+
+        private void ShowItem(Element owner, object item, int index, int groupIndex, DataTemplate template, int indent, ScreenLayer layer)
+        {
+            var view = this.itemViews.Get(owner, item, item, template, template);
+            var listEntry = new ListEntry(this.entries.Count + 1, owner, item, index, groupIndex, view, layer);
+            this.entries.Add(listEntry);
+            var first = this.nodes.Count;
+            if (view == null)
+            {
+                var node = Add(owner, layer, listEntry, indent + 1);
+                node.Text = this.icons.Show(item?.ToString());
+                node.Line = node.Text;
+            }
+            else
+            {
+                var shown = view is ViewCell cell ? cell.View : view;
+                LayOutItem(owner as View, shown as View);
+                Walk(shown, indent + 1, layer, listEntry);
+            }
+            Number(first, listEntry, indent);
+        }
+
+        private void Number(int first, ListEntry listEntry, int indent)
+        {
+            var line = this.nodes.Skip(first).FirstOrDefault(x => x.Line != null);
+            if (line == null)
+            {
+                line = Add(listEntry.View ?? listEntry.Owner, listEntry.Layer, listEntry, indent);
+                line.Line = "(nothing shown)";
+            }
+            line.Prefix = $"{listEntry.Number}. ";
+            line.Indent = indent;
+        }
+
+        /// <summary>Lays an item's view out across the list, as a list renderer sizes its rows.</summary>
+        private void LayOutItem(View list, View item)
+        {
+            if (item == null)
+            {
+                return;
+            }
+            EnableTree(item);
+            var width = list != null && list.Width > 0 ? list.Width : Xamarin.Forms.Device.Info.ScaledScreenSize.Width;
+            var height = item.Measure(width, double.PositiveInfinity, MeasureFlags.IncludeMargins).Request.Height;
+            if (item.Bounds.Width != width || item.Bounds.Height != height)
+            {
+                item.Layout(new Rectangle(0, 0, width, Math.Max(0, height)));
+            }
+        }
+
+        private void ShowListView(ListView listView, int indent, ScreenLayer layer, ListEntry entry)
+        {
+            var cells = ((ITemplatedItemsView<Cell>)listView).TemplatedItems;
+            if (listView.IsGroupingEnabled)
+            {
+                for (var groupIndex = 0; groupIndex < cells.Count; groupIndex++)
+                {
+                    var group = cells.GetGroup(groupIndex);
+                    ShowCell(group.HeaderContent, indent, layer, entry);
+                    for (var index = 0; index < group.Count; index++)
+                    {
+                        ShowListCell(listView, group[index], index, groupIndex, indent, layer);
+                    }
+                }
+                return;
+            }
+            for (var index = 0; index < cells.Count; index++)
+            {
+                ShowListCell(listView, cells[index], index, -1, indent, layer);
+            }
+        }
+
+        private void ShowListCell(ListView listView, Cell cell, int index, int groupIndex, int indent, ScreenLayer layer)
+        {
+            var listEntry = new ListEntry(this.entries.Count + 1, listView, cell.BindingContext, index, groupIndex, cell, layer);
+            this.entries.Add(listEntry);
+            var first = this.nodes.Count;
+            ShowCell(cell, indent + 1, layer, listEntry);
+            Number(first, listEntry, indent);
+        }
+
+        private void ShowCell(Cell cell, int indent, ScreenLayer layer, ListEntry entry)
+        {
+            switch (cell)
+            {
+                case null:
+                    return;
+                case ViewCell viewCell:
+                    LayOutItem(viewCell.Parent as View, viewCell.View);
+                    Walk(viewCell.View, indent, layer, entry);
+                    return;
+                case TextCell textCell:
+                    var node = Add(cell, layer, entry, indent);
+                    node.Text = this.icons.Show(textCell.Text);
+                    node.Line = node.Text;
+                    if (!string.IsNullOrWhiteSpace(textCell.Detail))
+                    {
+                        Add(cell, layer, entry, indent).Line = this.icons.Show(textCell.Detail);
+                    }
+                    return;
+                default:
+                    Add(cell, layer, entry, indent).Line = cell.GetType().Name;
+                    return;
+            }
+        }
+
+        private void ShowBindableItems(Layout layout, int indent, ScreenLayer layer, ListEntry entry)
+        {
+            if (!Items(BindableLayout.GetItemsSource(layout)).Any())
+            {
+                WalkChildren(layout, indent, layer, entry);
+                return;
+            }
+            var index = 0;
+            foreach (var child in ((IElementController)layout).LogicalChildren.ToList())
+            {
+                if (child is VisualElement visual && !visual.IsVisible)
+                {
+                    index++;
+                    continue;
+                }
+                var listEntry = new ListEntry(this.entries.Count + 1, layout, child.BindingContext, index++, -1, child, layer);
+                this.entries.Add(listEntry);
+                var first = this.nodes.Count;
+                Walk(child, indent + 1, layer, listEntry);
+                Number(first, listEntry, indent);
+            }
+        }
+
+        private bool ShowPicker()
+        {
+            var picker = OpenPicker;
+            if (picker == null || !this.nodes.Any(x => x.Element == picker && x.Layer.TakesTaps))
+            {
+                return false;
+            }
+            var layer = AddLayer(LayerKind.Picker, picker);
+            AddLine(layer, $"-- choose: {picker.Title ?? Name(picker) ?? "picker"} (pick N) --");
+            for (var i = 0; i < picker.Items.Count; i++)
+            {
+                var node = Add(picker, layer, null, 0);
+                node.Prefix = $"{i + 1}. ";
+                node.Line = this.icons.Show(picker.Items[i]) ?? string.Empty;
+                if (i == picker.SelectedIndex)
+                {
+                    node.Line += " *";
+                }
+            }
+            return true;
+        }
+
+        private void ShowUserDialogs()
+        {
+            foreach (var dialog in UserDialogs.Instance.Shown)
+            {
+                switch (dialog.Kind)
+                {
+                    case DialogKind.Alert:
+                        var layer = AddLayer(LayerKind.Alert, dialog);
+                        AddLine(layer, "-- alert (answer BUTTON) --");
+                        if (!string.IsNullOrWhiteSpace(dialog.Title))
+                        {
+                            AddLine(layer, this.icons.Show(dialog.Title));
+                        }
+                        if (!string.IsNullOrWhiteSpace(dialog.Message))
+                        {
+                            AddLine(layer, this.icons.Show(dialog.Message));
+                        }
+                        AddLine(layer, string.Join(" ", dialog.Buttons.Select(x => $"[{x}]")));
+                        break;
+                    case DialogKind.Loading:
+                        AddLine(AddLayer(LayerKind.Loading, dialog), $"-- loading: {dialog.Title} --");
+                        break;
+                    case DialogKind.Toast:
+                        AddLine(AddLayer(LayerKind.Toast, dialog), $"-- toast: {this.icons.Show(dialog.Message)} --");
+                        break;
+                }
+            }
+        }
+
+        private string Text()
+        {
+            var text = new StringBuilder();
+            foreach (var node in this.nodes.Where(x => x.Line != null))
+            {
+                for (var i = 0; i < node.Indent; i++)
+                {
+                    text.Append(Indentation);
+                }
+                text.Append((node.Prefix + node.Line).TrimEnd()).Append('\n');
+            }
+            return text.ToString();
+        }
+    }
+}
