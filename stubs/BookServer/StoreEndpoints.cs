@@ -28,6 +28,7 @@ namespace BookServer
                 new ConfigEntry("EBookAutoDownloadSizeLimit", "60000"),
                 new ConfigEntry("AudioBookAutoDownloadSizeLimit", "5000000"),
                 new ConfigEntry("BookFileContainerName", BookFiles.ContainerName),
+                new ConfigEntry("LatestAppVersion", "1.0.0"),
             });
             app.MapGet("ws/search-options", (ServerState state) => new SearchOptionsReply(
                 state.Books.SelectMany(x => x.Subjects).Distinct(StringComparer.OrdinalIgnoreCase).Order().ToList(),
