@@ -32,6 +32,7 @@ namespace TalveVio.Mobile
             containerRegistry.RegisterSingleton<IBookStoreService, BookStoreService>();
             containerRegistry.RegisterSingleton<IBraintreeBookPurchaseService, BraintreeBookPurchaseService>();
             containerRegistry.RegisterSingleton<IChangePasswordService, ChangePasswordService>();
+            containerRegistry.RegisterSingleton<IForgotPasswordService, ForgotPasswordService>();
             // Anything asking for ICheckoutService gets the Stripe implementation. The other
             // checkout paths use their own interfaces.
             containerRegistry.RegisterSingleton<ICheckoutService, StripeCheckoutService>();
