@@ -2,12 +2,10 @@ using TalveVio.Mobile.Core.Effects;
 using TalveVio.Mobile.ViewModels.Account;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views.Account
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeleteAccountView : ContentPage
     {
         private ControlTemplate CreatePageTemplate()

@@ -1,4 +1,3 @@
-using TalveVio.Mobile.Localization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -9,6 +8,8 @@ namespace TalveVio.Mobile.Views.Account
     {
         public DeleteAccountView()
         {
+            // Set first, so the content the markup sets gets the page's binding context.
+            ControlTemplate = CreatePageTemplate();
             // Builds the page from its compiled markup; named elements stay null until then.
             InitializeComponent();
         }

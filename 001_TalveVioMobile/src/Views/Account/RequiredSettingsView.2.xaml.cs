@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace TalveVio.Mobile.Views.Account
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RequiredSettingsView : ContentPage
     {
         /// <summary>
@@ -22,7 +21,7 @@ namespace TalveVio.Mobile.Views.Account
 
             var containerFrameStyle = new Style(typeof(Frame));
             containerFrameStyle.Setters.Add(new Setter { Property = Frame.CornerRadiusProperty, Value = (float)new OnIdiom<float> { Phone = 24, Tablet = 30 } });
-            containerFrameStyle.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = (Thickness)new OnIdiom<Thickness> { Phone = 2, Tablet = 5 } });
+            containerFrameStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = (Thickness)new OnIdiom<Thickness> { Phone = 2, Tablet = 5 } });
             containerFrameStyle.Setters.Add(new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.Transparent });
             var borderColorSetter = new Setter { Property = Frame.BorderColorProperty };
             borderColorSetter.Value = CreateThemeBinding(borderColorSetter, Frame.BorderColorProperty, AppResource("PrimaryDarkColor"), AppResource("SecondaryDarkColor"));
@@ -39,7 +38,7 @@ namespace TalveVio.Mobile.Views.Account
 
             SetValue(ViewModelLocator.AutowireViewModelProperty, true);
             NavigationPage.SetHasNavigationBar(this, false);
-            ControlTemplate = new ControlTemplate(LoadPageTemplate);
+            ControlTemplate = CreatePageContentTemplate();
 
             var scrollView = new ScrollView
             {

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 namespace TalveVio.Mobile.Views.Account
 {
    
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RequiredSettingsView : ContentPage
     {
         private ControlTemplate CreatePageContentTemplate()

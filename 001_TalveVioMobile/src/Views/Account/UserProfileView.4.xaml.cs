@@ -1,6 +1,5 @@
 using TalveVio.Mobile.Converters;
 using TalveVio.Mobile.Core.Effects;
-using TalveVio.Mobile.Core.Enums;
 using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.ViewModels.Account;
 using Microsoft.AppCenter.Analytics;

@@ -1,0 +1,76 @@
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Prism.Commands;
+using Prism.Navigation;
+using TalveVio.Mobile.Models;
+using TalveVio.Mobile.Services;
+
+namespace TalveVio.Mobile.ViewModels.Account
+{
+    /// <summary>
+    /// The first-run page: the user's country sets the "currency" setting (ETB in Ethiopia, USD
+    /// elsewhere), and skipping sets USD, so the page is not shown again. Then the app starts.
+    /// </summary>
+    public class RequiredSettingsViewModel : ViewModelBase, INavigationAware
+    {
+        private const string EthiopiaCode = "ET";
+
+        private readonly ICrashReportingService crashReportingService;
+        private readonly INavigationService navigationService;
+        private readonly ISettingService settingService;
+        private CountryModel selectedCountry;
+
+        public RequiredSettingsViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
+            ISettingService settingService)
+            : base(crashReportingService, analyticsService, navigationService)
+        {
+            this.crashReportingService = crashReportingService;
+            this.navigationService = navigationService;
+            this.settingService = settingService;
+
+            OpenCountrySelectorCommand = new DelegateCommand(async () => await navigationService.NavigateAsync(nameof(NavigationPath.CountrySelector)));
+            SubmitMissingSettingsCommand = new DelegateCommand(async () => await SaveCurrencyAsync(SelectedCountry?.Code == EthiopiaCode ? "ETB" : "USD"));
+            SkipCountrySelectCommand = new DelegateCommand(async () => await SaveCurrencyAsync("USD"));
+            GotoLoginPageCommand = new DelegateCommand(async () => await navigationService.NavigateAsync(nameof(NavigationPath.SignInView)));
+        }
+
+        public ICommand GotoLoginPageCommand { get; }
+
+        public ICommand OpenCountrySelectorCommand { get; }
+
+        public CountryModel SelectedCountry
+        {
+            get => selectedCountry;
+            set => SetProperty(ref selectedCountry, value);
+        }
+
+        public ICommand SkipCountrySelectCommand { get; }
+
+        public ICommand SubmitMissingSettingsCommand { get; }
+
+        public void OnNavigatedFrom(INavigationParameters parameters)
+        {
+        }
+
+        /// <summary>
+        /// The country selector brings the chosen country back as "selectedCountry".
+        /// </summary>
+        public void OnNavigatedTo(INavigationParameters parameters)
+        {
+            if (parameters.ContainsKey("selectedCountry"))
+            {
+                SelectedCountry = parameters.GetValue<CountryModel>("selectedCountry");
+            }
+        }
+
+        private async Task SaveCurrencyAsync(string currency)
+        {
+            settingService["currency"] = currency;
+            var result = await navigationService.NavigateAsync("/NavigationPage/Root");
+            if (!result.Success && result.Exception != null)
+            {
+                await crashReportingService.TrackErrorAsync(result.Exception);
+            }
+        }
+    }
+}
