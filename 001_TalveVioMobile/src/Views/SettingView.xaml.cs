@@ -15,9 +15,9 @@ namespace TalveVio.Mobile.Views
 	{
 		public SettingView()
 		{
+			ControlTemplate = new ControlTemplate(CreatePageTemplateContent);
 			// Builds the XAML layout; named elements stay null until this runs.
 			InitializeComponent();
-			ControlTemplate = new ControlTemplate(CreatePageTemplateContent);
 		}
 
 		/// <summary>

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Prism.Common;
 using Prism.Ioc;
+using Prism.Mvvm;
 using Xamarin.Forms;
 
 namespace Prism.Navigation
@@ -91,13 +92,17 @@ namespace Prism.Navigation
 
         /// <summary>
         /// Makes the page registered under a key, through the container, with its own navigation
-        /// service.
+        /// service; a page that doesn't say otherwise gets its view model.
         /// </summary>
         internal Page CreatePage(string key)
         {
             var navigationService = (PageNavigationService)container.Resolve(typeof(INavigationService));
             var page = (Page)container.Resolve(PageRegistry.GetPageType(key), (typeof(INavigationService), navigationService));
             navigationService.Owner = page;
+            if (ViewModelLocator.GetAutowireViewModel(page) == null)
+            {
+                ViewModelLocator.SetAutowireViewModel(page, true);
+            }
             PageUtilities.ApplyPageLifecycle(page);
             return page;
         }

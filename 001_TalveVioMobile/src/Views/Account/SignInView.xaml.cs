@@ -11,9 +11,9 @@ namespace TalveVio.Mobile.Views.Account
 
         public SignInView()
 		{
+			ControlTemplate = new ControlTemplate(CreatePageContentTemplate);
 			// Builds the XAML-defined controls; named elements stay null until this runs.
 			InitializeComponent();
-			ControlTemplate = new ControlTemplate(CreatePageContentTemplate);
         }
     }
 }
