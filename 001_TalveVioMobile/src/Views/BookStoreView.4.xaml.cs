@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookStoreView : ContentPage
     {
         private DataTemplate CreateAudioBooksLoadingTemplate()

@@ -1,5 +1,3 @@
-using TalveVio.Mobile.Core;
-using TalveVio.Mobile.Utility;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.Views.Templates;
 using Lottie.Forms;
@@ -27,14 +25,6 @@ namespace TalveVio.Mobile.Views
                 spinner.WidthRequest = GetSpinnerSize();
 
                 return spinner;
-            });
-        }
-
-        private DataTemplate CreateBookItemTemplate()
-        {
-            return new DataTemplate(() => new ViewCell
-            {
-                View = new BookStoreItemTemplate()
             });
         }
 

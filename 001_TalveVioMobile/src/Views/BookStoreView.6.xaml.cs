@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookStoreView : ContentPage
     {
         private static DataTemplate CreateFreeBooksLoadingTemplate()
@@ -25,11 +24,6 @@ namespace TalveVio.Mobile.Views
                 animation.WidthRequest = new OnIdiom<double> { Phone = 50, Tablet = 75 };
                 return animation;
             });
-        }
-
-        private static DataTemplate CreateBookStoreItemTemplate()
-        {
-            return new DataTemplate(() => new ViewCell { View = new BookStoreItemTemplate() });
         }
     }
 }

@@ -1,3 +1,4 @@
+using TalveVio.Mobile.Models;
 using TalveVio.Mobile.ViewModels;
 using Xamarin.Forms;
 
@@ -7,6 +8,8 @@ namespace TalveVio.Mobile.Views
     {
         private sealed partial class ch
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var optionLabel = new Label

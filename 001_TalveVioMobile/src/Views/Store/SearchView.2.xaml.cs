@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views.Store
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchView : ContentPage
     {
         private const string PageContentStyleKey = "PageContentStyle";
