@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuthorProfileView : ContentPage
     {
-        public AuthorProfileView ()
-        {
-            InitializeComponent ();
-        }
-
         private DataTemplate CreateBookCoverTemplate()
         {
             return new DataTemplate(() =>

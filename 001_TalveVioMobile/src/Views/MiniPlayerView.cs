@@ -19,7 +19,7 @@ namespace TalveVio.Mobile.Views
             InitializeComponent();
         } 
 
-        public bool ExpandedView { get; set; } 
+        public bool ExpandedView { get => (bool)GetValue(ExpandedViewProperty); set => SetValue(ExpandedViewProperty, value); }
 
         /// <summary>
         /// Changes only whether the continue label is enabled; the label stays visible.

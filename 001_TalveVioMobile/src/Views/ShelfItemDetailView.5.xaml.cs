@@ -1,4 +1,3 @@
-using TalveVio.Mobile.Common;
 using Prism.Behaviors;
 using System;
 using System.IO;
@@ -14,7 +13,7 @@ namespace TalveVio.Mobile.Views
 		/// <summary>
 		/// Builds the framed label that shows one book category.
 		/// </summary>
-        private object LoadDataTemplate()
+        private object CreateCategoryView()
         {
             // Tablets get twice the phone spacing here and on the frame below.
             var label = new Label

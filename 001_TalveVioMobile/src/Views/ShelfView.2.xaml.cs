@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 namespace TalveVio.Mobile.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\Shelf\\ShelfView.xaml")]
     public partial class ShelfView : ContentPage
     {
         public ShelfView()

@@ -5,6 +5,8 @@ using Xamarin.Forms.Internals;
 namespace TalveVio.Mobile.Views {
 	public partial class ShelfView : Xamarin.Forms.ContentPage {
 		private sealed partial class bk {
+			internal object[] parentValues;
+
 			internal object LoadDataTemplate ()
 			{
 				var presenter = new Xamarin.Forms.ContentPresenter ();
