@@ -1,0 +1,16 @@
+namespace TalveVio.Mobile.Views
+{
+    /// <summary>
+    /// The arguments of a call to a function of the reader page, in the order the function takes
+    /// them (ReaderWebView.AddJsFunctionCallToQueue).
+    /// </summary>
+    public class JsFunctionCallParameters<T1>
+    {
+        public JsFunctionCallParameters(T1 arg1)
+        {
+            this.Arg1 = arg1;
+        }
+
+        public T1 Arg1 { get; }
+    }
+}
