@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views 
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class EbookReaderView : ContentPage
 	{
 		private DataTemplate CreateDisabledLabelTemplate()

@@ -8,10 +8,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;
 using System.Collections.Generic;
-using TalveVio.Mobile.Helpers;
 using TalveVio.Mobile.Services;
 using Xamarin.Essentials;
-using TalveVio.Mobile.Views.Reader;
 using TalveVio.Mobile.Models;
 
 namespace TalveVio.Mobile.Views
