@@ -51,7 +51,7 @@ namespace TalveVio.Mobile.Views
 				grid.Children.Add(headerLabel);
 				var playItems = new Grid
 				{
-					Padding = (Thickness)OnIdiom(Layout.PaddingProperty, new Thickness(4, 0), new Thickness(8, 0)),
+					Padding = (Thickness)OnIdiom(Xamarin.Forms.Layout.PaddingProperty, new Thickness(4, 0), new Thickness(8, 0)),
 					WidthRequest = (double)OnIdiom(VisualElement.WidthRequestProperty, 80d, 128d)
 				};
 				Grid.SetColumn(playItems, 2);

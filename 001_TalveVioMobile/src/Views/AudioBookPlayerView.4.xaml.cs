@@ -1,7 +1,5 @@
 using System;
 using TalveVio.Mobile.ViewModels;
-using TalveVio.Mobile.ViewModels.AudBook;
-using TalveVio.Mobile.ViewModels.Base;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -9,14 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AudioBookPlayerView : ContentPage
     {
-        public AudioBookPlayerView()
-        {
-            InitializeComponent();
-        }
-
         private sealed class ChapterItemTemplate
         {
             internal object LoadDataTemplate()
@@ -88,7 +80,7 @@ namespace TalveVio.Mobile.Views
                 ((INameScope)nameScope).RegisterName("containerFrame", containerFrame);
                 // SetOnIdiom sets nothing for idioms other than phone and tablet (desktop, TV,
                 // watch), leaving the default padding and font sizes.
-                SetOnIdiom(containerFrame, Layout.PaddingProperty, new Thickness(8), new Thickness(6));
+                SetOnIdiom(containerFrame, Xamarin.Forms.Layout.PaddingProperty, new Thickness(8), new Thickness(6));
                 // iOS alone gets a fixed row height of 20.
                 if (Device.RuntimePlatform == Device.iOS)
                     containerFrame.HeightRequest = 20;

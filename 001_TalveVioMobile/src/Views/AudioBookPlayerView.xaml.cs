@@ -51,8 +51,8 @@ namespace TalveVio.Mobile.Views
             CloseChapterDisplayPanel();
             CloseNarrationSpeedPane();
 
-            MessagingCenter.Unsubscribe<ViewModelBase>(this, "ToggleChapterDisplayPanel");
-            MessagingCenter.Unsubscribe<ViewModelBase>(this, "ToggleNarrationSpeedPanel");
+            MessagingCenter.Unsubscribe<ViewModelBase, bool>(this, "ToggleChapterDisplayPanel");
+            MessagingCenter.Unsubscribe<ViewModelBase, bool>(this, "ToggleNarrationSpeedPanel");
         }
 
         private void Cancel_Panel(object sender, EventArgs e)
