@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookDetailView : ContentPage
     {
         /// <summary>

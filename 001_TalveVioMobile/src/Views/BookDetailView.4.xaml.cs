@@ -1,15 +1,15 @@
-using TalveVio.Mobile.Core.Services;
-using TalveVio.Mobile.Interfaces;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookDetailView : ContentPage
     {
-        public BookDetailView() => InitializeComponent();
+        /// <summary>
+        /// The header's play animation sits in the page's ControlTemplate, which gives it no field.
+        /// </summary>
+        private Lottie.Forms.AnimationView audioplay_animation => GetTemplateChild("audioplay_animation") as Lottie.Forms.AnimationView;
 
         protected override void OnParentSet()
         {

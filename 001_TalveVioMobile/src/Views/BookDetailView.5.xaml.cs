@@ -4,15 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace TalveVio.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\Store\\BookDetailView.xaml")]
     public partial class BookDetailView : ContentPage
     {
-        public BookDetailView()
-        {
-            InitializeComponent();
-        }
-
         // Bindable Properties
 
         public static readonly BindableProperty AuthorsProperty =

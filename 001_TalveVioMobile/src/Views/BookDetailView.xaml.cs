@@ -54,7 +54,7 @@ namespace TalveVio.Mobile.Views
                 }
             }
 
-            MessagingCenter.Unsubscribe<ViewModelBase>(this, "TogglePaymentPanel");
+            MessagingCenter.Unsubscribe<ViewModelBase, string>(this, "TogglePaymentPanel");
             // Both panels are closed so the page shows neither when it appears again. Closing a
             // panel that is already closed does nothing.
             this.CloseTeleBirrPaymentPanel();
