@@ -111,6 +111,10 @@ namespace TalveVio.Mobile.ViewModels
             {
                 await RefreshShelfAsync();
             });
+            MessagingCenter.Subscribe<App>(this, "RefreshShelf", async (sender) =>
+            {
+                await RefreshShelfAsync();
+            });
             MessagingCenter.Subscribe<BookDetailViewModel>(this, "EBookPurchased", async (sender) =>
             {
                 await RefreshShelfAsync();

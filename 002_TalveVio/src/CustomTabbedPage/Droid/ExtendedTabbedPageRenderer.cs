@@ -9,6 +9,8 @@ using Google.Android.Material.Shape;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: ExportRenderer(typeof(TabbedPage), typeof(CustomTabbedPage.Droid.ExtendedTabbedPageRenderer))]
+
 namespace CustomTabbedPage.Droid
 {
     [Preserve(AllMembers = true)]

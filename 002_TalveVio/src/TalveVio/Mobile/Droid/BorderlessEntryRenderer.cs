@@ -1,10 +1,13 @@
 using Android.Content;
 using Android.Widget;
+using TalveVio.Mobile.Controls;
 using TalveVio.Mobile.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Entry = Xamarin.Forms.Entry;
 using Picker = Xamarin.Forms.Picker;
+
+[assembly: ExportRenderer(typeof(BorderlessEntry), typeof(BorderlessEntryRenderer))]
 
 namespace TalveVio.Mobile.Droid
 {

@@ -13,6 +13,11 @@ using Xamarin.Forms;
 using Xamarin.Essentials;
 using System.Linq;
 
+[assembly: Dependency(typeof(TalveVio.Mobile.Droid.AndroidDeviceInfo))]
+[assembly: Dependency(typeof(TalveVio.Mobile.Droid.AndroidExternalAppService))]
+[assembly: Dependency(typeof(TalveVio.Mobile.Droid.FullScreenUIAndroidImplementation))]
+[assembly: Dependency(typeof(TalveVio.Mobile.Droid.AndroidStatusBarThemeChangeService))]
+
 namespace TalveVio.Mobile.Droid
 {
     /// <summary>

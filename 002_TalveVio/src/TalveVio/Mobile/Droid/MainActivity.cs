@@ -15,13 +15,11 @@ using Rg.Plugins.Popup;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using Acr.UserDialogs;
-using TalveVio.Mobile.IOC.Shared;
 using FFImageLoading.Forms.Platform;
 using System.Threading.Tasks;
 using System.IO.Compression;
 using MediaManager.Playback;
 using Android.App;
-using TalveVio.Mobile.Services.Shared;
 using FFImageLoading;
 using TalveVio.Mobile.Services;
 using Sharpnado.Tabs;
@@ -172,11 +170,24 @@ namespace TalveVio.Mobile.Droid
             // subscribers created in its constructor can receive it, and before LoadApplication.
             if (Intent?.Data?.EncodedQuery == "refreshUserShelf")
             {
-                MessagingCenter.Send(this, "RefreshShelf");
+                MessagingCenter.Send(xamarinFormsApp, "RefreshShelf");
             }
 
             LoadApplication(xamarinFormsApp);
 
+        }
+
+        /// <summary>
+        /// The activity is single-top, so a link back from a checkout that arrives while the app
+        /// runs comes here rather than to OnCreate.
+        /// </summary>
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            if (intent?.Data?.EncodedQuery == "refreshUserShelf")
+            {
+                MessagingCenter.Send(xamarinFormsApp, "RefreshShelf");
+            }
         }
 
         private void AndroidEnvironmentOnUnhandledException(object sender,

@@ -2,6 +2,10 @@
 
 namespace TalveVio.Mobile.Droid
 {
+	/// <summary>Helper type that provides static properties for accessing M# resources.</summary>
+	/// <summary>
+	///  Fake reference Resource Class for backward compatibility with Visual Studio 2013 and NuGet Packages.
+	/// </summary>
 	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
 	public partial class Resource
 	{
@@ -10,6 +14,53 @@ namespace TalveVio.Mobile.Droid
 		{
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
+	
+		
+		public partial class Attribute {
+			
+			static Attribute() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Attribute() {
+			}
+		}
+		
+		public partial class Boolean {
+			
+			// aapt resource value: 0x7f040000
+			public const int abc_action_bar_embed_tabs = 2130968576;
+			
+			// aapt resource value: 0x7f040001
+			public const int abc_config_actionMenuItemAllCaps = 2130968577;
+			
+			// aapt resource value: 0x7f040002
+			public const int config_materialPreferenceIconSpaceReserved = 2130968578;
+			
+			// aapt resource value: 0x7f040003
+			public const int is_tablet = 2130968579;
+			
+			// aapt resource value: 0x7f040004
+			public const int mtrl_btn_textappearance_all_caps = 2130968580;
+			
+			static Boolean() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Boolean() {
+			}
+		}
+
+        
+        public partial class Style {
+            
+            static Style() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {
+            }
+        }
 	}
 }
 #pragma warning restore 1591
