@@ -72,6 +72,11 @@ namespace TalveVio.Device
                 var page = pages[pages.Count - 1];
                 var pageLayer = AddLayer(LayerKind.Page, page);
                 Prepare(pages[0]);
+                foreach (var popup in PopupNavigation.Instance.PopupStack)
+                {
+                    Prepare(popup);
+                }
+                LayOutAgain();
                 ShowBars(pages, pageLayer);
                 WalkChildren(page, 0, pageLayer, null);
                 foreach (var dialog in this.dialogs)
@@ -83,7 +88,6 @@ namespace TalveVio.Device
                 foreach (var popup in PopupNavigation.Instance.PopupStack)
                 {
                     var layer = AddLayer(LayerKind.Popup, popup);
-                    Prepare(popup);
                     AddLine(layer, string.IsNullOrWhiteSpace(popup.Title) ? "-- popup --" : $"-- popup: {popup.Title} --");
                     WalkChildren(popup, 0, layer, null);
                 }
@@ -99,14 +103,7 @@ namespace TalveVio.Device
                 AddLine(AddLayer(LayerKind.OtherApp, app), $"-- in front of the app: {app} (back returns) --");
             }
             this.itemViews.End();
-            if (this.enabledNow)
-            {
-                this.enabledNow = false;
-                foreach (var page in this.laidOut)
-                {
-                    page.ForceLayout();
-                }
-            }
+            LayOutAgain();
             return new Screen(Text(), this.nodes, this.entries, this.layers);
         }
 
@@ -135,6 +132,17 @@ namespace TalveVio.Device
         {
             return grid.Parent is ContentPage && grid.Children.Count == 3 && grid.Children[1] is BoxView
                 && grid.Children[2].BindingContext is IDialogAware;
+        }
+
+        /// <summary>
+        /// A layout that clips its children (a scroll view always does) and has been laid out with
+        /// no height or width shows nothing, as a panel kept closed at height 0.
+        /// </summary>
+        private static bool IsClippedAway(VisualElement visual)
+        {
+            return visual is Layout layout && (layout.IsClippedToBounds || layout is ScrollView)
+                && ((IVisualElementController)visual).IsPlatformEnabled
+                && visual.Width >= 0 && visual.Height >= 0 && (visual.Width == 0 || visual.Height == 0);
         }
 
         private static string Name(Element element)
@@ -216,6 +224,41 @@ namespace TalveVio.Device
             }
         }
 
+        /// <summary>Lays the pages out again when views got a platform since the last layout.</summary>
+        private void LayOutAgain()
+        {
+            if (!this.enabledNow)
+            {
+                return;
+            }
+            this.enabledNow = false;
+            foreach (var page in this.laidOut)
+            {
+                ForceLayout(page);
+            }
+        }
+
+        /// <summary>
+        /// Top down, since a page or layout whose size stays the same does not lay out its
+        /// children again by itself until its queued layout pass runs.
+        /// </summary>
+        private static void ForceLayout(Element element)
+        {
+            switch (element)
+            {
+                case Page page:
+                    page.ForceLayout();
+                    break;
+                case Layout layout:
+                    layout.ForceLayout();
+                    break;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                ForceLayout(child);
+            }
+        }
+
         private void EnableTree(Element element)
         {
             Enable(element);
@@ -278,7 +321,7 @@ namespace TalveVio.Device
 
         private void Walk(Element element, int indent, ScreenLayer layer, ListEntry entry)
         {
-            if (element is VisualElement visual && !visual.IsVisible)
+            if (element is VisualElement visual && (!visual.IsVisible || IsClippedAway(visual)))
             {
                 return;
             }
