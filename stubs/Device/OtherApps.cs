@@ -16,6 +16,13 @@ namespace TalveVio.Device
         private int seenUris;
         private int seenActivities;
 
+        /// <summary>Starts with what was opened before the device was switched on counted as seen.</summary>
+        public OtherApps()
+        {
+            this.seenUris = Launcher.OpenedUris.Count;
+            this.seenActivities = Context.StartedActivities.Count;
+        }
+
         /// <summary>What is in front of the app, oldest first.</summary>
         public IReadOnlyList<string> InFront => this.inFront;
 

@@ -466,9 +466,14 @@ namespace TalveVio.Device
             var scripts = webView.InjectedScripts;
             for (var i = scripts.Count - 1; i >= 0; i--)
             {
-                if (Regex.IsMatch(scripts[i], @"<[A-Za-z!/]"))
+                // The content is a string literal in the script (e.g. loadHtml("<p>...</p>", ...)).
+                var literals = Regex.Matches(scripts[i], @"""((?:[^""\\]|\\.)*)""|'((?:[^'\\]|\\.)*)'")
+                    .Select(x => Unescape(x.Groups[1].Success ? x.Groups[1].Value : x.Groups[2].Value))
+                    .Where(x => Regex.IsMatch(x, @"<[A-Za-z!/]"))
+                    .ToList();
+                if (literals.Count > 0)
                 {
-                    return HtmlText(Unescape(scripts[i]));
+                    return HtmlText(string.Join(" ", literals));
                 }
             }
             if (webView.ContentType == WebViewContentType.StringData && webView.Source != null)
