@@ -59,6 +59,8 @@ namespace TalveVio.Device
 
             screen.StartWatching();
             new Commands(Console.In, screen, new TouchScreen(reader, otherApps)).Run();
+            // Switched off: the app's own threads (timers, the player) end with it.
+            Environment.Exit(0);
             return 0;
         }
     }

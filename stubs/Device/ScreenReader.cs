@@ -355,27 +355,29 @@ namespace TalveVio.Device
                     node.Line = (radioButton.IsChecked ? "(*) " : "( ) ") + node.Text;
                     return;
                 case Entry entryView:
-                    node.Text = entryView.Placeholder;
-                    node.Line = $"{entryView.Placeholder ?? name ?? "entry"}: {(entryView.IsPassword ? new string('*', entryView.Text?.Length ?? 0) : entryView.Text)}";
+                    node.Text = entryView.Placeholder ?? name ?? "entry";
+                    node.Line = $"{node.Text}: {(entryView.IsPassword ? new string('*', entryView.Text?.Length ?? 0) : entryView.Text)}";
                     return;
                 case Editor editor:
-                    node.Text = editor.Placeholder;
-                    node.Line = $"{editor.Placeholder ?? name ?? "editor"}: {editor.Text}";
+                    node.Text = editor.Placeholder ?? name ?? "editor";
+                    node.Line = $"{node.Text}: {editor.Text}";
                     return;
                 case SearchBar searchBar:
-                    node.Text = searchBar.Placeholder;
-                    node.Line = $"{searchBar.Placeholder ?? name ?? "search"}: {searchBar.Text}";
+                    node.Text = searchBar.Placeholder ?? name ?? "search";
+                    node.Line = $"{node.Text}: {searchBar.Text}";
                     return;
                 case Switch switchView:
-                    node.Line = $"{name ?? "switch"}: {(switchView.IsToggled ? "on" : "off")}";
+                    node.Text = name ?? "switch";
+                    node.Line = $"{node.Text}: {(switchView.IsToggled ? "on" : "off")}";
                     return;
                 case CheckBox checkBox:
-                    node.Line = $"{name ?? "checkbox"}: {(checkBox.IsChecked ? "on" : "off")}";
+                    node.Text = name ?? "checkbox";
+                    node.Line = $"{node.Text}: {(checkBox.IsChecked ? "on" : "off")}";
                     return;
                 case Picker picker:
-                    node.Text = picker.Title;
+                    node.Text = picker.Title ?? name ?? "picker";
                     var selected = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : string.Empty;
-                    node.Line = $"{picker.Title ?? name ?? "picker"}: {selected}";
+                    node.Line = $"{node.Text}: {selected}";
                     return;
                 case Image image:
                     var source = ImageName(image.Source);
@@ -394,7 +396,8 @@ namespace TalveVio.Device
                     node.Line = animation.Animation == null ? null : "animation: " + animation.Animation;
                     return;
                 case SfRating rating:
-                    node.Line = string.Format(CultureInfo.InvariantCulture, "{0}: {1:0.#} of {2}", name ?? "rating", rating.Value, rating.ItemCount);
+                    node.Text = name ?? "rating";
+                    node.Line = string.Format(CultureInfo.InvariantCulture, "{0}: {1:0.#} of {2}", node.Text, rating.Value, rating.ItemCount);
                     return;
                 case FormsWebView webView:
                     node.Line = "web: " + WebText(webView);
