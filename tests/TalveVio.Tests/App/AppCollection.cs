@@ -1,0 +1,13 @@
+using Xunit;
+
+namespace TalveVio.Tests.App
+{
+    /// <summary>
+    /// The tests that drive the running app share it, as one phone runs one app.
+    /// </summary>
+    [CollectionDefinition(Name)]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+        public const string Name = "App";
+    }
+}

@@ -1,0 +1,76 @@
+using System.Linq;
+using TalveVio.Mobile.ViewModels;
+using TalveVio.Tests.Remote;
+using Xunit;
+
+namespace TalveVio.Tests.App
+{
+    /// <summary>
+    /// Browsing the store: the home lists, the store tabs, a category and an author.
+    /// </summary>
+    [Collection(AppCollection.Name)]
+    public class StoreJobsTests
+    {
+        private readonly AppFixture app;
+
+        public StoreJobsTests(AppFixture app)
+        {
+            this.app = app;
+            app.ShowHome();
+        }
+
+        [Fact]
+        public void HomeListsLoad()
+        {
+            var home = app.ViewModel<HomeViewModel>();
+
+            app.WaitUntil(() => home.FreeEBooksList.Count == 4 && home.BooksForCategoryList.Count == 3 && home.TopAuthors.Count > 0, "every home list loads");
+
+            Assert.Equal(6, app.OnUi(() => home.NewArrivalBooks.Count));
+            Assert.All(app.OnUi(() => home.FreeEBooksList.ToList()), x => Assert.Null(x.Price));
+            Assert.Contains(app.OnUi(() => home.NewArrivalBooks.ToList()), x => x.Price?.PriceDisplay == "$4.99");
+        }
+
+        [Fact]
+        public void StoreTabsLoadAndPage()
+        {
+            var store = app.ShowTab<BookStoreViewModel>();
+            app.WaitUntil(() => store.BooksInStore.Count == 9 && !store.IsLoadingAllBooks, "the first page of all books");
+
+            app.OnUi(() => store.SelectedTabIndex = 1);
+            app.WaitUntil(() => store.AudioBooksInStore.Count == 3, "the audiobooks tab");
+            app.Execute(store.LoadMoreBooksCommand);
+            app.WaitUntil(() => !store.IsLoadingAllBooks, "the next page of all books");
+            app.Execute(store.LoadMoreBooksCommand);
+            app.WaitUntil(() => !store.IsLoadingAllBooks, "the next page again");
+
+            Assert.Equal(9, app.OnUi(() => store.BooksInStore.Select(x => x.Id).Distinct().Count()));
+            Assert.Contains(app.OnUi(() => store.BookCategory.ToList()), x => x.OptionTitle == "kids");
+        }
+
+        [Fact]
+        public void CategoryListLoads()
+        {
+            app.Execute(app.ViewModel<HomeViewModel>().GotoStoreKidsCategoryCommand);
+
+            app.WaitUntil(() => app.ViewModel<BookStoreFilteredViewModel>()?.BooksInCategory.Count == 3, "the kids category");
+            Assert.Equal("kids", app.OnUi(() => app.ViewModel<BookStoreFilteredViewModel>().Category));
+        }
+
+        [Fact]
+        public void AuthorProfileLoadsWithBooksAndTheAuthorsOwnSalesReport()
+        {
+            app.SignIn(Seed.AuthorEmail, Seed.AuthorPassword);
+            var home = app.ViewModel<HomeViewModel>();
+            app.WaitUntil(() => home.TopAuthors.Any(x => x.Id == Seed.MeronTadesse), "the top authors");
+
+            app.Execute(home.OpenAuthorProfileCommand, app.OnUi(() => home.TopAuthors.First(x => x.Id == Seed.MeronTadesse)));
+
+            app.WaitUntil(() => app.ViewModel<AuthorProfileViewModel>()?.BookSalesReport.Count > 0, "the profile and the sales report");
+            var profile = app.ViewModel<AuthorProfileViewModel>();
+            Assert.True(app.OnUi(() => profile.IsLoggedInUserCurrentAuthor));
+            Assert.Equal(app.OnUi(() => profile.Profile.BooksByAuthor.Count), app.OnUi(() => profile.BookSalesReport.Count));
+            Assert.All(app.OnUi(() => profile.BookSalesReport.ToList()), x => Assert.Equal(x.BookId, x.BookDetail.Id));
+        }
+    }
+}
