@@ -31,7 +31,7 @@ namespace TalveVio.Tests.App
             Assert.IsType<RootView>(app.OnUi(() => ((NavigationPage)Application.Current.MainPage).RootPage));
 
             var shelf = app.ShowTab<ShelfViewModel>();
-            app.WaitUntil(() => shelf.BooksInShelf.Count == 3, "the shelf");
+            app.WaitUntil(() => shelf.BooksInShelf.Count == 3 && !shelf.IsRefreshingShelf, "the shelf");
             app.Execute(shelf.OpenEBookDetailCommand, app.OnUi(() => shelf.BooksInShelf.First(x => x.Id == Seed.SaltRoad)));
             app.WaitUntil(() => app.ViewModel<ShelfItemDetailViewModel>()?.CurrentEbook?.Id == Seed.SaltRoad, "the shelf detail with its parameter");
             var detail = app.ViewModel<ShelfItemDetailViewModel>();

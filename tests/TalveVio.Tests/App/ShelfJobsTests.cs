@@ -25,7 +25,7 @@ namespace TalveVio.Tests.App
             app.SignIn("buyer@talvevio.test", "Buyer-2024");
             app.ShowHome();
             shelf = app.ShowTab<ShelfViewModel>();
-            app.WaitUntil(() => shelf.BooksInShelf.Count == 3, "the buyer's shelf");
+            app.WaitUntil(() => shelf.BooksInShelf.Count == 3 && !shelf.IsRefreshingShelf, "the buyer's shelf");
         }
 
         [Fact]
@@ -35,7 +35,7 @@ namespace TalveVio.Tests.App
 
             app.Execute(shelf.DownloadEBookCommand, book);
 
-            app.WaitUntil(() => book.IsAlreadyDownloaded, "the download");
+            app.WaitUntil(() => Book(Seed.HighlandRain).IsAlreadyDownloaded, "the download");
             Assert.True(File.Exists(new LocalCacheService(new CacheService()).GetLocalFilePathById(book.Id, book.Type)));
             Assert.Equal(new[] { "Ebook", "Ebook", "Audio" }, app.OnUi(() => shelf.BooksInShelf.Select(x => x.Type.ToString()).OrderByDescending(x => x).ToArray()));
         }
@@ -51,9 +51,10 @@ namespace TalveVio.Tests.App
             var repository = new EBookShelfRepositoryService(new BookShelfLocalStoreFactory());
             app.WaitUntil(() => repository.GetReadingProgressForBookAsync(Seed.SaltRoad).Result?.Position == 42, "the progress saved on the device");
             var settings = new SettingService();
-            var onServer = new ReadingProgressService(settings, new WebRequestProvider(settings, () => null)).FetchAllReadingProgressAsync().Result;
-            var saved = Assert.Single(onServer, x => x.BookId == Seed.SaltRoad);
-            Assert.Equal((section.ContentId, 42, "InProgress"), (saved.Chapter, saved.Position, saved.Status));
+            var progressService = new ReadingProgressService(settings, new WebRequestProvider(settings, () => null));
+            ReadingProgress saved = null;
+            app.WaitUntil(() => (saved = progressService.FetchAllReadingProgressAsync().Result.SingleOrDefault(x => x.BookId == Seed.SaltRoad))?.Position == 42, "the progress saved on the server");
+            Assert.Equal((section.ContentId, "InProgress"), (saved.Chapter, saved.Status));
             app.Execute(reader.GoBackCommand);
         }
 
