@@ -29,7 +29,6 @@ namespace TalveVio.Mobile.ViewModels
         private readonly ICheckoutService checkoutService;
         private readonly ICrashReportingService crashReportingService;
         private readonly IDialogService dialogService;
-        private readonly IEbookStreamService ebookStreamService;
         private readonly IMediaManager mediaManager = CrossMediaManager.Current;
         private readonly INavigationService navigationService;
         private readonly ISettingService settingService;
@@ -42,7 +41,7 @@ namespace TalveVio.Mobile.ViewModels
         private bool showBuyButton;
 
         public BookDetailViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
-            IAuthenticationService authService, IBookShelfService bookShelfService, IEbookStreamService ebookStreamService, ICheckoutService checkoutService,
+            IAuthenticationService authService, IBookShelfService bookShelfService, ICheckoutService checkoutService,
             IAfroBirrCheckoutService afroBirrCheckoutService, IDialogService dialogService, ISettingService settingService)
             : base(crashReportingService, analyticsService, navigationService)
         {
@@ -50,7 +49,6 @@ namespace TalveVio.Mobile.ViewModels
             this.navigationService = navigationService;
             this.authService = authService;
             this.bookShelfService = bookShelfService;
-            this.ebookStreamService = ebookStreamService;
             this.checkoutService = checkoutService;
             this.afroBirrCheckoutService = afroBirrCheckoutService;
             this.dialogService = dialogService;
@@ -199,38 +197,17 @@ namespace TalveVio.Mobile.ViewModels
         }
 
         /// <summary>
-        /// An audiobook's sample plays here, and a second tap stops it; an e-book's opens in the
-        /// sample reader.
+        /// An audiobook's sample plays in the sample player; an e-book's opens in the sample
+        /// reader.
         /// </summary>
         private async Task OpenSampleAsync()
         {
-            if (CurrentEbook.Type != BookType.Audio)
+            var samplePage = CurrentEbook.Type == BookType.Audio ? nameof(NavigationPath.AudioSamplePlayer) : nameof(NavigationPath.SampleBook);
+            await navigationService.NavigateAsync(samplePage, new NavigationParameters
             {
-                await navigationService.NavigateAsync(nameof(NavigationPath.SampleBook), new NavigationParameters
-                {
-                    { "selectedSampleId", CurrentEbook.Id },
-                    { "selectedBook", CurrentEbook }
-                });
-                return;
-            }
-            if (IsPlayingAudioSample || IsBufferingAudioSample)
-            {
-                await mediaManager.Stop();
-                return;
-            }
-            try
-            {
-                var sample = await ebookStreamService.GetSampleForAudioBookAsync(CurrentEbook.Id);
-                var uri = sample?.FileCloudUri ?? sample?.HlsStreamingUri ?? sample?.DashStreamingUri ?? sample?.SmoothStreamingUri;
-                if (uri != null)
-                {
-                    await mediaManager.Play(uri);
-                }
-            }
-            catch (Exception ex)
-            {
-                await crashReportingService.TrackErrorAsync(ex);
-            }
+                { "selectedSampleId", CurrentEbook.Id },
+                { "selectedBook", CurrentEbook }
+            });
         }
 
         /// <summary>
