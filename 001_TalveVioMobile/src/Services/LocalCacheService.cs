@@ -29,7 +29,7 @@ namespace TalveVio.Mobile.Services
 
         public bool CheckLocalCacheExistById(string id, BookType type)
         {
-            // Every type other than EBook maps to the audiobook extension. Id "42" as EBook gives
+            // Every type other than Ebook maps to the audiobook extension. Id "42" as Ebook gives
             // "42.epub", and any other type gives "42.m4b".
             return File.Exists(Path.Combine(LocalDownloadsPath, id + (type == BookType.Ebook ? EBookMediaExt : AudioBookMediaExt)));
         }

@@ -559,7 +559,7 @@ namespace TalveVio.Mobile.ViewModels
                                     {
                                     }
                                 });
-                                // Statuses other than COMPLETED and FAILED leave the book's
+                                // Statuses other than Completed and Failed leave the book's
                                 // download flags unchanged.
                                 if (fileDownloadTask.Status == DownloadFileStatus.Completed)
                                 {

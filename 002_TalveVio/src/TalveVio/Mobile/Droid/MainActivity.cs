@@ -165,9 +165,9 @@ namespace TalveVio.Mobile.Droid
 
             xamarinFormsApp = new App(new AndroidInitializer());
 
-            // Only an exact match on the whole query string counts, and only the intent that
-            // created this activity is checked. The message goes out after App is built, so
-            // subscribers created in its constructor can receive it, and before LoadApplication.
+            // Only an exact match on the whole query string counts; a link that arrives later
+            // reaches OnNewIntent. The message goes out after App is built, so subscribers
+            // created in its constructor can receive it, and before LoadApplication.
             if (Intent?.Data?.EncodedQuery == "refreshUserShelf")
             {
                 MessagingCenter.Send(xamarinFormsApp, "RefreshShelf");
