@@ -36,7 +36,7 @@ namespace Xamarin.Forms.Platform.Android
         protected void LoadApplication(global::Xamarin.Forms.Application application)
         {
             this.application = application;
-            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute), typeof(ExportFontAttribute) });
             pageLifecycle = new PageLifecycle(application);
         }
 

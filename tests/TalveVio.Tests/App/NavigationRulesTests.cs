@@ -8,9 +8,9 @@ using Xunit;
 namespace TalveVio.Tests.App
 {
     /// <summary>
-    /// The navigation rules the pages rest on: the app starts on a reset stack, pushes carry
-    /// parameters, readers open modally, "../" replaces the current page, and back pops the stack
-    /// the page is on.
+    /// The navigation rules the pages rest on: the app starts on a reset stack, a tab selects its
+    /// sibling, pushes carry parameters, readers open modally, "../" replaces the current page,
+    /// and back pops the stack the page is on.
     /// </summary>
     [Collection(AppCollection.Name)]
     public class NavigationRulesTests
@@ -29,6 +29,8 @@ namespace TalveVio.Tests.App
             app.ShowHome();
             var navigation = app.OnUi(() => Application.Current.MainPage.Navigation);
             Assert.IsType<RootView>(app.OnUi(() => ((NavigationPage)Application.Current.MainPage).RootPage));
+            app.Execute(app.ViewModel<HomeViewModel>().GotoStoreCommand);
+            app.WaitUntil(() => app.Root.CurrentPage is BookStoreView, "the home page selects its sibling store tab");
 
             var shelf = app.ShowTab<ShelfViewModel>();
             app.WaitUntil(() => shelf.BooksInShelf.Count == 3 && !shelf.IsRefreshingShelf, "the shelf");
