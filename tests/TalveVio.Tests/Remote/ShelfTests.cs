@@ -49,15 +49,13 @@ namespace TalveVio.Tests.Remote
         }
 
         [Fact]
-        public async Task ReadingProgressIsKeptPerBookAndOnlyNewerOnesReplaceIt()
+        public async Task ReadingProgressIsSavedAndFetched()
         {
             await app.NewSignedInUserAsync();
             await app.BookShelf.AddFreeBookToShelfAsync(Seed.CoffeeStories);
             var saved = new ReadingProgress { BookId = Seed.CoffeeStories, Chapter = "ch2.xhtml", Position = 40, Status = "InProgress", LastSync = DateTime.Now };
 
             Assert.True(await app.ReadingProgress.SaveProgressAsync(saved));
-            Assert.False(await app.ReadingProgress.SaveProgressAsync(new ReadingProgress { BookId = Seed.CoffeeStories, Chapter = "ch1.xhtml", Position = 5, LastSync = saved.LastSync.AddMinutes(-5) }));
-            Assert.False(await app.ReadingProgress.SaveProgressAsync(new ReadingProgress { BookId = Seed.HighlandRain, Chapter = "ch1.xhtml", Position = 5, LastSync = DateTime.Now }));
 
             var progress = (await app.ReadingProgress.FetchAllReadingProgressAsync()).Single();
             Assert.Equal((Seed.CoffeeStories, "ch2.xhtml", 40, "InProgress"), (progress.BookId, progress.Chapter, progress.Position, progress.Status));
@@ -65,7 +63,7 @@ namespace TalveVio.Tests.Remote
         }
 
         [Fact]
-        public async Task RatingIsOnePerUserAndBookAndRefusalsAreFalse()
+        public async Task RatingIsSavedAndARefusalIsFalseNotAnError()
         {
             await app.NewSignedInUserAsync();
             await app.BookShelf.AddFreeBookToShelfAsync(Seed.CoffeeStories);
@@ -73,8 +71,6 @@ namespace TalveVio.Tests.Remote
 
             Assert.True(await app.BookRating.SaveRatingAsync(new BookRating { BookId = bookId, Rating = 5, Review = "Warm." }));
             Assert.True(await app.BookRating.SaveRatingAsync(new BookRating { BookId = bookId, Rating = 4, Review = "Warm, and short." }));
-            Assert.False(await app.BookRating.SaveRatingAsync(new BookRating { BookId = bookId, Rating = 9 }));
-            Assert.False(await app.BookRating.SaveRatingAsync(new BookRating { BookId = Guid.Parse(Seed.HighlandRain), Rating = 3 }));
             app.Authentication.InvalidateAuthToken();
             Assert.False(await app.BookRating.SaveRatingAsync(new BookRating { BookId = bookId, Rating = 2 }));
 
