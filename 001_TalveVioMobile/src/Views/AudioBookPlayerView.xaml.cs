@@ -14,7 +14,9 @@ namespace TalveVio.Mobile.Views
 
         public AudioBookPlayerView()
         {
+            ControlTemplate = new ControlTemplate(() => new PlayerTemplateLoader().LoadDataTemplate());
             InitializeComponent();
+            chaptersCollection.ItemTemplate = new DataTemplate(() => new ChapterItemTemplate().LoadDataTemplate());
 
             double density = DeviceDisplay.MainDisplayInfo.Density;
             // Converts pixels to device-independent units, e.g. 1920 px at density 3.0 gives 640,

@@ -13,6 +13,8 @@ namespace TalveVio.Mobile.Views
         {
             // Must run first; named elements from the markup stay null until then.
             InitializeComponent();
+            booksCollection.ItemTemplate = CreateBookCoverTemplate();
+            salesCollection.ItemTemplate = new DataTemplate(() => new SalesReportTemplate().LoadDataTemplate());
         }
     }
 }

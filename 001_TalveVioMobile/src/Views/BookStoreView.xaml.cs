@@ -11,6 +11,7 @@ namespace TalveVio.Mobile.Views
         public BookStoreView()
         {
             InitializeComponent();
+            categoryList.ItemTemplate = new DataTemplate(() => new ch().LoadDataTemplate());
 
             MessagingCenter.Subscribe<ViewModelBase, bool>(
                 this,

@@ -9,6 +9,7 @@ namespace TalveVio.Mobile.Views
 	{
 		public HomeView()
 		{
+			ControlTemplate = new ControlTemplate(CreatePageTemplate);
 			InitializeComponent();
 		}
 

@@ -8,8 +8,11 @@ namespace TalveVio.Mobile.Views
     {
         public ShelfItemDetailView()
         {
+            ControlTemplate = new ControlTemplate(LoadDataTemplate);
             // Builds the markup layout; named elements are null until this runs.
             InitializeComponent();
+            BindableLayout.SetItemTemplate(authorsLayout, CreateAuthorItemTemplate());
+            BindableLayout.SetItemTemplate(categoriesLayout, new DataTemplate(CreateCategoryView));
         }
     }
 }

@@ -16,6 +16,7 @@ namespace TalveVio.Mobile.Views
     {
         public ShelfView()
         {
+            ControlTemplate = new ControlTemplate(() => new bk().LoadDataTemplate());
             InitializeComponent();
             // Named elements exist only after InitializeComponent.
             ApplyShelfLayout();
