@@ -15,6 +15,10 @@ namespace TalveVio.Mobile.Views
         public BookDetailView()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(authorsList, CreateAuthorTemplate());
+            storeActions.Content = CreateStoreActions();
+            usdPaymentPanel.Content = CreateCreditCardPaymentPanel();
+            etbPaymentPanel.Content = CreateTeleBirrPaymentPanel();
 
             //Get Metrics
             var mainDisplayInfo = DeviceDisplay.MainDisplayInfo;
