@@ -15,8 +15,10 @@ namespace TalveVio.Mobile.Views.Store
     {
         public SearchView()
         {
+            ControlTemplate = CreatePageContentTemplate();
             // Builds the page from its XAML; named elements stay null until this has run.
             InitializeComponent();
+            booksList.ItemTemplate = CreateBookItemTemplate();
         }
     }
 }
