@@ -11,6 +11,10 @@ namespace TalveVio.Mobile.Views
 		{
 			ControlTemplate = new ControlTemplate(CreatePageTemplate);
 			InitializeComponent();
+			newArrivalsList.ItemTemplate = firstBookItemTemplate;
+			freeBooksList.ItemTemplate = secondBookItemTemplate;
+			kidsBooksList.ItemTemplate = thirdBookItemTemplate;
+			topAuthorsList.ItemTemplate = authorItemTemplate;
 		}
 
 		/// <summary>
