@@ -10,7 +10,15 @@ namespace TalveVio.Mobile.Views
     {
         public BookStoreView()
         {
+            // Must run first: the XAML's Prism autowiring is what sets BindingContext.
             InitializeComponent();
+
+            // Read only once here, so later IsOffline changes leave the nav bar unchanged.
+            if ((this.BindingContext as BookStoreViewModel).IsOffline)
+            {
+                Shell.SetNavBarIsVisible(this, false);
+            }
+
             categoryList.ItemTemplate = new DataTemplate(() => new ch().LoadDataTemplate());
 
             MessagingCenter.Subscribe<ViewModelBase, bool>(
