@@ -5,14 +5,13 @@ using Syncfusion.ListView.XForms;
 namespace TalveVio.Mobile.Converters
 {
     /// <summary>
-    /// The item tapped in a Syncfusion or Xamarin.Forms list view, taken out of its ItemTapped event
-    /// arguments.
+    /// The item tapped in a Syncfusion list view, taken out of its ItemTapped event arguments.
     /// </summary>
     public class ItemTappedEventArgsConverter : Xamarin.Forms.IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return (value as ItemTappedEventArgs)?.ItemData ?? (value as Xamarin.Forms.ItemTappedEventArgs)?.Item;
+            return (value as ItemTappedEventArgs)?.ItemData;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
