@@ -93,6 +93,24 @@ namespace TalveVio.Tests.App
             {
                 return;
             }
+            var signIn = OpenSignIn();
+            OnUi(() =>
+            {
+                signIn.Email = email;
+                signIn.Password = password;
+            });
+            Execute(signIn.LoginCommand);
+            WaitUntil(() => ViewModel<SignInViewModel>() == null && ViewModel<HomeViewModel>().IsUserLoggedIn, "the user is signed in");
+            signedInEmail = email;
+        }
+
+        /// <summary>
+        /// Opens the sign-in page from the home page, after signing out through the settings page
+        /// whoever is signed in.
+        /// </summary>
+        public SignInViewModel OpenSignIn()
+        {
+            signedInEmail = null;
             ShowHome();
             var home = ViewModel<HomeViewModel>();
             if (OnUi(() => home.IsUserLoggedIn))
@@ -106,15 +124,7 @@ namespace TalveVio.Tests.App
             }
             Execute(home.GotoLoginCommand);
             WaitUntil(() => ViewModel<SignInViewModel>() != null, "the sign-in page opens");
-            var signIn = ViewModel<SignInViewModel>();
-            OnUi(() =>
-            {
-                signIn.Email = email;
-                signIn.Password = password;
-            });
-            Execute(signIn.LoginCommand);
-            WaitUntil(() => ViewModel<SignInViewModel>() == null && home.IsUserLoggedIn, "the user is signed in");
-            signedInEmail = email;
+            return ViewModel<SignInViewModel>();
         }
 
         /// <summary>

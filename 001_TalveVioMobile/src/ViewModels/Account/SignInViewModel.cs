@@ -16,7 +16,8 @@ namespace TalveVio.Mobile.ViewModels.Account
 {
     /// <summary>
     /// Signs in with email and password, or with a phone number and the PIN texted to it, and
-    /// tells the pages that show the user's data. A forgotten password is reset by email.
+    /// tells the pages that show the user's data. A forgotten password is reset by email. A new
+    /// user signs up on the same page, by email or by phone.
     /// </summary>
     public class SignInViewModel : ViewModelBase
     {
@@ -25,15 +26,23 @@ namespace TalveVio.Mobile.ViewModels.Account
         private readonly IForgotPasswordService forgotPasswordService;
         private readonly INavigationService navigationService;
         private readonly IOtpLoginService otpLoginService;
+        private readonly IOtpSignupService otpSignupService;
+        private readonly ISignUpService signUpService;
         private readonly IUserDialogs userDialogs;
+        private string confirmPassword;
         private string email;
+        private string fullName;
         private bool isPinSent;
+        private bool isSignUpPinSent;
+        private bool isSigningUp;
         private string password;
         private string phoneNumber;
         private string pin;
+        private string signUpMessage;
 
         public SignInViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
-            IAuthenticationService authService, IOtpLoginService otpLoginService, IForgotPasswordService forgotPasswordService, IUserDialogs userDialogs)
+            IAuthenticationService authService, IOtpLoginService otpLoginService, IForgotPasswordService forgotPasswordService, IUserDialogs userDialogs,
+            ISignUpService signUpService, IOtpSignupService otpSignupService)
             : base(crashReportingService, analyticsService, navigationService)
         {
             this.crashReportingService = crashReportingService;
@@ -42,11 +51,24 @@ namespace TalveVio.Mobile.ViewModels.Account
             this.otpLoginService = otpLoginService;
             this.forgotPasswordService = forgotPasswordService;
             this.userDialogs = userDialogs;
+            this.signUpService = signUpService;
+            this.otpSignupService = otpSignupService;
 
             LoginCommand = new DelegateCommand(async () => await SignInAsync(() => authService.LoginAsync(Email, Password), AppResources.login_form_failed));
             SendPinCommand = new DelegateCommand(async () => await SendPinAsync());
             VerifyPinCommand = new DelegateCommand(async () => await SignInAsync(() => otpLoginService.ConfirmLoginCodeAsync(PhoneNumber, Pin), AppResources.otp_login_failed_message));
             ForgotPasswordCommand = new DelegateCommand(async () => await ResetPasswordAsync());
+            ToggleSignUpCommand = new DelegateCommand(() => IsSigningUp = !IsSigningUp);
+            SignUpCommand = new DelegateCommand(async () => await SignUpAsync());
+            ResendEmailCommand = new DelegateCommand(async () => await ResendEmailAsync());
+            SendSignUpPinCommand = new DelegateCommand(async () => await SendSignUpPinAsync());
+            VerifySignUpPinCommand = new DelegateCommand(async () => await SignInAsync(() => otpSignupService.ConfirmSignupCodeAsync(PhoneNumber, Pin), AppResources.otp_registration_failed_message));
+        }
+
+        public string ConfirmPassword
+        {
+            get => confirmPassword;
+            set => SetProperty(ref confirmPassword, value);
         }
 
         public string Email
@@ -57,10 +79,28 @@ namespace TalveVio.Mobile.ViewModels.Account
 
         public ICommand ForgotPasswordCommand { get; }
 
+        public string FullName
+        {
+            get => fullName;
+            set => SetProperty(ref fullName, value);
+        }
+
         public bool IsPinSent
         {
             get => isPinSent;
             set => SetProperty(ref isPinSent, value);
+        }
+
+        public bool IsSignUpPinSent
+        {
+            get => isSignUpPinSent;
+            set => SetProperty(ref isSignUpPinSent, value);
+        }
+
+        public bool IsSigningUp
+        {
+            get => isSigningUp;
+            set => SetProperty(ref isSigningUp, value);
         }
 
         public ICommand LoginCommand { get; }
@@ -83,9 +123,44 @@ namespace TalveVio.Mobile.ViewModels.Account
             set => SetProperty(ref pin, value);
         }
 
+        public ICommand ResendEmailCommand { get; }
+
         public ICommand SendPinCommand { get; }
 
+        public ICommand SendSignUpPinCommand { get; }
+
+        public ICommand SignUpCommand { get; }
+
+        /// <summary>
+        /// The success text of an email sign-up, with the email; null until one succeeds.
+        /// </summary>
+        public string SignUpMessage
+        {
+            get => signUpMessage;
+            set => SetProperty(ref signUpMessage, value);
+        }
+
+        public ICommand ToggleSignUpCommand { get; }
+
         public ICommand VerifyPinCommand { get; }
+
+        public ICommand VerifySignUpPinCommand { get; }
+
+        private async Task ResendEmailAsync()
+        {
+            var sent = false;
+            var reason = string.Empty;
+            try
+            {
+                sent = await signUpService.ResendConfirmationEmail(Email);
+            }
+            catch (Exception ex)
+            {
+                await crashReportingService.TrackErrorAsync(ex);
+                reason = ex.Message;
+            }
+            await ShowMessage(sent ? AppResources.su_welcome_resend_success : string.Format(AppResources.su_welcome_resend_failed, reason), null, AppResources.su_welcome_page_title);
+        }
 
         private async Task ResetPasswordAsync()
         {
@@ -109,6 +184,23 @@ namespace TalveVio.Mobile.ViewModels.Account
             if (!IsPinSent)
             {
                 await ShowMessage(AppResources.otp_login_failed_message, null, AppResources.login_form_title);
+            }
+        }
+
+        private async Task SendSignUpPinAsync()
+        {
+            if (string.IsNullOrWhiteSpace(FullName))
+            {
+                await ShowMessage(AppResources.su_form_name_required, null, AppResources.su_signup_failed_title);
+                return;
+            }
+            using (userDialogs.Loading(AppResources.su_sending_confirmation_code))
+            {
+                IsSignUpPinSent = await otpSignupService.RequestSignupCodeAsync(new UserProfile { FullName = FullName, PhoneNumber = PhoneNumber });
+            }
+            if (!IsSignUpPinSent)
+            {
+                await ShowMessage(AppResources.otp_registration_failed_message, null, AppResources.su_signup_failed_title);
             }
         }
 
@@ -145,6 +237,46 @@ namespace TalveVio.Mobile.ViewModels.Account
             }
             MessagingCenter.Send<ViewModelBase>(this, MessengerKeys.UserLoggedIn);
             await navigationService.GoBackAsync();
+        }
+
+        /// <summary>
+        /// Registers by email after the form's checks (name given, passwords match); success
+        /// shows its text with the email, each refusal the text for its reason.
+        /// </summary>
+        private async Task SignUpAsync()
+        {
+            if (string.IsNullOrWhiteSpace(FullName))
+            {
+                await ShowMessage(AppResources.su_form_name_required, null, AppResources.su_signup_failed_title);
+                return;
+            }
+            if (Password != ConfirmPassword)
+            {
+                await ShowMessage(AppResources.su_confirm_pass_no_match, null, AppResources.su_signup_failed_title);
+                return;
+            }
+            SignUpResponse response;
+            try
+            {
+                using (userDialogs.Loading(AppResources.su_form_fields_progress))
+                {
+                    response = await signUpService.SignUpUserAsync(FullName, Email, Password);
+                }
+            }
+            catch (Exception ex)
+            {
+                await crashReportingService.TrackErrorAsync(ex);
+                response = SignUpResponse.Failed;
+            }
+            if (response == SignUpResponse.Succeeded)
+            {
+                SignUpMessage = string.Format(AppResources.su_form_success_message, Email);
+                return;
+            }
+            var reason = response == SignUpResponse.DuplicateEmail ? AppResources.su_form_failure_message_dup_email
+                : response == SignUpResponse.PasswordComplexity ? AppResources.su_form_failure_message_password_complexity
+                : AppResources.su_form_failure_message;
+            await ShowMessage(reason, null, AppResources.su_signup_failed_title);
         }
     }
 }
