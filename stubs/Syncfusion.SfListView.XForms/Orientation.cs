@@ -3,6 +3,7 @@ namespace Syncfusion.ListView.XForms
 {
     public enum Orientation
     {
-        Vertical
+        Vertical,
+        Horizontal
     }
 }
