@@ -29,10 +29,12 @@ namespace TalveVio.Tests.Remote
         {
             var byTitle = (await app.Search.SearchAsync("salt road")).ToList();
             var byAuthor = (await app.Search.SearchBooksByKeywordAsync("Bekele")).ToList();
+            var withAmpersand = await app.Search.SearchAsync("salt & pepper");
 
             Assert.Equal(new[] { BookType.Audio, BookType.Ebook }, byTitle.Select(x => x.BookType));
             Assert.Equal(3, byAuthor.Count);
             Assert.All(byAuthor, x => Assert.Equal("Bekele", x.Authors.Single().LastName));
+            Assert.Empty(withAmpersand);
         }
 
         [Fact]

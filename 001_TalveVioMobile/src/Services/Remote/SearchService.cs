@@ -84,7 +84,7 @@ namespace TalveVio.Mobile.Services.Remote
         /// </summary>
         public async Task<IEnumerable<TalveVio.Mobile.Models.BookInfo>> SearchAsync(string keywords)
         {
-            var uri = TalveVio.Mobile.Utilities.UriHelper.CombineUri(settingService.BookStoreEndPoint, $"{SearchByKeywordUrl}?term={keywords}");
+            var uri = TalveVio.Mobile.Utilities.UriHelper.CombineUri(settingService.BookStoreEndPoint, $"{SearchByKeywordUrl}?term={Uri.EscapeDataString(keywords)}");
 
             return await webRequestProvider.GetAsync<IEnumerable<TalveVio.Mobile.Models.BookInfo>>(uri).ConfigureAwait(false);
         }
