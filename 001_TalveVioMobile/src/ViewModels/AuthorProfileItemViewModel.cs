@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using TalveVio.Mobile.Models;
+using TalveVio.Mobile.Services;
 
 namespace TalveVio.Mobile.ViewModels
 {
     /// <summary>
-    /// An author for display, with the author's books as store items.
+    /// An author for display, with the author's books as store items priced in the user's currency.
     /// </summary>
     public class AuthorProfileItemViewModel : BindableViewModel
     {
@@ -15,7 +16,7 @@ namespace TalveVio.Mobile.ViewModels
             ProfileName = (authorProfile.FirstName + " " + authorProfile.LastName).Trim();
             ThumbnailPicUrl = authorProfile.ProfilePictureUrl;
             Biography = authorProfile.Biography;
-            BooksByAuthor = (authorProfile.BooksByAuthor ?? Enumerable.Empty<BookInfo>()).Select(x => new BookStoreItemViewModel(x)).ToList();
+            BooksByAuthor = (authorProfile.BooksByAuthor ?? Enumerable.Empty<BookInfo>()).Select(x => new BookStoreItemViewModel(x, new SettingService()["currency"] as string ?? "USD")).ToList();
         }
 
         public string Biography { get; }

@@ -71,6 +71,7 @@ namespace TalveVio.Tests.App
             Assert.True(app.OnUi(() => profile.IsLoggedInUserCurrentAuthor));
             Assert.Equal(app.OnUi(() => profile.Profile.BooksByAuthor.Count), app.OnUi(() => profile.BookSalesReport.Count));
             Assert.All(app.OnUi(() => profile.BookSalesReport.ToList()), x => Assert.Equal(x.BookId, x.BookDetail.Id));
+            Assert.All(app.OnUi(() => profile.Profile.BooksByAuthor.Where(x => !x.IsFree).ToList()), x => Assert.Equal("USD", x.Price?.CurrencyType));
         }
     }
 }
