@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using MediaManager;
 using MediaManager.Player;
+using Prism.AppModel;
 using Prism.Commands;
 using Prism.Navigation;
 using TalveVio.Mobile.Resx;
@@ -15,7 +16,7 @@ namespace TalveVio.Mobile.ViewModels
     /// Plays the sample of a store audiobook ("selectedBook") as soon as it opens; the play
     /// button pauses and resumes it, and closing stops it.
     /// </summary>
-    public class AudioSamplePlayerViewModel : ViewModelBase, INavigationAware
+    public class AudioSamplePlayerViewModel : ViewModelBase, INavigationAware, IPageLifecycleAware
     {
         private readonly ICrashReportingService crashReportingService;
         private readonly IEbookStreamService ebookStreamService;
@@ -54,6 +55,18 @@ namespace TalveVio.Mobile.ViewModels
         }
 
         public ICommand PlayAudioBookCommand { get; }
+
+        public void OnAppearing()
+        {
+        }
+
+        /// <summary>
+        /// The back button and a tap outside close the popup without navigating.
+        /// </summary>
+        public void OnDisappearing()
+        {
+            OnNavigatedFrom(null);
+        }
 
         public async void OnNavigatedFrom(INavigationParameters parameters)
         {
