@@ -217,7 +217,7 @@ namespace TalveVio.Mobile.ViewModels
         /// </summary>
         private async Task PayAsync(string currency)
         {
-            if (currency == "USD" && !AgreeToTermsOfSale)
+            if (!AgreeToTermsOfSale)
             {
                 return;
             }

@@ -1,12 +1,13 @@
 using System.Linq;
 using TalveVio.Mobile.ViewModels;
+using TalveVio.Mobile.ViewModels.Store;
 using TalveVio.Tests.Remote;
 using Xunit;
 
 namespace TalveVio.Tests.App
 {
     /// <summary>
-    /// Browsing the store: the home lists, the store tabs, a category and an author.
+    /// Browsing the store: the home lists, the store tabs, a category, an author and a book's payment.
     /// </summary>
     [Collection(AppCollection.Name)]
     public class StoreJobsTests
@@ -72,6 +73,24 @@ namespace TalveVio.Tests.App
             Assert.Equal(app.OnUi(() => profile.Profile.BooksByAuthor.Count), app.OnUi(() => profile.BookSalesReport.Count));
             Assert.All(app.OnUi(() => profile.BookSalesReport.ToList()), x => Assert.Equal(x.BookId, x.BookDetail.Id));
             Assert.All(app.OnUi(() => profile.Profile.BooksByAuthor.Where(x => !x.IsFree).ToList()), x => Assert.Equal("USD", x.Price?.CurrencyType));
+        }
+
+        [Fact]
+        public void PaymentWaitsForTheTermsOfSale()
+        {
+            var store = app.ShowTab<BookStoreViewModel>();
+            app.WaitUntil(() => store.BooksInStore.Any(x => x.Id == Seed.CountingStars), "the store");
+            app.Execute(store.OpenEBookCommand, app.OnUi(() => store.BooksInStore.First(x => x.Id == Seed.CountingStars)));
+            app.WaitUntil(() => app.ViewModel<BookDetailViewModel>()?.CurrentEbook != null, "the book detail");
+            var detail = app.ViewModel<BookDetailViewModel>();
+
+            app.Execute(detail.PayWithTeleBirrCommand);
+            Assert.Null(app.ViewModel<TelebirrInstructionsViewModel>());
+
+            app.OnUi(() => detail.AgreeToTermsOfSale = true);
+            app.Execute(detail.PayWithTeleBirrCommand);
+            app.WaitUntil(() => app.ViewModel<TelebirrInstructionsViewModel>() != null, "the Telebirr steps");
+            app.Execute(app.ViewModel<TelebirrInstructionsViewModel>().CancelTeleBirrPayCommand);
         }
     }
 }
