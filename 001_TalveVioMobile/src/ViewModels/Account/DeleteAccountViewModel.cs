@@ -16,7 +16,7 @@ namespace TalveVio.Mobile.ViewModels.Account
     /// <summary>
     /// Deletes the user's account: the user accepts the three consequences, names the account by
     /// its email or phone number, and enters the code the server sends there. The app then signs
-    /// out, sends "UserLoggedOut" and starts over from the root page.
+    /// out, sends "UserLoggedOut" and goes back to the settings page, where signing out also ends.
     /// </summary>
     public class DeleteAccountViewModel : ViewModelBase
     {
@@ -137,7 +137,7 @@ namespace TalveVio.Mobile.ViewModels.Account
             }
             authService.InvalidateAuthToken();
             MessagingCenter.Send<ViewModelBase>(this, MessengerKeys.UserLoggedOut);
-            var result = await navigationService.NavigateAsync("/NavigationPage/Root");
+            var result = await navigationService.GoBackAsync();
             if (!result.Success && result.Exception != null)
             {
                 await crashReportingService.TrackErrorAsync(result.Exception);
