@@ -61,9 +61,9 @@ namespace TalveVio.Mobile.Views
                 HorizontalOptions = LayoutOptions.Center
             };
             links.SetBinding(VisualElement.IsVisibleProperty, nameof(SettingViewModel.IsUserLoggedIn));
-            for (var i = 0; i < 6; i++)
+            foreach (var link in new[] { GlobalSetting.SocialLinkFacebok, GlobalSetting.SocialLinkInstagram, GlobalSetting.SocialLinkLinkedIn, GlobalSetting.SocialLinkTelegram, GlobalSetting.SocialLinkTwitter, GlobalSetting.SocialLinkYouTube })
             {
-                links.Children.Add(CreateItem("•", nameof(SettingViewModel.GotoLinkCommand)));
+                links.Children.Add(CreateItem("•", nameof(SettingViewModel.GotoLinkCommand), link));
             }
 
             var version = new Label { HorizontalOptions = LayoutOptions.Center };
@@ -99,12 +99,12 @@ namespace TalveVio.Mobile.Views
         }
 
         /// <summary>
-        /// Each row is a label whose tap runs the bound command with no parameter.
+        /// Each row is a label whose tap runs the bound command with the parameter given, if any.
         /// </summary>
-        private static View CreateItem(string text, string commandPath)
+        private static View CreateItem(string text, string commandPath, string parameter = null)
         {
             var label = new Label { Text = text, Padding = new Thickness(16, 12) };
-            var tap = new TapGestureRecognizer();
+            var tap = new TapGestureRecognizer { CommandParameter = parameter };
             // Resolved against the inherited BindingContext, so each tap runs the page view
             // model's command.
             tap.SetBinding(TapGestureRecognizer.CommandProperty, commandPath);
