@@ -31,6 +31,11 @@ namespace TalveVio.Tests.App
         [Fact]
         public void ShelfRefreshesAndDownloadsABook()
         {
+            var settings = new SettingService();
+            var progress = new ReadingProgress { BookId = Seed.HighlandRain, Chapter = "chapter-1", Position = 1, Status = "InProgress", LastSync = System.DateTime.UtcNow };
+            Assert.True(new ReadingProgressService(settings, new WebRequestProvider(settings, () => null)).SaveProgressAsync(progress).Result);
+            app.Execute(shelf.RefreshShelfCommand);
+            app.WaitUntil(() => shelf.BooksInShelfInProgress.Any(x => x.Id == Seed.HighlandRain), "the server's progress on the shelf");
             var book = Book(Seed.HighlandRain);
 
             app.Execute(shelf.DownloadEBookCommand, book);
