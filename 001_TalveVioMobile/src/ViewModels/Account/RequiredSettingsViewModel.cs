@@ -4,26 +4,31 @@ using Prism.Commands;
 using Prism.Navigation;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
+using TalveVio.Mobile.Services.Remote;
+using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels.Account
 {
     /// <summary>
     /// The first-run page: the user's country sets the "currency" setting (ETB in Ethiopia, USD
-    /// elsewhere), and skipping sets USD, so the page is not shown again. Then the app starts.
+    /// elsewhere), and skipping sets USD, so the page is not shown again. Then the app starts, and
+    /// a user who signed in here is announced to its pages.
     /// </summary>
     public class RequiredSettingsViewModel : ViewModelBase, INavigationAware
     {
         private const string EthiopiaCode = "ET";
 
+        private readonly IAuthenticationService authService;
         private readonly ICrashReportingService crashReportingService;
         private readonly INavigationService navigationService;
         private readonly ISettingService settingService;
         private CountryModel selectedCountry;
 
         public RequiredSettingsViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
-            ISettingService settingService)
+            ISettingService settingService, IAuthenticationService authService)
             : base(crashReportingService, analyticsService, navigationService)
         {
+            this.authService = authService;
             this.crashReportingService = crashReportingService;
             this.navigationService = navigationService;
             this.settingService = settingService;
@@ -70,6 +75,12 @@ namespace TalveVio.Mobile.ViewModels.Account
             if (!result.Success && result.Exception != null)
             {
                 await crashReportingService.TrackErrorAsync(result.Exception);
+            }
+            else if (result.Success && authService.CheckLoginStatus())
+            {
+                // A sign-in from this page came before the root's pages, the shelf among them,
+                // were there to hear of it.
+                MessagingCenter.Send<ViewModelBase>(this, MessengerKeys.UserLoggedIn);
             }
         }
     }
