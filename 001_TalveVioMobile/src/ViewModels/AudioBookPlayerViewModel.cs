@@ -31,9 +31,7 @@ namespace TalveVio.Mobile.ViewModels
         private BookShelfItem currentAudioBook;
         private AudioBookChapter currentChapter;
         private bool isBufferingAudio;
-        private bool isChapterPanelOpen;
         private bool isPlayingAudio;
-        private bool isSpeedPanelOpen;
         private DateTime lastSaved = DateTime.MinValue;
 
         public AudioBookPlayerViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
@@ -51,8 +49,10 @@ namespace TalveVio.Mobile.ViewModels
             PlayPauseCommand = new DelegateCommand(async () => await mediaManager.PlayPause());
             SeekForwardCommand = new DelegateCommand(async () => await mediaManager.SeekTo(mediaManager.Position + TimeSpan.FromSeconds(30)));
             SeekBackwardCommand = new DelegateCommand(async () => await mediaManager.SeekTo(mediaManager.Position > TimeSpan.FromSeconds(30) ? mediaManager.Position - TimeSpan.FromSeconds(30) : TimeSpan.Zero));
-            ToggleChaptersCommand = new DelegateCommand(() => MessagingCenter.Send<ViewModelBase, bool>(this, MessengerKeys.ToggleChapterDisplayPanel, isChapterPanelOpen = !isChapterPanelOpen));
-            ToggleSpeedCommand = new DelegateCommand(() => MessagingCenter.Send<ViewModelBase, bool>(this, MessengerKeys.ToggleNarrationSpeedPanel, isSpeedPanelOpen = !isSpeedPanelOpen));
+            // "true" lets the view toggle a panel by its own height, as the view also closes panels
+            // by itself (Close button, the other panel opening, leaving the page).
+            ToggleChaptersCommand = new DelegateCommand(() => MessagingCenter.Send<ViewModelBase, bool>(this, MessengerKeys.ToggleChapterDisplayPanel, true));
+            ToggleSpeedCommand = new DelegateCommand(() => MessagingCenter.Send<ViewModelBase, bool>(this, MessengerKeys.ToggleNarrationSpeedPanel, true));
             ChangeSpeedCommand = new DelegateCommand<string>(speed =>
             {
                 mediaManager.Speed = settingService.AudioBookNarrationSpeed = float.Parse(speed, System.Globalization.CultureInfo.InvariantCulture);
