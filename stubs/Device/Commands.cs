@@ -1,5 +1,6 @@
 // The stand-in for the phone's renderer and touch screen: reads one command a line from stdin and
-// runs it on the UI thread - tap NAME, type NAME TEXT, pick N, back, answer TEXT, show, quit.
+// runs it on the UI thread - tap NAME, type NAME TEXT, pick N, scroll [NAME], web CALLBACK [DATA],
+// back, answer TEXT, link URI, network on|off, show, quit.
 using System;
 using System.IO;
 using Xamarin.Forms.Platform.Android;
@@ -8,7 +9,7 @@ namespace TalveVio.Device
 {
     internal sealed class Commands
     {
-        private const string Help = "tap NAME, type NAME TEXT, pick N, back, answer TEXT, show, quit";
+        private const string Help = "tap NAME, type NAME TEXT, pick N, scroll [NAME], web CALLBACK [DATA], back, answer TEXT, link URI, network on|off, show, quit";
 
         private readonly TextReader input;
         private readonly ScreenOutput screen;
@@ -48,6 +49,10 @@ namespace TalveVio.Device
                         this.screen.WriteLine(error);
                     }
                     this.screen.Settle();
+                    if (verb == "show")
+                    {
+                        this.screen.WriteScriptCalls();
+                    }
                 }
                 if (ActivityHost.Current?.IsFinishing == true)
                 {
@@ -69,10 +74,18 @@ namespace TalveVio.Device
                         return UiThread.Run(() => this.touch.Type(rest));
                     case "pick":
                         return UiThread.Run(() => this.touch.Pick(rest));
+                    case "scroll":
+                        return UiThread.Run(() => this.touch.Scroll(rest));
+                    case "web":
+                        return UiThread.Run(() => this.touch.Web(rest));
                     case "back":
                         return UiThread.Run(this.touch.Back);
                     case "answer":
                         return UiThread.Run(() => this.touch.Answer(rest));
+                    case "link":
+                        return UiThread.Run(() => this.touch.Link(rest));
+                    case "network":
+                        return UiThread.Run(() => this.touch.Network(rest));
                     case "show":
                         return null;
                     default:

@@ -1,6 +1,6 @@
 // The stand-in for the phone's renderer and touch screen: the apps the app opens (a browser, mail,
 // the store) come to the front as on a phone, and the app's activity pauses and stops behind
-// them; back returns to the app, which starts and resumes again.
+// them; back returns to the app, which starts and resumes again, and so does a link for the app.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -60,6 +60,16 @@ namespace TalveVio.Device
                 ActivityHost.Resume();
             }
             return true;
+        }
+
+        /// <summary>
+        /// A link for the app, opened in the app in front: the app comes to the front with it (the
+        /// other apps go behind it) and gets it as a new intent.
+        /// </summary>
+        public void ReturnWith(Intent intent)
+        {
+            this.inFront.Clear();
+            ActivityHost.NewIntent(intent);
         }
 
         private static string Describe(string uri)

@@ -1,7 +1,7 @@
 // The stand-in for the phone's renderer and touch screen: the screen itself. It prints the
 // screen text to stdout after every command and whenever it changes, watching the UI thread
-// every 200 ms once its dispatcher is idle. Lines of its own (a command echoed, an error) go
-// between screens.
+// every 200 ms once its dispatcher is idle. Lines of its own (a command echoed, an error, the web
+// views' script calls on show) go between screens.
 using System;
 using System.IO;
 using System.Threading;
@@ -45,6 +45,15 @@ namespace TalveVio.Device
             lock (this.printGate)
             {
                 this.output.WriteLine(line);
+            }
+        }
+
+        /// <summary>The script calls the app sent to the web views on the screen, in order (for show).</summary>
+        public void WriteScriptCalls()
+        {
+            foreach (var line in UiThread.Run(this.reader.ScriptCalls))
+            {
+                WriteLine(line);
             }
         }
 

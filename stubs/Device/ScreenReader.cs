@@ -28,6 +28,7 @@ namespace TalveVio.Device
     internal sealed class ScreenReader
     {
         private const int WebTextLength = 1500;
+        private const int ScriptCallLength = 120;
         private const string Indentation = "   ";
 
         private readonly ItemViews itemViews = new ItemViews();
@@ -105,6 +106,26 @@ namespace TalveVio.Device
             this.itemViews.End();
             LayOutAgain();
             return new Screen(Text(), this.nodes, this.entries, this.layers);
+        }
+
+        /// <summary>
+        /// The script calls the app sent to each web view on the screen, in order, each cut short
+        /// to a line.
+        /// </summary>
+        public IReadOnlyList<string> ScriptCalls()
+        {
+            var lines = new List<string>();
+            foreach (var webView in Read().Nodes.Select(x => x.Element).OfType<FormsWebView>().Distinct())
+            {
+                var scripts = webView.InjectedScripts;
+                lines.Add($"web view script calls ({scripts.Count}):");
+                for (var i = 0; i < scripts.Count; i++)
+                {
+                    var call = Regex.Replace(scripts[i], @"\s+", " ");
+                    lines.Add($"{Indentation}{i + 1}. {(call.Length > ScriptCallLength ? call.Substring(0, ScriptCallLength) + " ..." : call)}");
+                }
+            }
+            return lines;
         }
 
         private static IEnumerable<object> Items(IEnumerable source)

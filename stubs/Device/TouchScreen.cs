@@ -1,7 +1,9 @@
 // The stand-in for the phone's renderer and touch screen: does what a user's touch does on what
 // the screen shows - taps buttons, tabs, toolbar items, switches, pickers and views with a tap
-// gesture, types into entries, picks list items, presses back and answers dialogs - as the Android
-// renderers pass those touches to Xamarin.Forms. It runs on the UI thread; each method returns an
+// gesture, types into entries, picks list items, scrolls lists to their end, swipes and taps in the
+// reader's web view (as its page script calls the app back), presses back, answers dialogs, comes
+// back to the app with a link and switches the network off and on - as the Android renderers and
+// system pass those touches to Xamarin.Forms. It runs on the UI thread; each method returns an
 // error line, or null when the touch landed.
 using System;
 using System.Collections.Generic;
@@ -11,6 +13,8 @@ using Acr.UserDialogs;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfRating.XForms;
 using Syncfusion.XForms.TreeView;
+using Xam.Plugin.WebView.Abstractions;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -112,6 +116,85 @@ namespace TalveVio.Device
                 return $"! item {number} is behind the {layer.Kind.ToString().ToLowerInvariant()}";
             }
             return TapItem(entry);
+        }
+
+        /// <summary>
+        /// Scrolls the list on the screen (or the one named) to its end, as a finger does, so that
+        /// its load-more runs.
+        /// </summary>
+        public string Scroll(string name)
+        {
+            name = Unbracket(name);
+            var screen = this.reader.Read();
+            var layer = screen.TouchLayer;
+            var blocked = Blocked(layer);
+            if (blocked != null)
+            {
+                return blocked;
+            }
+            var lists = screen.Nodes.Where(x => x.Layer == layer && x.Element is SfListView && (name.Length == 0 || Matches(x, name)))
+                .Select(x => (SfListView)x.Element).Distinct().ToList();
+            if (lists.Count != 1)
+            {
+                return lists.Count == 0 ? $"! no list{(name.Length == 0 ? string.Empty : $" named '{name}'")} to scroll" : "! more than one list on the screen: scroll NAME";
+            }
+            lists[0].SimulateScrollToEnd();
+            return null;
+        }
+
+        /// <summary>
+        /// What the page script in the web view on the screen does on a swipe or a tap: it calls
+        /// the app's callback by name, with its data (JSON) if any.
+        /// </summary>
+        public string Web(string arguments)
+        {
+            var screen = this.reader.Read();
+            var layer = screen.TouchLayer;
+            var blocked = Blocked(layer);
+            if (blocked != null)
+            {
+                return blocked;
+            }
+            var webView = screen.Nodes.Where(x => x.Layer == layer).Select(x => x.Element).OfType<FormsWebView>().FirstOrDefault();
+            if (webView == null)
+            {
+                return "! no web view on the screen";
+            }
+            arguments = (arguments ?? string.Empty).Trim();
+            var space = arguments.IndexOf(' ');
+            var callback = space < 0 ? arguments : arguments.Substring(0, space);
+            var data = space < 0 ? string.Empty : arguments.Substring(space + 1).Trim();
+            return webView.SimulateLocalCallback(callback, data) ? null : $"! the web view has no callback '{callback}'";
+        }
+
+        /// <summary>
+        /// A link for the app opened while it runs (a checkout's return link in the browser): the
+        /// app comes to the front, and its running activity gets the link as a new intent.
+        /// </summary>
+        public string Link(string uri)
+        {
+            if (string.IsNullOrWhiteSpace(uri))
+            {
+                return "! link needs a URI";
+            }
+            this.otherApps.ReturnWith(new Android.Content.Intent(Android.Content.Intent.ActionView).SetData(Android.Net.Uri.Parse(uri.Trim())));
+            return null;
+        }
+
+        /// <summary>The phone's network switched off or on, as the app's Connectivity sees it.</summary>
+        public string Network(string state)
+        {
+            switch ((state ?? string.Empty).Trim().ToLowerInvariant())
+            {
+                case "on":
+                    Connectivity.SimulateNetworkAccess(NetworkAccess.Internet);
+                    return null;
+                case "off":
+                    Connectivity.SimulateNetworkAccess(NetworkAccess.None);
+                    return null;
+                default:
+                    return "! network on or network off";
+            }
         }
 
         /// <summary>The back button: closes an open picker or the app in front, else goes to the activity.</summary>

@@ -1,9 +1,9 @@
 // Stand-in for Syncfusion.SfListView.XForms (not the real library). A Xamarin.Forms CollectionView,
 // so ItemsSource, ItemTemplate, header and footer behave as there, with SfListView's own settings.
 // A tap (SimulateTap, for the device stand-in) raises ItemTapped and then TapCommand, both with
-// ItemTappedEventArgs as the real control does by default. Reaching the end of the list
-// (SimulateScrollToEnd, or a renderer's RemainingItemsThresholdReached) runs LoadMoreCommand when
-// LoadMoreOption is AutoOnScroll. It runs unlicensed and says so once on the device log.
+// ItemTappedEventArgs as the real control does by default. Scrolling to the end of the list
+// (SimulateScrollToEnd, for the device stand-in) runs LoadMoreCommand when LoadMoreOption is
+// AutoOnScroll. It runs unlicensed and says so once on the device log.
 using System;
 using System.Windows.Input;
 using Syncfusion.Licensing;
@@ -38,8 +38,7 @@ namespace Syncfusion.ListView.XForms
             BindableProperty.Create(nameof(LoadMoreCommand), typeof(ICommand), typeof(SfListView), null);
 
         public static readonly BindableProperty LoadMoreOptionProperty =
-            BindableProperty.Create(nameof(LoadMoreOption), typeof(LoadMoreOption), typeof(SfListView), LoadMoreOption.None,
-                propertyChanged: OnLoadMoreOptionChanged);
+            BindableProperty.Create(nameof(LoadMoreOption), typeof(LoadMoreOption), typeof(SfListView), LoadMoreOption.None);
 
         public static readonly BindableProperty LoadMorePositionProperty =
             BindableProperty.Create(nameof(LoadMorePosition), typeof(LoadMorePosition), typeof(SfListView), LoadMorePosition.Bottom);
@@ -53,7 +52,6 @@ namespace Syncfusion.ListView.XForms
         public SfListView()
         {
             LicenseState.NoteControlCreated(nameof(SfListView));
-            RemainingItemsThresholdReached += (sender, e) => SimulateScrollToEnd();
         }
 
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
@@ -186,12 +184,6 @@ namespace Syncfusion.ListView.XForms
             }
 
             listView.UpdateItemsLayout();
-        }
-
-        private static void OnLoadMoreOptionChanged(BindableObject bindable, object oldValue, object newValue)
-        {
-            // A renderer raises RemainingItemsThresholdReached at the last item only when asked to.
-            ((SfListView)bindable).RemainingItemsThreshold = (LoadMoreOption)newValue == LoadMoreOption.AutoOnScroll ? 0 : -1;
         }
 
         private void OnGridLayoutPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

@@ -11,6 +11,9 @@ namespace Xamarin.Forms.Platform.Android
 {
     public static class ActivityHost
     {
+        // True while the activity is stopped behind another app.
+        private static bool isStopped;
+
         public static Activity Current { get; private set; }
 
         public static Type FindMainLauncher(Assembly assembly)
@@ -39,13 +42,22 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// A single-top activity that is running gets a new intent instead of a new instance.
+        /// A single-top activity that is running gets a new intent instead of a new instance; one
+        /// stopped behind another app starts again first.
         /// </summary>
         public static void NewIntent(Intent intent)
         {
             UiThread.Run(() =>
             {
-                Current.PerformPause();
+                if (isStopped)
+                {
+                    isStopped = false;
+                    Current.PerformStart();
+                }
+                else
+                {
+                    Current.PerformPause();
+                }
                 Current.Intent = intent;
                 Current.PerformNewIntent(intent);
                 Current.PerformResume();
@@ -58,6 +70,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Current.PerformPause();
                 Current.PerformStop();
+                isStopped = true;
             });
         }
 
@@ -65,6 +78,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             UiThread.Run(() =>
             {
+                isStopped = false;
                 Current.PerformStart();
                 Current.PerformResume();
             });
