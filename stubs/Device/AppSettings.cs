@@ -2,21 +2,12 @@
 // starts - its data folder, and its endpoint settings pointed at a test server.
 using System;
 using System.IO;
-using Xamarin.Essentials;
+using TalveVio.Mobile.Services;
 
 namespace TalveVio.Device
 {
     internal static class AppSettings
     {
-        // The keys the app's SettingService reads its endpoints from.
-        private static readonly string[] endpointKeys =
-        {
-            "identity_endPoint",
-            "bookstore_endpoint",
-            "bookshelf_endpoint",
-            "checkout_endpoint"
-        };
-
         /// <summary>
         /// Keeps the app's data folder (LocalApplicationData, which follows XDG_DATA_HOME) in the
         /// folder; called before anything reads it.
@@ -30,10 +21,11 @@ namespace TalveVio.Device
 
         public static void PointEndpointsAt(string url)
         {
-            foreach (var key in endpointKeys)
-            {
-                Preferences.Set(key, url);
-            }
+            var settings = new SettingService();
+            settings.IdentityEndPoint = url;
+            settings.BookStoreEndPoint = url;
+            settings.BookShelfEndPoint = url;
+            settings.CheckoutEndPoint = url;
         }
     }
 }
