@@ -1,9 +1,10 @@
-// Stand-in for the MediaManager player (not the real library): nothing is played aloud. Play goes
-// Loading -> Buffering -> Playing (after a short buffering time); the position advances with the
-// wall clock times Speed while Playing, capped at the item's Duration when that is known
-// (TimeSpan.Zero = unknown). At the end the next queued item starts, or the player stops.
-// StateChanged and PositionChanged (every second while playing) are raised on the UI thread once
-// Forms.Init has run. State changes are printed to the device log (stderr).
+// Stand-in for the MediaManager player (not the real library): nothing is played aloud. Play returns
+// at once and then goes Loading -> Buffering -> Playing (after a short buffering time); the
+// position advances with the wall clock times Speed while Playing, capped at the item's Duration
+// when that is known (TimeSpan.Zero = unknown). At the end the next queued item starts, or the
+// player stops. StateChanged and PositionChanged (every second while playing) are raised on the
+// UI thread once Forms.Init has run, after the call that caused them has returned. State changes
+// are printed to the device log (stderr).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -195,7 +196,12 @@ namespace MediaManager
             return Task.CompletedTask;
         }
 
-        private async Task<IMediaItem> StartCurrentAsync()
+        /// <summary>
+        /// Takes the current item and returns it at once; as a real player reports its state once
+        /// Play has started it, Loading, Buffering and then Playing are raised after the call has
+        /// returned.
+        /// </summary>
+        private Task<IMediaItem> StartCurrentAsync()
         {
             IMediaItem item;
             int run;
@@ -204,16 +210,21 @@ namespace MediaManager
                 item = queue.Current;
                 if (item == null)
                 {
-                    return null;
+                    return Task.FromResult<IMediaItem>(null);
                 }
                 run = ++playback;
+                basePosition = TimeSpan.Zero;
+                clock.Reset();
             }
             Log($"playing {item.MediaUri}");
-            ChangeState(MediaPlayerState.Loading, run, TimeSpan.Zero);
-            ChangeState(MediaPlayerState.Buffering, run);
-            await Task.Delay(bufferingTime).ConfigureAwait(false);
-            ChangeState(MediaPlayerState.Playing, run);
-            return item;
+            _ = Task.Run(async () =>
+            {
+                ChangeState(MediaPlayerState.Loading, run);
+                ChangeState(MediaPlayerState.Buffering, run);
+                await Task.Delay(bufferingTime).ConfigureAwait(false);
+                ChangeState(MediaPlayerState.Playing, run);
+            });
+            return Task.FromResult(item);
         }
 
         private void ChangeState(MediaPlayerState newState, int? run = null, TimeSpan? position = null)
@@ -300,26 +311,23 @@ namespace MediaManager
         // Called under gate.
         private TimeSpan CurrentDuration() => queue.Current?.Duration ?? TimeSpan.Zero;
 
+        /// <summary>
+        /// Raised later on the UI thread once Forms.Init has run (so never before the call that
+        /// caused it has returned), else at once.
+        /// </summary>
         private static void OnUiThread(Action action)
         {
-            bool offUiThread;
             try
             {
-                offUiThread = Xamarin.Forms.Device.IsInvokeRequired;
+                _ = Xamarin.Forms.Device.IsInvokeRequired;
             }
             catch (InvalidOperationException)
             {
                 // Forms.Init has not run: there is no UI thread yet.
-                offUiThread = false;
-            }
-            if (offUiThread)
-            {
-                Xamarin.Forms.Device.BeginInvokeOnMainThread(action);
-            }
-            else
-            {
                 action();
+                return;
             }
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(action);
         }
 
         private static void Log(string message) => Console.Error.WriteLine($"[MediaManager] {message}");
