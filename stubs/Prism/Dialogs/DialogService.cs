@@ -30,6 +30,9 @@ namespace Prism.Services.Dialogs
                 ?? throw new InvalidOperationException("A dialog needs a content page to show over.");
 
             var pageContent = page.Content;
+            // The page (through its template's ContentPresenter, if any) lets go of its content
+            // before the host takes it in.
+            page.Content = null;
             var host = new Grid();
             if (pageContent != null)
             {
@@ -48,6 +51,7 @@ namespace Prism.Services.Dialogs
                     return;
                 }
                 dialogAware.RequestClose -= Close;
+                page.Content = null;
                 host.Children.Clear();
                 page.Content = pageContent;
                 dialogAware.OnDialogClosed();
