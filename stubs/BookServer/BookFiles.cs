@@ -1,13 +1,12 @@
 // Stand-in for the app's REST API and blob storage (not the real backend): the blob container
-// "books". Each book's file is built once from the catalogue and kept in memory.
+// (named by the catalogue's BookFileContainerName). Each book's file is built once from the
+// catalogue and kept in memory.
 using System.Collections.Concurrent;
 
 namespace BookServer
 {
     public class BookFiles
     {
-        public const string ContainerName = "books";
-
         private readonly ConcurrentDictionary<string, byte[]> audioFiles = new ConcurrentDictionary<string, byte[]>();
         private readonly ConcurrentDictionary<string, EpubFile> epubFiles = new ConcurrentDictionary<string, EpubFile>();
         private readonly ServerState state;

@@ -1,5 +1,6 @@
 // Stand-in for the app's REST API and blob storage (not the real backend): the seed data file
-// (catalogue.json beside the server) that the in-memory state starts from.
+// (catalogue.json beside the server) that the in-memory state starts from, with the app config
+// that ws/app-config answers.
 using System.Text.Json;
 
 namespace BookServer
@@ -13,6 +14,8 @@ namespace BookServer
         public List<SeedUser> Users { get; set; } = new List<SeedUser>();
 
         public List<SeedRating> Ratings { get; set; } = new List<SeedRating>();
+
+        public List<ConfigEntry> AppConfig { get; set; } = new List<ConfigEntry>();
 
         public static Catalogue Load(string path)
         {

@@ -6,6 +6,7 @@ namespace BookServer
     {
         public ServerState(Catalogue catalogue)
         {
+            this.AppConfig = catalogue.AppConfig;
             this.Authors = catalogue.Authors.ToDictionary(x => x.Id);
             this.Books = catalogue.Books.OrderByDescending(x => x.CreatedDate).ThenBy(x => x.Title).ToList();
             foreach (var seed in catalogue.Users)
@@ -36,6 +37,8 @@ namespace BookServer
         }
 
         public object Gate { get; } = new object();
+
+        public List<ConfigEntry> AppConfig { get; }
 
         public Dictionary<string, Author> Authors { get; }
 

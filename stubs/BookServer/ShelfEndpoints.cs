@@ -97,7 +97,7 @@ namespace BookServer
         {
             app.MapGet("ws/shelf/file-uri", (string fileUri, HttpContext context, ServerState state, BookViews views, string container = null) =>
             {
-                if (container != BookFiles.ContainerName)
+                if (container == null || container != state.AppConfig.Find(x => x.Key == "BookFileContainerName")?.Value)
                 {
                     return Results.Json(new MessageReply("No such container."), statusCode: StatusCodes.Status404NotFound);
                 }

@@ -23,13 +23,7 @@ namespace BookServer
                     return Results.Json(book == null ? null : views.Info(book, request.BaseUrl()));
                 }
             });
-            app.MapGet("ws/app-config", () => new[]
-            {
-                new ConfigEntry("EBookAutoDownloadSizeLimit", "60000"),
-                new ConfigEntry("AudioBookAutoDownloadSizeLimit", "5000000"),
-                new ConfigEntry("BookFileContainerName", BookFiles.ContainerName),
-                new ConfigEntry("LatestAppVersion", "1.0.0"),
-            });
+            app.MapGet("ws/app-config", (ServerState state) => state.AppConfig);
             app.MapGet("ws/search-options", (ServerState state) => new SearchOptionsReply(
                 state.Books.SelectMany(x => x.Subjects).Distinct(StringComparer.OrdinalIgnoreCase).Order().ToList(),
                 state.Books.Select(x => x.BookType.ToString()).Distinct().Order().ToList(),
