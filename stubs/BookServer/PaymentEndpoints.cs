@@ -11,15 +11,6 @@ namespace BookServer
             app.MapPost("ws/payment/pay", (PaymentBody body) => new PaymentReply(false, "unpaid", null)).RequireBearer();
             app.MapPost("ws/checkout/create-session", (CheckoutBody body, HttpContext context, ServerState state) => Open(body, "stripe", context, state)).RequireBearer();
             app.MapPost("ws/checkout/afrobirr", (CheckoutBody body, HttpContext context, ServerState state) => Open(body, "afrobirr", context, state)).RequireBearer();
-            app.MapGet("ws/checkout/session", (string sessionId, HttpContext context, ServerState state) =>
-            {
-                lock (state.Gate)
-                {
-                    return state.Checkouts.TryGetValue(sessionId, out var checkout) && checkout.UserId == context.CurrentUser().Id
-                        ? Results.Json(Reply(checkout, context.Request))
-                        : Results.Json(new MessageReply("No such checkout session."), statusCode: StatusCodes.Status404NotFound);
-                }
-            }).RequireBearer();
             // The page the app opens in the browser for a checkout.
             app.MapGet("checkout/{sessionId}", (string sessionId, ServerState state) =>
             {

@@ -1,14 +1,10 @@
 namespace TalveVio.Mobile.Models
 {
     /// <summary>
-    /// A checkout opened with a payment provider, and whether it is paid.
+    /// A checkout opened with a payment provider: the page the user pays on.
     /// </summary>
     public class CheckoutSession
     {
-        public string SessionId { get; set; }
-
         public string Url { get; set; }
-
-        public string Status { get; set; }
     }
 }

@@ -23,10 +23,8 @@ namespace TalveVio.Tests.Remote
             var purchase = await app.Braintree.PurchaseEbookAsync(new BraintreePurchaseRequest { Amount = 3.5m, BookId = Seed.HighlandRain, PaymentMethodNonce = "nonce" });
             var payment = await app.BraintreePayments.CompleteTransactionPayment(new BraintreePaymentRequest { Amount = 1, BookId = Seed.MarketDay, UnitPrice = 5.99m }, null);
 
-            Assert.Equal("unpaid", stripe.Status);
             Assert.StartsWith(app.Settings.CheckoutEndPoint + "checkout/", stripe.Url);
-            Assert.Equal("unpaid", (await app.Checkout.GetCheckoutSessionAsync(stripe.SessionId)).Status);
-            Assert.Equal("unpaid", afroBirr.Status);
+            Assert.StartsWith(app.Settings.CheckoutEndPoint + "checkout/", afroBirr.Url);
             Assert.NotEmpty(await app.Braintree.GetPaymentGatewayClientTokenAsync());
             Assert.NotEmpty(await app.BraintreePayments.CreateClientTokenAsync(null));
             Assert.Equal((false, "unpaid"), (purchase.IsSuccess, purchase.MessageCode));

@@ -6,7 +6,5 @@ namespace TalveVio.Mobile.Services.Remote.Payment
     public interface ICheckoutService
     {
         Task<CheckoutSession> CreateCheckoutSessionAsync(CreateCheckoutSessionRequest request);
-
-        Task<CheckoutSession> GetCheckoutSessionAsync(string sessionId);
     }
 }

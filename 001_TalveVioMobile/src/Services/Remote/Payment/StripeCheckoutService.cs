@@ -6,7 +6,7 @@ namespace TalveVio.Mobile.Services.Remote.Payment
 {
     /// <summary>
     /// Card payments through a hosted Stripe checkout: the server opens a session for the book and
-    /// currency, the user pays on its page, and the session then tells whether it is paid.
+    /// currency, and the user pays on its page.
     /// </summary>
     public class StripeCheckoutService : ICheckoutService
     {
@@ -26,13 +26,6 @@ namespace TalveVio.Mobile.Services.Remote.Payment
             var uri = UriHelper.CombineUri(settingService.CheckoutEndPoint, $"{CheckoutApiUrl}/create-session");
 
             return await webRequestProvider.PostAsync<CreateCheckoutSessionRequest, CheckoutSession>(uri, request).ConfigureAwait(false);
-        }
-
-        public async Task<CheckoutSession> GetCheckoutSessionAsync(string sessionId)
-        {
-            var uri = UriHelper.CombineUri(settingService.CheckoutEndPoint, $"{CheckoutApiUrl}/session?sessionId={sessionId}");
-
-            return await webRequestProvider.GetAsync<CheckoutSession>(uri).ConfigureAwait(false);
         }
     }
 }
