@@ -24,9 +24,6 @@ namespace Acr.UserDialogs
         {
         }
 
-        /// <summary>Raised after a dialog opened or closed (on the thread that did it).</summary>
-        public event EventHandler ShownChanged;
-
         /// <summary>The dialogs on the screen now, oldest first.</summary>
         public IReadOnlyList<ShownDialog> Shown
         {
@@ -100,7 +97,6 @@ namespace Acr.UserDialogs
                 shown.Remove(dialog);
             }
             Log($"answered {Describe(dialog)} with {button}");
-            ShownChanged?.Invoke(this, EventArgs.Empty);
             dialog.Answer.TrySetResult(button);
         }
 
@@ -114,7 +110,6 @@ namespace Acr.UserDialogs
                 }
             }
             Log($"{dialog.Kind.ToString().ToLowerInvariant()} gone: {dialog.Title ?? dialog.Message}");
-            ShownChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void Show(ShownDialog dialog, string description)
@@ -124,7 +119,6 @@ namespace Acr.UserDialogs
                 shown.Add(dialog);
             }
             Log(description);
-            ShownChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private static string Describe(ShownDialog dialog)

@@ -176,7 +176,7 @@ namespace Syncfusion.XForms.TreeView
             }
 
             this.watchedCollections.Clear();
-            this.rootNodes = MakeNodes(ItemsSource, null, 0, expanded);
+            this.rootNodes = MakeNodes(ItemsSource, null, expanded);
             ShowVisibleNodes();
         }
 
@@ -197,7 +197,7 @@ namespace Syncfusion.XForms.TreeView
             return value is string ? null : value as IEnumerable;
         }
 
-        private List<TreeViewNode> MakeNodes(IEnumerable items, TreeViewNode parent, int level, HashSet<object> expanded)
+        private List<TreeViewNode> MakeNodes(IEnumerable items, TreeViewNode parent, HashSet<object> expanded)
         {
             var nodes = new List<TreeViewNode>();
             if (items == null)
@@ -214,8 +214,8 @@ namespace Syncfusion.XForms.TreeView
             foreach (var item in items)
             {
                 var childNodes = new List<TreeViewNode>();
-                var node = new TreeViewNode(item, level, parent, childNodes);
-                childNodes.AddRange(MakeNodes(GetChildItems(item), node, level + 1, expanded));
+                var node = new TreeViewNode(item, parent, childNodes);
+                childNodes.AddRange(MakeNodes(GetChildItems(item), node, expanded));
                 node.IsExpanded = item != null && expanded.Contains(item);
                 node.ExpansionChanged += (sender, e) => ShowVisibleNodes();
                 nodes.Add(node);

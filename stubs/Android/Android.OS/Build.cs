@@ -12,8 +12,6 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
-        Lollipop = 21,
-        M = 23,
         Tiramisu = 33
     }
 }

@@ -9,7 +9,7 @@ using System.Reflection;
 
 namespace Prism.Ioc
 {
-    public class Container : IContainerExtension
+    public class Container : IContainerRegistry, IContainerProvider
     {
         private readonly object gate = new object();
         private readonly Dictionary<Type, Registration> registrations = new Dictionary<Type, Registration>();

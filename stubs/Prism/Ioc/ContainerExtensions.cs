@@ -5,11 +5,6 @@ namespace Prism.Ioc
 {
     public static class ContainerExtensions
     {
-        public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom
-        {
-            return registry.Register(typeof(TFrom), typeof(TTo));
-        }
-
         public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry registry, T instance)
         {
             return registry.RegisterInstance(typeof(T), instance);

@@ -19,8 +19,6 @@ namespace Rg.Plugins.Popup.Services
 
         Task PopAsync(bool animate = true);
 
-        Task PopAllAsync(bool animate = true);
-
         Task RemovePageAsync(PopupPage page, bool animate = true);
     }
 }

@@ -54,7 +54,7 @@ namespace Rg.Plugins.Popup.Services
                     parented.Add(page);
                 }
                 page.SendAppearing();
-                Pushed?.Invoke(this, new PopupNavigationEventArgs(page, animate));
+                Pushed?.Invoke(this, new PopupNavigationEventArgs(page));
             });
         }
 
@@ -72,18 +72,6 @@ namespace Rg.Plugins.Popup.Services
                     top = stack[stack.Count - 1];
                 }
                 Remove(top, animate);
-            });
-        }
-
-        public Task PopAllAsync(bool animate = true)
-        {
-            return OnUiThreadAsync(() =>
-            {
-                var pages = PopupStack;
-                for (var i = pages.Count - 1; i >= 0; i--)
-                {
-                    Remove(pages[i], animate);
-                }
             });
         }
 
@@ -123,7 +111,7 @@ namespace Rg.Plugins.Popup.Services
             {
                 page.Parent = null;
             }
-            Popped?.Invoke(this, new PopupNavigationEventArgs(page, animate));
+            Popped?.Invoke(this, new PopupNavigationEventArgs(page));
         }
     }
 }

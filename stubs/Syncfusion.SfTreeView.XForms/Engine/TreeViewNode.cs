@@ -12,10 +12,9 @@ namespace Syncfusion.TreeView.Engine
     {
         private bool isExpanded;
 
-        internal TreeViewNode(object content, int level, TreeViewNode parentNode, IList<TreeViewNode> childNodes)
+        internal TreeViewNode(object content, TreeViewNode parentNode, IList<TreeViewNode> childNodes)
         {
             this.Content = content;
-            this.Level = level;
             this.ParentNode = parentNode;
             this.ChildNodes = new ReadOnlyCollection<TreeViewNode>(childNodes);
         }
@@ -54,11 +53,6 @@ namespace Syncfusion.TreeView.Engine
                 ExpansionChanged?.Invoke(this, EventArgs.Empty);
             }
         }
-
-        /// <summary>
-        /// The depth of the node: 0 for the items of ItemsSource.
-        /// </summary>
-        public int Level { get; }
 
         internal TreeViewNode ParentNode { get; }
     }

@@ -29,7 +29,7 @@ namespace Xamarin.CommunityToolkit.ObjectModel
             }
         }
 
-        public Task ExecuteAsync() => executions.RunAsync(execute);
+        private Task ExecuteAsync() => executions.RunAsync(execute);
 
         public void RaiseCanExecuteChanged() => CommandExecutions.Raise(this, CanExecuteChanged);
     }

@@ -40,7 +40,7 @@ namespace Xamarin.CommunityToolkit.ObjectModel
             }
         }
 
-        public Task ExecuteAsync(T parameter) => executions.RunAsync(() => execute(parameter));
+        private Task ExecuteAsync(T parameter) => executions.RunAsync(() => execute(parameter));
 
         public void RaiseCanExecuteChanged() => CommandExecutions.Raise(this, CanExecuteChanged);
     }

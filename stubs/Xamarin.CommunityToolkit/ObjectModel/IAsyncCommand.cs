@@ -6,8 +6,6 @@ namespace Xamarin.CommunityToolkit.ObjectModel
 {
     public interface IAsyncCommand : ICommand
     {
-        Task ExecuteAsync();
-
         void RaiseCanExecuteChanged();
     }
 }

@@ -6,8 +6,6 @@ namespace Xamarin.CommunityToolkit.ObjectModel
 {
     public interface IAsyncCommand<T> : ICommand
     {
-        Task ExecuteAsync(T parameter);
-
         void RaiseCanExecuteChanged();
     }
 }

@@ -78,7 +78,10 @@ namespace TalveVio.Tests.App
                     navigation.PopModalAsync(false);
                 }
                 navigation.PopToRootAsync(false);
-                PopupNavigation.Instance.PopAllAsync(false);
+                while (PopupNavigation.Instance.PopupStack.Count > 0)
+                {
+                    PopupNavigation.Instance.PopAsync(false);
+                }
             });
             ShowTab<HomeViewModel>();
         }

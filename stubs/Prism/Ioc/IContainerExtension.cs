@@ -1,7 +1,0 @@
-// Stand-in for Prism (not the real library).
-namespace Prism.Ioc
-{
-    public interface IContainerExtension : IContainerRegistry, IContainerProvider
-    {
-    }
-}
