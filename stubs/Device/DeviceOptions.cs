@@ -4,17 +4,14 @@ using System;
 namespace TalveVio.Device
 {
     /// <summary>
-    /// --api URL (the app's endpoint settings), --data DIR (the app's data folder), --link URI
-    /// (the intent data the activity starts with) and --app-assembly PATH (another assembly to
-    /// start, for trying the device out).
+    /// --api URL (the app's endpoint settings), --data DIR (the app's data folder) and --link URI
+    /// (the intent data the activity starts with).
     /// </summary>
     internal sealed class DeviceOptions
     {
-        public const string Usage = "usage: Device [--api URL] [--data DIR] [--link URI] [--app-assembly PATH]";
+        public const string Usage = "usage: Device [--api URL] [--data DIR] [--link URI]";
 
         public string Api { get; private set; }
-
-        public string AppAssembly { get; private set; }
 
         public string DataFolder { get; private set; }
 
@@ -26,7 +23,7 @@ namespace TalveVio.Device
             for (var i = 0; i < args.Length; i++)
             {
                 var name = args[i];
-                if (name != "--api" && name != "--data" && name != "--link" && name != "--app-assembly")
+                if (name != "--api" && name != "--data" && name != "--link")
                 {
                     throw new ArgumentException($"Unknown option {name}. {Usage}");
                 }
@@ -43,11 +40,8 @@ namespace TalveVio.Device
                     case "--data":
                         options.DataFolder = value;
                         break;
-                    case "--link":
-                        options.Link = value;
-                        break;
                     default:
-                        options.AppAssembly = value;
+                        options.Link = value;
                         break;
                 }
             }

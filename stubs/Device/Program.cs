@@ -43,7 +43,7 @@ namespace TalveVio.Device
             try
             {
                 Forms.Init(null, null);
-                var activity = ActivityHost.FindMainLauncher(AppAssembly.Load(options.AppAssembly));
+                var activity = ActivityHost.FindMainLauncher(AppAssembly.Load());
                 var intent = options.Link == null
                     ? new Intent(Intent.ActionMain)
                     : new Intent(Intent.ActionView).SetData(Android.Net.Uri.Parse(options.Link));
