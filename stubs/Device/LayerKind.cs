@@ -12,9 +12,6 @@ namespace TalveVio.Device
         /// <summary>A popup page over the page.</summary>
         Popup,
 
-        /// <summary>A picker's list of choices, opened by a tap on the picker.</summary>
-        Picker,
-
         /// <summary>An alert or confirmation of UserDialogs, waiting for an answer.</summary>
         Alert,
 

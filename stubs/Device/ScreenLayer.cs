@@ -12,7 +12,7 @@ namespace TalveVio.Device
 
         public LayerKind Kind { get; }
 
-        /// <summary>What the layer shows: the page, dialog view, popup page, picker or dialog.</summary>
+        /// <summary>What the layer shows: the page, dialog view, popup page or dialog.</summary>
         public object Source { get; }
 
         /// <summary>True for layers whose views a tap reaches.</summary>

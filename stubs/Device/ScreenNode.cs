@@ -31,8 +31,5 @@ namespace TalveVio.Device
 
         /// <summary>The text a touch finds the element by (its shown text without decoration).</summary>
         public string Text { get; set; }
-
-        /// <summary>The span of a label the text belongs to, when the span has its own tap.</summary>
-        public Span Span { get; set; }
     }
 }

@@ -20,7 +20,6 @@ using Syncfusion.SfRating.XForms;
 using Xam.Plugin.WebView.Abstractions;
 using Xam.Plugin.WebView.Abstractions.Enumerations;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 
 namespace TalveVio.Device
@@ -47,9 +46,6 @@ namespace TalveVio.Device
             this.otherApps = otherApps;
         }
 
-        /// <summary>The picker whose choices are open (a tap on a picker opens them).</summary>
-        public Picker OpenPicker { get; set; }
-
         public IconNames Icons => this.icons;
 
         public Screen Read()
@@ -60,7 +56,6 @@ namespace TalveVio.Device
             this.layers = new List<ScreenLayer>();
             this.dialogs = new List<View>();
             this.itemViews.Begin();
-            var pickerShown = false;
 
             var application = Application.Current;
             if (application?.MainPage == null)
@@ -92,11 +87,6 @@ namespace TalveVio.Device
                     AddLine(layer, string.IsNullOrWhiteSpace(popup.Title) ? "-- popup --" : $"-- popup: {popup.Title} --");
                     WalkChildren(popup, 0, layer, null);
                 }
-                pickerShown = ShowPicker();
-            }
-            if (!pickerShown)
-            {
-                OpenPicker = null;
             }
             ShowUserDialogs();
             foreach (var app in this.otherApps.InFront)
@@ -307,18 +297,6 @@ namespace TalveVio.Device
             var page = pages[pages.Count - 1];
             AddLine(layer, $"== {(string.IsNullOrWhiteSpace(page.Title) ? "(" + page.GetType().Name + ")" : this.icons.Show(page.Title))} ==");
 
-            var toolbar = new List<string>();
-            foreach (var item in pages.SelectMany(x => x.ToolbarItems).Distinct())
-            {
-                var text = this.icons.Show(item.Text) ?? ImageName(item.IconImageSource) ?? Name(item);
-                Add(item, layer, null, 0).Text = text;
-                toolbar.Add(item.IsEnabled ? $"[{text}]" : $"[{text}] (disabled)");
-            }
-            if (toolbar.Count > 0)
-            {
-                AddLine(layer, "toolbar: " + string.Join(" ", toolbar));
-            }
-
             foreach (var tabbedPage in pages.OfType<TabbedPage>())
             {
                 var titles = new List<string>();
@@ -387,25 +365,13 @@ namespace TalveVio.Device
                     node.Text = searchBar.Placeholder ?? name ?? "search";
                     node.Line = $"{node.Text}: {searchBar.Text}";
                     return;
-                case Switch switchView:
-                    node.Text = name ?? "switch";
-                    node.Line = $"{node.Text}: {(switchView.IsToggled ? "on" : "off")}";
-                    return;
                 case CheckBox checkBox:
                     node.Text = name ?? "checkbox";
                     node.Line = $"{node.Text}: {(checkBox.IsChecked ? "on" : "off")}";
                     return;
-                case Picker picker:
-                    node.Text = picker.Title ?? name ?? "picker";
-                    var selected = picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : string.Empty;
-                    node.Line = $"{node.Text}: {selected}";
-                    return;
                 case Image image:
                     var source = ImageName(image.Source);
                     node.Line = source == null ? null : "image: " + source;
-                    return;
-                case Slider slider:
-                    node.Line = string.Format(CultureInfo.InvariantCulture, "{0}: {1:0.##} of {2:0.##}", name ?? "slider", slider.Value, slider.Maximum);
                     return;
                 case ProgressBar progressBar:
                     node.Line = string.Format(CultureInfo.InvariantCulture, "progress: {0:0}%", progressBar.Progress * 100);
@@ -426,9 +392,6 @@ namespace TalveVio.Device
                 case TabHostView tabHost:
                     ShowTabHost(tabHost, indent, layer, entry);
                     return;
-                case ListView listView:
-                    ShowListView(listView, indent, layer, entry);
-                    return;
                 case ItemsView itemsView:
                     ShowItems(itemsView, indent, layer, entry);
                     return;
@@ -445,16 +408,6 @@ namespace TalveVio.Device
             var text = spans != null ? string.Concat(spans.Select(x => Transform(x.Text, x.TextTransform))) : label.Text;
             node.Text = this.icons.Show(Transform(text, label.TextTransform));
             node.Line = node.Text;
-            if (spans == null)
-            {
-                return;
-            }
-            foreach (var span in spans.Where(x => x.GestureRecognizers.OfType<TapGestureRecognizer>().Any()))
-            {
-                var spanNode = Add(label, node.Layer, node.Entry, node.Indent);
-                spanNode.Text = this.icons.Show(span.Text);
-                spanNode.Span = span;
-            }
         }
 
         private string TextIn(View view)
@@ -528,29 +481,10 @@ namespace TalveVio.Device
                 ShowExtra(itemsView, "header", structured.Header, structured.HeaderTemplate, indent, layer, entry);
             }
             var shown = false;
-            if (itemsView is GroupableItemsView groupable && groupable.IsGrouped)
+            foreach (var item in Items(itemsView.ItemsSource))
             {
-                var groupIndex = 0;
-                foreach (var group in Items(itemsView.ItemsSource))
-                {
-                    ShowExtra(itemsView, "group", group, groupable.GroupHeaderTemplate, indent, layer, entry);
-                    var index = 0;
-                    foreach (var item in Items(group as IEnumerable))
-                    {
-                        ShowItem(itemsView, item, index++, groupIndex, itemsView.ItemTemplate, indent, layer);
-                        shown = true;
-                    }
-                    groupIndex++;
-                }
-            }
-            else
-            {
-                var index = 0;
-                foreach (var item in Items(itemsView.ItemsSource))
-                {
-                    ShowItem(itemsView, item, index++, -1, itemsView.ItemTemplate, indent, layer);
-                    shown = true;
-                }
+                ShowItem(itemsView, item, itemsView.ItemTemplate, indent, layer);
+                shown = true;
             }
             if (!shown)
             {
@@ -562,7 +496,7 @@ namespace TalveVio.Device
             }
         }
 
-        /// <summary>A header, footer, group header or empty view: a view, an object through a template, or text.</summary>
+        /// <summary>A header, footer or empty view: a view, an object through a template, or text.</summary>
         private void ShowExtra(ItemsView itemsView, string role, object value, DataTemplate template, int indent, ScreenLayer layer, ListEntry entry)
         {
             if (value is View view)
@@ -589,10 +523,10 @@ namespace TalveVio.Device
             }
         }
 
-        private void ShowItem(Element owner, object item, int index, int groupIndex, DataTemplate template, int indent, ScreenLayer layer)
+        private void ShowItem(Element owner, object item, DataTemplate template, int indent, ScreenLayer layer)
         {
             var view = this.itemViews.Get(owner, item, item, template, template);
-            var listEntry = new ListEntry(this.entries.Count + 1, owner, item, index, groupIndex, view, layer);
+            var listEntry = new ListEntry(this.entries.Count + 1, owner, item, view, layer);
             this.entries.Add(listEntry);
             var first = this.nodes.Count;
             if (view == null)
@@ -638,62 +572,6 @@ namespace TalveVio.Device
             }
         }
 
-        private void ShowListView(ListView listView, int indent, ScreenLayer layer, ListEntry entry)
-        {
-            var cells = ((ITemplatedItemsView<Cell>)listView).TemplatedItems;
-            if (listView.IsGroupingEnabled)
-            {
-                for (var groupIndex = 0; groupIndex < cells.Count; groupIndex++)
-                {
-                    var group = cells.GetGroup(groupIndex);
-                    ShowCell(group.HeaderContent, indent, layer, entry);
-                    for (var index = 0; index < group.Count; index++)
-                    {
-                        ShowListCell(listView, group[index], index, groupIndex, indent, layer);
-                    }
-                }
-                return;
-            }
-            for (var index = 0; index < cells.Count; index++)
-            {
-                ShowListCell(listView, cells[index], index, -1, indent, layer);
-            }
-        }
-
-        private void ShowListCell(ListView listView, Cell cell, int index, int groupIndex, int indent, ScreenLayer layer)
-        {
-            var listEntry = new ListEntry(this.entries.Count + 1, listView, cell.BindingContext, index, groupIndex, cell, layer);
-            this.entries.Add(listEntry);
-            var first = this.nodes.Count;
-            ShowCell(cell, indent + 1, layer, listEntry);
-            Number(first, listEntry, indent);
-        }
-
-        private void ShowCell(Cell cell, int indent, ScreenLayer layer, ListEntry entry)
-        {
-            switch (cell)
-            {
-                case null:
-                    return;
-                case ViewCell viewCell:
-                    LayOutItem(viewCell.Parent as View, viewCell.View);
-                    Walk(viewCell.View, indent, layer, entry);
-                    return;
-                case TextCell textCell:
-                    var node = Add(cell, layer, entry, indent);
-                    node.Text = this.icons.Show(textCell.Text);
-                    node.Line = node.Text;
-                    if (!string.IsNullOrWhiteSpace(textCell.Detail))
-                    {
-                        Add(cell, layer, entry, indent).Line = this.icons.Show(textCell.Detail);
-                    }
-                    return;
-                default:
-                    Add(cell, layer, entry, indent).Line = cell.GetType().Name;
-                    return;
-            }
-        }
-
         private void ShowBindableItems(Layout layout, int indent, ScreenLayer layer, ListEntry entry)
         {
             if (!Items(BindableLayout.GetItemsSource(layout)).Any())
@@ -701,42 +579,18 @@ namespace TalveVio.Device
                 WalkChildren(layout, indent, layer, entry);
                 return;
             }
-            var index = 0;
             foreach (var child in ((IElementController)layout).LogicalChildren.ToList())
             {
                 if (child is VisualElement visual && !visual.IsVisible)
                 {
-                    index++;
                     continue;
                 }
-                var listEntry = new ListEntry(this.entries.Count + 1, layout, child.BindingContext, index++, -1, child, layer);
+                var listEntry = new ListEntry(this.entries.Count + 1, layout, child.BindingContext, child, layer);
                 this.entries.Add(listEntry);
                 var first = this.nodes.Count;
                 Walk(child, indent + 1, layer, listEntry);
                 Number(first, listEntry, indent);
             }
-        }
-
-        private bool ShowPicker()
-        {
-            var picker = OpenPicker;
-            if (picker == null || !this.nodes.Any(x => x.Element == picker && x.Layer.TakesTaps))
-            {
-                return false;
-            }
-            var layer = AddLayer(LayerKind.Picker, picker);
-            AddLine(layer, $"-- choose: {picker.Title ?? Name(picker) ?? "picker"} (pick N) --");
-            for (var i = 0; i < picker.Items.Count; i++)
-            {
-                var node = Add(picker, layer, null, 0);
-                node.Prefix = $"{i + 1}. ";
-                node.Line = this.icons.Show(picker.Items[i]) ?? string.Empty;
-                if (i == picker.SelectedIndex)
-                {
-                    node.Line += " *";
-                }
-            }
-            return true;
         }
 
         private void ShowUserDialogs()

@@ -1,9 +1,9 @@
 // The stand-in for the phone's renderer and touch screen: does what a user's touch does on what
-// the screen shows - taps buttons, tabs, toolbar items, switches, pickers and views with a tap
-// gesture, types into entries, picks list items, scrolls lists to their end, swipes and taps in the
-// reader's web view (as its page script calls the app back), presses back, answers dialogs, comes
-// back to the app with a link and switches the network off and on - as the Android renderers and
-// system pass those touches to Xamarin.Forms. It runs on the UI thread; each method returns an
+// the screen shows - taps buttons, tabs, check boxes, radio buttons and views with a tap gesture,
+// types into entries, picks list items, scrolls lists to their end, swipes and taps in the reader's
+// web view (as its page script calls the app back), presses back, answers dialogs, comes back to
+// the app with a link and switches the network off and on - as the Android renderers and system
+// pass those touches to Xamarin.Forms. It runs on the UI thread; each method returns an
 // error line, or null when the touch landed.
 using System;
 using System.Collections.Generic;
@@ -90,17 +90,6 @@ namespace TalveVio.Device
             }
             var screen = this.reader.Read();
             var layer = screen.TouchLayer;
-            if (layer?.Kind == LayerKind.Picker)
-            {
-                var picker = (Picker)layer.Source;
-                if (number < 1 || number > picker.Items.Count)
-                {
-                    return $"! the picker has choices 1 to {picker.Items.Count}";
-                }
-                this.reader.OpenPicker = null;
-                picker.SelectedIndex = number - 1;
-                return null;
-            }
             var blocked = Blocked(layer);
             if (blocked != null)
             {
@@ -197,15 +186,10 @@ namespace TalveVio.Device
             }
         }
 
-        /// <summary>The back button: closes an open picker or the app in front, else goes to the activity.</summary>
+        /// <summary>The back button: closes the app in front, else goes to the activity.</summary>
         public string Back()
         {
             var layer = this.reader.Read().TouchLayer;
-            if (layer?.Kind == LayerKind.Picker)
-            {
-                this.reader.OpenPicker = null;
-                return null;
-            }
             if (this.otherApps.Back())
             {
                 return null;
@@ -245,8 +229,6 @@ namespace TalveVio.Device
                     return "! an alert is open: answer it (answer BUTTON)";
                 case LayerKind.Loading:
                     return "! the app is busy (loading)";
-                case LayerKind.Picker:
-                    return "! a picker is open: pick N, or back";
                 case LayerKind.OtherApp:
                     return "! another app is in front: back returns to the app";
                 default:
@@ -358,33 +340,18 @@ namespace TalveVio.Device
         {
             var element = node.Element;
             var name = node.Text ?? element.StyleId ?? element.AutomationId;
-            if (node.Span != null)
-            {
-                var spanTap = TapOf(node.Span.GestureRecognizers);
-                return () =>
-                {
-                    spanTap.SendTapped((View)element);
-                    return null;
-                };
-            }
             switch (element)
             {
-                case ToolbarItem item:
-                    return () => item.IsEnabled ? Done(() => ((IMenuItemController)item).Activate()) : Disabled(name);
                 case Page page when page.Parent is TabbedPage tabbedPage:
                     return () => Done(() => tabbedPage.CurrentPage = page);
                 case Button button:
                     return () => button.IsEnabled ? Done(() => Press(button.SendPressed, button.SendReleased, button.SendClicked)) : Disabled(name);
                 case ImageButton imageButton:
                     return () => imageButton.IsEnabled ? Done(() => Press(imageButton.SendPressed, imageButton.SendReleased, imageButton.SendClicked)) : Disabled(name);
-                case Switch switchView:
-                    return () => switchView.IsEnabled ? Done(() => switchView.IsToggled = !switchView.IsToggled) : Disabled(name);
                 case CheckBox checkBox:
                     return () => checkBox.IsEnabled ? Done(() => checkBox.IsChecked = !checkBox.IsChecked) : Disabled(name);
                 case RadioButton radioButton:
                     return () => radioButton.IsEnabled ? Done(() => radioButton.IsChecked = true) : Disabled(name);
-                case Picker picker:
-                    return () => picker.IsEnabled ? Done(() => this.reader.OpenPicker = picker) : Disabled(name);
                 case SearchBar searchBar:
                     // The search key: the keyboard's search button in the bar.
                     return () => Done(((ISearchBarController)searchBar).OnSearchButtonPressed);
@@ -426,28 +393,8 @@ namespace TalveVio.Device
                 case SfListView listView:
                     listView.SimulateTap(entry.Item);
                     return null;
-                case ListView listView when entry.View is Cell cell:
-                    if (entry.GroupIndex >= 0)
-                    {
-                        listView.NotifyRowTapped(entry.GroupIndex, entry.Index, cell);
-                    }
-                    else
-                    {
-                        listView.NotifyRowTapped(entry.Index, cell);
-                    }
-                    return null;
                 case SelectableItemsView selectable when selectable.SelectionMode == SelectionMode.Single:
                     selectable.SelectedItem = entry.Item;
-                    return null;
-                case SelectableItemsView selectable when selectable.SelectionMode == SelectionMode.Multiple:
-                    if (selectable.SelectedItems.Contains(entry.Item))
-                    {
-                        selectable.SelectedItems.Remove(entry.Item);
-                    }
-                    else
-                    {
-                        selectable.SelectedItems.Add(entry.Item);
-                    }
                     return null;
             }
             var shown = entry.View is ViewCell viewCell ? viewCell.View : entry.View as View;

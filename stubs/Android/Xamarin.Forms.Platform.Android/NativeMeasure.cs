@@ -22,14 +22,9 @@ namespace Xamarin.Forms.Platform.Android
                 case Editor editor:
                     return Fixed(Math.Max(InputHeight * 2, Text(editor.Text, editor.FontSize, widthConstraint, 0, 0).Request.Height), widthConstraint);
                 case InputView _:
-                case Picker _:
                     return Fixed(InputHeight, widthConstraint);
-                case Switch _:
-                    return new SizeRequest(new Size(52, 32));
                 case CheckBox _:
                     return new SizeRequest(new Size(32, 32));
-                case Slider _:
-                    return Fixed(32, widthConstraint);
                 case ProgressBar _:
                     return Fixed(4, widthConstraint);
                 case ActivityIndicator _:
