@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using MediaManager;
 using MediaManager.Player;
-using Prism.Commands;
 using Prism.Navigation;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
@@ -28,11 +27,17 @@ namespace TalveVio.Mobile.ViewModels
         private readonly IMediaManager mediaManager = CrossMediaManager.Current;
         private readonly IReadingProgressService readingProgressService;
         private readonly ISettingService settingService;
+        private ICommand changeSpeedCommand;
         private BookShelfItem currentAudioBook;
         private AudioBookChapter currentChapter;
         private bool isBufferingAudio;
         private bool isPlayingAudio;
         private DateTime lastSaved = DateTime.MinValue;
+        private ICommand playPauseCommand;
+        private ICommand seekBackwardCommand;
+        private ICommand seekForwardCommand;
+        private ICommand toggleChaptersCommand;
+        private ICommand toggleSpeedCommand;
 
         public AudioBookPlayerViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
             IAudioBookLoaderService audioBookLoaderService, ILocalCacheService localCacheService, IEBookShelfRepositoryService ebookShelfRepoService,
@@ -45,22 +50,13 @@ namespace TalveVio.Mobile.ViewModels
             this.ebookShelfRepoService = ebookShelfRepoService;
             this.readingProgressService = readingProgressService;
             this.settingService = settingService;
-
-            PlayPauseCommand = new DelegateCommand(async () => await mediaManager.PlayPause());
-            SeekForwardCommand = new DelegateCommand(async () => await mediaManager.SeekTo(mediaManager.Position + TimeSpan.FromSeconds(30)));
-            SeekBackwardCommand = new DelegateCommand(async () => await mediaManager.SeekTo(mediaManager.Position > TimeSpan.FromSeconds(30) ? mediaManager.Position - TimeSpan.FromSeconds(30) : TimeSpan.Zero));
-            // "true" lets the view toggle a panel by its own height, as the view also closes panels
-            // by itself (Close button, the other panel opening, leaving the page).
-            ToggleChaptersCommand = new DelegateCommand(() => MessagingCenter.Send<ViewModelBase, bool>(this, MessengerKeys.ToggleChapterDisplayPanel, true));
-            ToggleSpeedCommand = new DelegateCommand(() => MessagingCenter.Send<ViewModelBase, bool>(this, MessengerKeys.ToggleNarrationSpeedPanel, true));
-            ChangeSpeedCommand = new DelegateCommand<string>(speed =>
-            {
-                mediaManager.Speed = settingService.AudioBookNarrationSpeed = float.Parse(speed, System.Globalization.CultureInfo.InvariantCulture);
-                RaisePropertyChanged(nameof(NarrationSpeed));
-            });
         }
 
-        public ICommand ChangeSpeedCommand { get; }
+        public ICommand ChangeSpeedCommand => changeSpeedCommand ?? (changeSpeedCommand = new Command<string>(speed =>
+        {
+            mediaManager.Speed = settingService.AudioBookNarrationSpeed = float.Parse(speed, System.Globalization.CultureInfo.InvariantCulture);
+            RaisePropertyChanged(nameof(NarrationSpeed));
+        }));
 
         public ObservableCollection<AudioBookChapter> Chapters { get; } = new ObservableCollection<AudioBookChapter>();
 
@@ -99,15 +95,21 @@ namespace TalveVio.Mobile.ViewModels
 
         public float NarrationSpeed => settingService.AudioBookNarrationSpeed;
 
-        public ICommand PlayPauseCommand { get; }
+        public ICommand PlayPauseCommand => playPauseCommand ?? (playPauseCommand = new Command(async () => await mediaManager.PlayPause()));
 
-        public ICommand SeekBackwardCommand { get; }
+        public ICommand SeekBackwardCommand => seekBackwardCommand ??
+            (seekBackwardCommand = new Command(async () => await mediaManager.SeekTo(mediaManager.Position > TimeSpan.FromSeconds(30) ? mediaManager.Position - TimeSpan.FromSeconds(30) : TimeSpan.Zero)));
 
-        public ICommand SeekForwardCommand { get; }
+        public ICommand SeekForwardCommand => seekForwardCommand ??
+            (seekForwardCommand = new Command(async () => await mediaManager.SeekTo(mediaManager.Position + TimeSpan.FromSeconds(30))));
 
-        public ICommand ToggleChaptersCommand { get; }
+        // "true" lets the view toggle a panel by its own height, as the view also closes panels
+        // by itself (Close button, the other panel opening, leaving the page).
+        public ICommand ToggleChaptersCommand => toggleChaptersCommand ??
+            (toggleChaptersCommand = new Command(() => MessagingCenter.Send<ViewModelBase, bool>(this, MessengerKeys.ToggleChapterDisplayPanel, true)));
 
-        public ICommand ToggleSpeedCommand { get; }
+        public ICommand ToggleSpeedCommand => toggleSpeedCommand ??
+            (toggleSpeedCommand = new Command(() => MessagingCenter.Send<ViewModelBase, bool>(this, MessengerKeys.ToggleNarrationSpeedPanel, true)));
 
         public async void OnNavigatedFrom(INavigationParameters parameters)
         {

@@ -4,11 +4,11 @@ using System.Windows.Input;
 using MediaManager;
 using MediaManager.Player;
 using Prism.AppModel;
-using Prism.Commands;
 using Prism.Navigation;
 using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
+using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels
 {
@@ -25,6 +25,7 @@ namespace TalveVio.Mobile.ViewModels
         private bool isBufferingAudioSample;
         private bool isPlayingAudioSample;
         private bool isSampleLoaded;
+        private ICommand playAudioBookCommand;
 
         public AudioSamplePlayerViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
             IEbookStreamService ebookStreamService)
@@ -32,8 +33,6 @@ namespace TalveVio.Mobile.ViewModels
         {
             this.crashReportingService = crashReportingService;
             this.ebookStreamService = ebookStreamService;
-
-            PlayAudioBookCommand = new DelegateCommand(async () => await PlayPauseAsync());
         }
 
         public BookStoreItemViewModel CurrentAudiobook
@@ -54,7 +53,7 @@ namespace TalveVio.Mobile.ViewModels
             set => SetProperty(ref isPlayingAudioSample, value);
         }
 
-        public ICommand PlayAudioBookCommand { get; }
+        public ICommand PlayAudioBookCommand => playAudioBookCommand ?? (playAudioBookCommand = new Command(async () => await PlayPauseAsync()));
 
         public void OnAppearing()
         {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using MediaManager;
 using MediaManager.Player;
-using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services.Dialogs;
 using TalveVio.Mobile.Models;
@@ -32,13 +31,21 @@ namespace TalveVio.Mobile.ViewModels
         private readonly IMediaManager mediaManager = CrossMediaManager.Current;
         private readonly INavigationService navigationService;
         private readonly ISettingService settingService;
+        private ICommand addToShelfCommand;
         private bool agreeToTermsOfSale;
+        private ICommand closePaymentOptionsCommand;
         private BookStoreItemViewModel currentEbook;
+        private ICommand gotoLinkCommand;
         private bool isBufferingAudioSample;
         private bool isPlayingAudioSample;
         private bool isPurchaseOngoing;
+        private ICommand openAuthorProfileCommand;
+        private ICommand payWithCreditCardCommand;
+        private ICommand payWithTeleBirrCommand;
+        private ICommand sampleEbookCommand;
         private bool showAddToShelf;
         private bool showBuyButton;
+        private ICommand togglePaymentWindowCommand;
 
         public BookDetailViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
             IAuthenticationService authService, IBookShelfService bookShelfService, ICheckoutService checkoutService,
@@ -53,18 +60,9 @@ namespace TalveVio.Mobile.ViewModels
             this.afroBirrCheckoutService = afroBirrCheckoutService;
             this.dialogService = dialogService;
             this.settingService = settingService;
-
-            AddToShelfCommand = new DelegateCommand(async () => await AddToShelfAsync());
-            SampleEbookCommand = new DelegateCommand(async () => await OpenSampleAsync());
-            TogglePaymentWindowCommand = new DelegateCommand(async () => await TogglePaymentWindowAsync());
-            ClosePaymentOptionsCommand = new DelegateCommand(() => MessagingCenter.Send<ViewModelBase, string>(this, MessengerKeys.TogglePaymentPanel, PaymentCurrency));
-            PayWithCreditCardCommand = new DelegateCommand(async () => await PayAsync("USD"));
-            PayWithTeleBirrCommand = new DelegateCommand(async () => await PayAsync("ETB"));
-            GotoLinkCommand = new DelegateCommand<string>(async link => await Launcher.OpenAsync(new Uri(link ?? settingService.TermsOfServiceUrl)));
-            OpenAuthorProfileCommand = new DelegateCommand<PersonViewModel>(async author => await OpenAuthorProfileAsync(author));
         }
 
-        public ICommand AddToShelfCommand { get; }
+        public ICommand AddToShelfCommand => addToShelfCommand ?? (addToShelfCommand = new Command(async () => await AddToShelfAsync()));
 
         public bool AgreeToTermsOfSale
         {
@@ -72,7 +70,8 @@ namespace TalveVio.Mobile.ViewModels
             set => SetProperty(ref agreeToTermsOfSale, value);
         }
 
-        public ICommand ClosePaymentOptionsCommand { get; }
+        public ICommand ClosePaymentOptionsCommand => closePaymentOptionsCommand ??
+            (closePaymentOptionsCommand = new Command(() => MessagingCenter.Send<ViewModelBase, string>(this, MessengerKeys.TogglePaymentPanel, PaymentCurrency)));
 
         public BookStoreItemViewModel CurrentEbook
         {
@@ -80,7 +79,8 @@ namespace TalveVio.Mobile.ViewModels
             set => SetProperty(ref currentEbook, value);
         }
 
-        public ICommand GotoLinkCommand { get; }
+        public ICommand GotoLinkCommand => gotoLinkCommand ??
+            (gotoLinkCommand = new Command<string>(async link => await Launcher.OpenAsync(new Uri(link ?? settingService.TermsOfServiceUrl))));
 
         public bool IsBufferingAudioSample
         {
@@ -100,13 +100,14 @@ namespace TalveVio.Mobile.ViewModels
             set => SetProperty(ref isPurchaseOngoing, value);
         }
 
-        public ICommand OpenAuthorProfileCommand { get; }
+        public ICommand OpenAuthorProfileCommand => openAuthorProfileCommand ??
+            (openAuthorProfileCommand = new Command<PersonViewModel>(async author => await OpenAuthorProfileAsync(author)));
 
-        public ICommand PayWithCreditCardCommand { get; }
+        public ICommand PayWithCreditCardCommand => payWithCreditCardCommand ?? (payWithCreditCardCommand = new Command(async () => await PayAsync("USD")));
 
-        public ICommand PayWithTeleBirrCommand { get; }
+        public ICommand PayWithTeleBirrCommand => payWithTeleBirrCommand ?? (payWithTeleBirrCommand = new Command(async () => await PayAsync("ETB")));
 
-        public ICommand SampleEbookCommand { get; }
+        public ICommand SampleEbookCommand => sampleEbookCommand ?? (sampleEbookCommand = new Command(async () => await OpenSampleAsync()));
 
         public bool ShowAddToShelf
         {
@@ -122,7 +123,8 @@ namespace TalveVio.Mobile.ViewModels
 
         public string TaxDisplay => CurrentEbook?.Price == null ? string.Empty : $"{CurrentEbook.Price.Tax:0.00} {CurrentEbook.Price.CurrencyType}";
 
-        public ICommand TogglePaymentWindowCommand { get; }
+        public ICommand TogglePaymentWindowCommand => togglePaymentWindowCommand ??
+            (togglePaymentWindowCommand = new Command(async () => await TogglePaymentWindowAsync()));
 
         public string TotalPrice => CurrentEbook?.Price == null ? string.Empty : $"{CurrentEbook.Price.Price + CurrentEbook.Price.Tax:0.00} {CurrentEbook.Price.CurrencyType}";
 

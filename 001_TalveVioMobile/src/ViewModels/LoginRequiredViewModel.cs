@@ -1,8 +1,8 @@
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Prism.Commands;
 using Prism.Navigation;
 using TalveVio.Mobile.Services;
+using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels
 {
@@ -14,17 +14,16 @@ namespace TalveVio.Mobile.ViewModels
     {
         private readonly ICrashReportingService crashReportingService;
         private readonly INavigationService navigationService;
+        private ICommand goToLoginCommand;
 
         public LoginRequiredViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService)
             : base(crashReportingService, analyticsService, navigationService)
         {
             this.crashReportingService = crashReportingService;
             this.navigationService = navigationService;
-
-            GoToLoginCommand = new DelegateCommand(async () => await GoToLoginAsync());
         }
 
-        public ICommand GoToLoginCommand { get; }
+        public ICommand GoToLoginCommand => goToLoginCommand ?? (goToLoginCommand = new Command(async () => await GoToLoginAsync()));
 
         private async Task GoToLoginAsync()
         {

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
-using Prism.Commands;
 using Prism.Navigation;
 using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.Services;
@@ -26,9 +25,21 @@ namespace TalveVio.Mobile.ViewModels
         private readonly INavigationService navigationService;
         private readonly ISettingService settingService;
         private readonly IUserDialogs userDialogs;
+        private ICommand contactUsCommand;
+        private ICommand deleteAccountCommand;
+        private ICommand deleteLocalCahceCommand;
+        private ICommand editProfileCommand;
+        private ICommand goToStoreCommand;
+        private ICommand gotoLinkCommand;
         private bool isLatestVersionInstalled = true;
         private bool isUserLoggedIn;
         private string localCacheSize;
+        private ICommand showAboutUsCommand;
+        private ICommand showHelpCommand;
+        private ICommand showPolicyCommand;
+        private ICommand showToSCommand;
+        private ICommand signInCommand;
+        private ICommand signOutCommand;
 
         public SettingViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
             IAuthenticationService authService, ILocalCacheService localCacheService, ISettingService settingService, IAppConfig appConfig, IUserDialogs userDialogs)
@@ -41,36 +52,26 @@ namespace TalveVio.Mobile.ViewModels
             this.settingService = settingService;
             this.appConfig = appConfig;
             this.userDialogs = userDialogs;
-
-            SignInCommand = new DelegateCommand(async () => await navigationService.NavigateAsync(nameof(NavigationPath.SignInView)));
-            EditProfileCommand = new DelegateCommand(async () => await navigationService.NavigateAsync(nameof(NavigationPath.UserProfileView)));
-            DeleteAccountCommand = new DelegateCommand(async () => await navigationService.NavigateAsync(nameof(NavigationPath.DeleteAccountView)));
-            SignOutCommand = new DelegateCommand(async () => await SignOutAsync());
-            DeleteLocalCahceCommand = new DelegateCommand(async () => await DeleteLocalCacheAsync());
-            ShowHelpCommand = new DelegateCommand(async () => await OpenLinkAsync(settingService.HelpPageUrl));
-            ShowAboutUsCommand = new DelegateCommand(async () => await OpenLinkAsync(GlobalSetting.AppAboutUsUri));
-            ShowToSCommand = new DelegateCommand(async () => await OpenLinkAsync(settingService.TermsOfServiceUrl));
-            ShowPolicyCommand = new DelegateCommand(async () => await OpenLinkAsync(GlobalSetting.AppPolicyUri));
-            ContactUsCommand = new DelegateCommand(async () => await OpenLinkAsync("mailto:" + settingService.GeneralContactUsEmail));
-            GoToStoreCommand = new DelegateCommand(async () => await Launcher.OpenAsync(AppUpdate.StorePage));
-            GotoLinkCommand = new DelegateCommand<string>(async link => await OpenLinkAsync(link));
         }
 
         public string ApplicationVersion => AppInfo.VersionString;
 
-        public ICommand ContactUsCommand { get; }
+        public ICommand ContactUsCommand => contactUsCommand ??
+            (contactUsCommand = new Command(async () => await OpenLinkAsync("mailto:" + settingService.GeneralContactUsEmail)));
 
         public string CopyrightText => AppResources.app_copyright_text;
 
-        public ICommand DeleteAccountCommand { get; }
+        public ICommand DeleteAccountCommand => deleteAccountCommand ??
+            (deleteAccountCommand = new Command(async () => await navigationService.NavigateAsync(nameof(NavigationPath.DeleteAccountView))));
 
-        public ICommand DeleteLocalCahceCommand { get; }
+        public ICommand DeleteLocalCahceCommand => deleteLocalCahceCommand ?? (deleteLocalCahceCommand = new Command(async () => await DeleteLocalCacheAsync()));
 
-        public ICommand EditProfileCommand { get; }
+        public ICommand EditProfileCommand => editProfileCommand ??
+            (editProfileCommand = new Command(async () => await navigationService.NavigateAsync(nameof(NavigationPath.UserProfileView))));
 
-        public ICommand GoToStoreCommand { get; }
+        public ICommand GoToStoreCommand => goToStoreCommand ?? (goToStoreCommand = new Command(async () => await Launcher.OpenAsync(AppUpdate.StorePage)));
 
-        public ICommand GotoLinkCommand { get; }
+        public ICommand GotoLinkCommand => gotoLinkCommand ?? (gotoLinkCommand = new Command<string>(async link => await OpenLinkAsync(link)));
 
         public bool IsLatestVersionInstalled
         {
@@ -90,17 +91,18 @@ namespace TalveVio.Mobile.ViewModels
             set => SetProperty(ref localCacheSize, value);
         }
 
-        public ICommand ShowAboutUsCommand { get; }
+        public ICommand ShowAboutUsCommand => showAboutUsCommand ?? (showAboutUsCommand = new Command(async () => await OpenLinkAsync(GlobalSetting.AppAboutUsUri)));
 
-        public ICommand ShowHelpCommand { get; }
+        public ICommand ShowHelpCommand => showHelpCommand ?? (showHelpCommand = new Command(async () => await OpenLinkAsync(settingService.HelpPageUrl)));
 
-        public ICommand ShowPolicyCommand { get; }
+        public ICommand ShowPolicyCommand => showPolicyCommand ?? (showPolicyCommand = new Command(async () => await OpenLinkAsync(GlobalSetting.AppPolicyUri)));
 
-        public ICommand ShowToSCommand { get; }
+        public ICommand ShowToSCommand => showToSCommand ?? (showToSCommand = new Command(async () => await OpenLinkAsync(settingService.TermsOfServiceUrl)));
 
-        public ICommand SignInCommand { get; }
+        public ICommand SignInCommand => signInCommand ??
+            (signInCommand = new Command(async () => await navigationService.NavigateAsync(nameof(NavigationPath.SignInView))));
 
-        public ICommand SignOutCommand { get; }
+        public ICommand SignOutCommand => signOutCommand ?? (signOutCommand = new Command(async () => await SignOutAsync()));
 
         public void OnNavigatedFrom(INavigationParameters parameters)
         {

@@ -1,10 +1,10 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Prism.Commands;
 using Prism.Navigation;
 using TalveVio.Mobile.Services;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels
 {
@@ -15,16 +15,15 @@ namespace TalveVio.Mobile.ViewModels
     public class UpdateNotifyerViewModel : ViewModelBase
     {
         private readonly ICrashReportingService crashReportingService;
+        private ICommand goToStoreCommand;
 
         public UpdateNotifyerViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService)
             : base(crashReportingService, analyticsService, navigationService)
         {
             this.crashReportingService = crashReportingService;
-
-            GoToStoreCommand = new DelegateCommand(async () => await GoToStoreAsync());
         }
 
-        public ICommand GoToStoreCommand { get; }
+        public ICommand GoToStoreCommand => goToStoreCommand ?? (goToStoreCommand = new Command(async () => await GoToStoreAsync()));
 
         private async Task GoToStoreAsync()
         {

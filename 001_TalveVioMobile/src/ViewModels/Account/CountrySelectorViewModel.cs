@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Prism.Commands;
 using Prism.Navigation;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
+using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels.Account
 {
@@ -18,7 +18,10 @@ namespace TalveVio.Mobile.ViewModels.Account
     {
         private readonly ICrashReportingService crashReportingService;
         private readonly INavigationService navigationService;
+        private ICommand closeCommand;
+        private ICommand searchForCountryCommand;
         private CountryModel selectedCountry;
+        private ICommand submitSelectionCommand;
         private IReadOnlyList<CountryModel> visibleCountries;
 
         public CountrySelectorViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService)
@@ -28,14 +31,11 @@ namespace TalveVio.Mobile.ViewModels.Account
             this.navigationService = navigationService;
 
             VisibleCountries = CountryList.All;
-            SearchForCountryCommand = new DelegateCommand<string>(SearchForCountry);
-            SubmitSelectionCommand = new DelegateCommand(async () => await SubmitSelectionAsync());
-            CloseCommand = new DelegateCommand(async () => await navigationService.GoBackAsync());
         }
 
-        public ICommand CloseCommand { get; }
+        public ICommand CloseCommand => closeCommand ?? (closeCommand = new Command(async () => await navigationService.GoBackAsync()));
 
-        public ICommand SearchForCountryCommand { get; }
+        public ICommand SearchForCountryCommand => searchForCountryCommand ?? (searchForCountryCommand = new Command<string>(SearchForCountry));
 
         public CountryModel SelectedCountry
         {
@@ -43,7 +43,7 @@ namespace TalveVio.Mobile.ViewModels.Account
             set => SetProperty(ref selectedCountry, value);
         }
 
-        public ICommand SubmitSelectionCommand { get; }
+        public ICommand SubmitSelectionCommand => submitSelectionCommand ?? (submitSelectionCommand = new Command(async () => await SubmitSelectionAsync()));
 
         public IReadOnlyList<CountryModel> VisibleCountries
         {

@@ -25,14 +25,17 @@ namespace TalveVio.Mobile.ViewModels.Account
         private readonly ICrashReportingService crashReportingService;
         private readonly INavigationService navigationService;
         private readonly IUserDialogs userDialogs;
+        private ICommand agreeAndContinueCommand;
         private string code;
         private bool confirmedBookPurchasedDataLoss;
         private bool confirmedNoAccountDataRecovery;
         private bool confirmedPermanentAccountDeletion;
+        private ICommand deleteAccountCommand;
         private string email;
         private bool isAgreed;
         private bool isCodeSent;
         private string phoneNumber;
+        private ICommand sendVerificationCodeCommand;
 
         public DeleteAccountViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
             IAccountService accountService, IAuthenticationService authService, IUserDialogs userDialogs)
@@ -43,17 +46,14 @@ namespace TalveVio.Mobile.ViewModels.Account
             this.accountService = accountService;
             this.authService = authService;
             this.userDialogs = userDialogs;
+        }
 
-            AgreeAndContinueCommand = new DelegateCommand(() => IsAgreed = true,
+        public ICommand AgreeAndContinueCommand => agreeAndContinueCommand ??
+            (agreeAndContinueCommand = new DelegateCommand(() => IsAgreed = true,
                 () => ConfirmedBookPurchasedDataLoss && ConfirmedNoAccountDataRecovery && ConfirmedPermanentAccountDeletion)
                 .ObservesProperty(() => ConfirmedBookPurchasedDataLoss)
                 .ObservesProperty(() => ConfirmedNoAccountDataRecovery)
-                .ObservesProperty(() => ConfirmedPermanentAccountDeletion);
-            SendVerificationCodeCommand = new DelegateCommand(async () => await SendVerificationCodeAsync());
-            DeleteAccountCommand = new DelegateCommand(async () => await DeleteAccountAsync());
-        }
-
-        public ICommand AgreeAndContinueCommand { get; }
+                .ObservesProperty(() => ConfirmedPermanentAccountDeletion));
 
         public string Code
         {
@@ -79,7 +79,7 @@ namespace TalveVio.Mobile.ViewModels.Account
             set => SetProperty(ref confirmedPermanentAccountDeletion, value);
         }
 
-        public ICommand DeleteAccountCommand { get; }
+        public ICommand DeleteAccountCommand => deleteAccountCommand ?? (deleteAccountCommand = new Command(async () => await DeleteAccountAsync()));
 
         public string Email
         {
@@ -105,7 +105,8 @@ namespace TalveVio.Mobile.ViewModels.Account
             set => SetProperty(ref phoneNumber, value);
         }
 
-        public ICommand SendVerificationCodeCommand { get; }
+        public ICommand SendVerificationCodeCommand => sendVerificationCodeCommand ??
+            (sendVerificationCodeCommand = new Command(async () => await SendVerificationCodeAsync()));
 
         /// <summary>
         /// The email when one is given, else the phone number.

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Prism.Commands;
 using Prism.Navigation;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
@@ -22,7 +21,11 @@ namespace TalveVio.Mobile.ViewModels.Account
         private readonly ICrashReportingService crashReportingService;
         private readonly INavigationService navigationService;
         private readonly ISettingService settingService;
+        private ICommand gotoLoginPageCommand;
+        private ICommand openCountrySelectorCommand;
         private CountryModel selectedCountry;
+        private ICommand skipCountrySelectCommand;
+        private ICommand submitMissingSettingsCommand;
 
         public RequiredSettingsViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
             ISettingService settingService, IAuthenticationService authService)
@@ -32,16 +35,13 @@ namespace TalveVio.Mobile.ViewModels.Account
             this.crashReportingService = crashReportingService;
             this.navigationService = navigationService;
             this.settingService = settingService;
-
-            OpenCountrySelectorCommand = new DelegateCommand(async () => await navigationService.NavigateAsync(nameof(NavigationPath.CountrySelector)));
-            SubmitMissingSettingsCommand = new DelegateCommand(async () => await SaveCurrencyAsync(SelectedCountry?.Code == EthiopiaCode ? "ETB" : "USD"));
-            SkipCountrySelectCommand = new DelegateCommand(async () => await SaveCurrencyAsync("USD"));
-            GotoLoginPageCommand = new DelegateCommand(async () => await navigationService.NavigateAsync(nameof(NavigationPath.SignInView)));
         }
 
-        public ICommand GotoLoginPageCommand { get; }
+        public ICommand GotoLoginPageCommand => gotoLoginPageCommand ??
+            (gotoLoginPageCommand = new Command(async () => await navigationService.NavigateAsync(nameof(NavigationPath.SignInView))));
 
-        public ICommand OpenCountrySelectorCommand { get; }
+        public ICommand OpenCountrySelectorCommand => openCountrySelectorCommand ??
+            (openCountrySelectorCommand = new Command(async () => await navigationService.NavigateAsync(nameof(NavigationPath.CountrySelector))));
 
         public CountryModel SelectedCountry
         {
@@ -49,9 +49,10 @@ namespace TalveVio.Mobile.ViewModels.Account
             set => SetProperty(ref selectedCountry, value);
         }
 
-        public ICommand SkipCountrySelectCommand { get; }
+        public ICommand SkipCountrySelectCommand => skipCountrySelectCommand ?? (skipCountrySelectCommand = new Command(async () => await SaveCurrencyAsync("USD")));
 
-        public ICommand SubmitMissingSettingsCommand { get; }
+        public ICommand SubmitMissingSettingsCommand => submitMissingSettingsCommand ??
+            (submitMissingSettingsCommand = new Command(async () => await SaveCurrencyAsync(SelectedCountry?.Code == EthiopiaCode ? "ETB" : "USD")));
 
         public void OnNavigatedFrom(INavigationParameters parameters)
         {

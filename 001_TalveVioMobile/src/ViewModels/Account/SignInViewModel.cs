@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
-using Prism.Commands;
 using Prism.Navigation;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Resx;
@@ -31,14 +30,23 @@ namespace TalveVio.Mobile.ViewModels.Account
         private readonly IUserDialogs userDialogs;
         private string confirmPassword;
         private string email;
+        private ICommand forgotPasswordCommand;
         private string fullName;
         private bool isPinSent;
         private bool isSignUpPinSent;
         private bool isSigningUp;
+        private ICommand loginCommand;
         private string password;
         private string phoneNumber;
         private string pin;
+        private ICommand resendEmailCommand;
+        private ICommand sendPinCommand;
+        private ICommand sendSignUpPinCommand;
+        private ICommand signUpCommand;
         private string signUpMessage;
+        private ICommand toggleSignUpCommand;
+        private ICommand verifyPinCommand;
+        private ICommand verifySignUpPinCommand;
 
         public SignInViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
             IAuthenticationService authService, IOtpLoginService otpLoginService, IForgotPasswordService forgotPasswordService, IUserDialogs userDialogs,
@@ -53,16 +61,6 @@ namespace TalveVio.Mobile.ViewModels.Account
             this.userDialogs = userDialogs;
             this.signUpService = signUpService;
             this.otpSignupService = otpSignupService;
-
-            LoginCommand = new DelegateCommand(async () => await SignInAsync(() => authService.LoginAsync(Email, Password), AppResources.login_form_failed));
-            SendPinCommand = new DelegateCommand(async () => await SendPinAsync());
-            VerifyPinCommand = new DelegateCommand(async () => await SignInAsync(() => otpLoginService.ConfirmLoginCodeAsync(PhoneNumber, Pin), AppResources.otp_login_failed_message));
-            ForgotPasswordCommand = new DelegateCommand(async () => await ResetPasswordAsync());
-            ToggleSignUpCommand = new DelegateCommand(() => IsSigningUp = !IsSigningUp);
-            SignUpCommand = new DelegateCommand(async () => await SignUpAsync());
-            ResendEmailCommand = new DelegateCommand(async () => await ResendEmailAsync());
-            SendSignUpPinCommand = new DelegateCommand(async () => await SendSignUpPinAsync());
-            VerifySignUpPinCommand = new DelegateCommand(async () => await SignInAsync(() => otpSignupService.ConfirmSignupCodeAsync(PhoneNumber, Pin), AppResources.otp_registration_failed_message));
         }
 
         public string ConfirmPassword
@@ -77,7 +75,7 @@ namespace TalveVio.Mobile.ViewModels.Account
             set => SetProperty(ref email, value);
         }
 
-        public ICommand ForgotPasswordCommand { get; }
+        public ICommand ForgotPasswordCommand => forgotPasswordCommand ?? (forgotPasswordCommand = new Command(async () => await ResetPasswordAsync()));
 
         public string FullName
         {
@@ -103,7 +101,8 @@ namespace TalveVio.Mobile.ViewModels.Account
             set => SetProperty(ref isSigningUp, value);
         }
 
-        public ICommand LoginCommand { get; }
+        public ICommand LoginCommand => loginCommand ??
+            (loginCommand = new Command(async () => await SignInAsync(() => authService.LoginAsync(Email, Password), AppResources.login_form_failed)));
 
         public string Password
         {
@@ -123,13 +122,13 @@ namespace TalveVio.Mobile.ViewModels.Account
             set => SetProperty(ref pin, value);
         }
 
-        public ICommand ResendEmailCommand { get; }
+        public ICommand ResendEmailCommand => resendEmailCommand ?? (resendEmailCommand = new Command(async () => await ResendEmailAsync()));
 
-        public ICommand SendPinCommand { get; }
+        public ICommand SendPinCommand => sendPinCommand ?? (sendPinCommand = new Command(async () => await SendPinAsync()));
 
-        public ICommand SendSignUpPinCommand { get; }
+        public ICommand SendSignUpPinCommand => sendSignUpPinCommand ?? (sendSignUpPinCommand = new Command(async () => await SendSignUpPinAsync()));
 
-        public ICommand SignUpCommand { get; }
+        public ICommand SignUpCommand => signUpCommand ?? (signUpCommand = new Command(async () => await SignUpAsync()));
 
         /// <summary>
         /// The success text of an email sign-up, with the email; null until one succeeds.
@@ -140,11 +139,13 @@ namespace TalveVio.Mobile.ViewModels.Account
             set => SetProperty(ref signUpMessage, value);
         }
 
-        public ICommand ToggleSignUpCommand { get; }
+        public ICommand ToggleSignUpCommand => toggleSignUpCommand ?? (toggleSignUpCommand = new Command(() => IsSigningUp = !IsSigningUp));
 
-        public ICommand VerifyPinCommand { get; }
+        public ICommand VerifyPinCommand => verifyPinCommand ??
+            (verifyPinCommand = new Command(async () => await SignInAsync(() => otpLoginService.ConfirmLoginCodeAsync(PhoneNumber, Pin), AppResources.otp_login_failed_message)));
 
-        public ICommand VerifySignUpPinCommand { get; }
+        public ICommand VerifySignUpPinCommand => verifySignUpPinCommand ??
+            (verifySignUpPinCommand = new Command(async () => await SignInAsync(() => otpSignupService.ConfirmSignupCodeAsync(PhoneNumber, Pin), AppResources.otp_registration_failed_message)));
 
         private async Task ResendEmailAsync()
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Prism.Commands;
 using Prism.Navigation;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Resx;
@@ -33,8 +32,11 @@ namespace TalveVio.Mobile.ViewModels.Account
         private bool isCurrencyUSDSelected;
         private bool isLanguageAmharicSelected;
         private bool isLanguageEnglishSelected;
+        private ICommand openCountrySelectorCommand;
         private UserProfile profile;
         private CountryModel selectedCountry;
+        private ICommand submitMissingSettingsCommand;
+        private ICommand validateUserFullNameCommand;
 
         public UserProfileViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService,
             IUserProfileService userProfileService, ISettingService settingService)
@@ -46,9 +48,6 @@ namespace TalveVio.Mobile.ViewModels.Account
             this.settingService = settingService;
 
             UserFullName = new ValidatableObject<string>(name => string.IsNullOrWhiteSpace(name) ? AppResources.su_form_name_required : null);
-            ValidateUserFullNameCommand = new DelegateCommand(() => UserFullName.Validate());
-            OpenCountrySelectorCommand = new DelegateCommand(async () => await navigationService.NavigateAsync(nameof(NavigationPath.CountrySelector)));
-            SubmitMissingSettingsCommand = new DelegateCommand(async () => await SaveProfileAsync());
         }
 
         public bool CanModifyCurrency
@@ -105,7 +104,8 @@ namespace TalveVio.Mobile.ViewModels.Account
             }
         }
 
-        public ICommand OpenCountrySelectorCommand { get; }
+        public ICommand OpenCountrySelectorCommand => openCountrySelectorCommand ??
+            (openCountrySelectorCommand = new Command(async () => await navigationService.NavigateAsync(nameof(NavigationPath.CountrySelector))));
 
         public CountryModel SelectedCountry
         {
@@ -113,11 +113,11 @@ namespace TalveVio.Mobile.ViewModels.Account
             set => SetProperty(ref selectedCountry, value);
         }
 
-        public ICommand SubmitMissingSettingsCommand { get; }
+        public ICommand SubmitMissingSettingsCommand => submitMissingSettingsCommand ?? (submitMissingSettingsCommand = new Command(async () => await SaveProfileAsync()));
 
         public ValidatableObject<string> UserFullName { get; }
 
-        public ICommand ValidateUserFullNameCommand { get; }
+        public ICommand ValidateUserFullNameCommand => validateUserFullNameCommand ?? (validateUserFullNameCommand = new Command(() => UserFullName.Validate()));
 
         public void OnNavigatedFrom(INavigationParameters parameters)
         {

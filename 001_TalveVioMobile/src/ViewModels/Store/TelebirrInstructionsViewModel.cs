@@ -1,9 +1,9 @@
 using System;
 using System.Windows.Input;
-using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services.Dialogs;
 using TalveVio.Mobile.Services;
+using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels.Store
 {
@@ -13,18 +13,21 @@ namespace TalveVio.Mobile.ViewModels.Store
     /// </summary>
     public class TelebirrInstructionsViewModel : ViewModelBase, IDialogAware
     {
+        private ICommand cancelTeleBirrPayCommand;
+        private ICommand closeInstructionsCommand;
+
         public TelebirrInstructionsViewModel(ICrashReportingService crashReportingService, IAnalyticsService analyticsService, INavigationService navigationService)
             : base(crashReportingService, analyticsService, navigationService)
         {
-            CancelTeleBirrPayCommand = new DelegateCommand(() => RequestClose?.Invoke(new DialogParameters { { "pay", false } }));
-            CloseInstructionsCommand = new DelegateCommand(() => RequestClose?.Invoke(new DialogParameters { { "pay", true } }));
         }
 
         public event Action<IDialogParameters> RequestClose;
 
-        public ICommand CancelTeleBirrPayCommand { get; }
+        public ICommand CancelTeleBirrPayCommand => cancelTeleBirrPayCommand ??
+            (cancelTeleBirrPayCommand = new Command(() => RequestClose?.Invoke(new DialogParameters { { "pay", false } })));
 
-        public ICommand CloseInstructionsCommand { get; }
+        public ICommand CloseInstructionsCommand => closeInstructionsCommand ??
+            (closeInstructionsCommand = new Command(() => RequestClose?.Invoke(new DialogParameters { { "pay", true } })));
 
         public bool CanCloseDialog()
         {
