@@ -1,6 +1,6 @@
+using Syncfusion.ListView.XForms;
 using System;
 using System.Globalization;
-using Syncfusion.ListView.XForms;
 
 namespace TalveVio.Mobile.Converters
 {

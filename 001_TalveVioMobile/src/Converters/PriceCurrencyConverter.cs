@@ -1,6 +1,6 @@
+using TalveVio.Mobile.Models;
 using System;
 using System.Globalization;
-using TalveVio.Mobile.Models;
 using Xamarin.Forms;
 
 namespace TalveVio.Mobile.Converters

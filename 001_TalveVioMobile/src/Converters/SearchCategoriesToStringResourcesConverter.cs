@@ -1,7 +1,7 @@
+using TalveVio.Mobile.Resx;
 using System;
 using System.Globalization;
 using System.Linq;
-using TalveVio.Mobile.Resx;
 using Xamarin.Forms;
 
 namespace TalveVio.Mobile.Converters

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using TalveVio.Mobile.Models;
 using Newtonsoft.Json;
 using SQLite;
-using TalveVio.Mobile.Models;
 
 namespace TalveVio.Mobile.Services
 {

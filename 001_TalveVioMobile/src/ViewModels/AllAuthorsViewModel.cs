@@ -1,11 +1,11 @@
+using TalveVio.Mobile.Services;
+using TalveVio.Mobile.Services.Remote;
+using Prism.Navigation;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using Prism.Navigation;
-using TalveVio.Mobile.Services;
-using TalveVio.Mobile.Services.Remote;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,6 +1,6 @@
+using TalveVio.Mobile.Services.Remote.Setting;
 using System;
 using System.Threading.Tasks;
-using TalveVio.Mobile.Services.Remote.Setting;
 using Xamarin.Essentials;
 
 namespace TalveVio.Mobile.ViewModels

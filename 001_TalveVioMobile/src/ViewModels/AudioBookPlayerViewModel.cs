@@ -1,15 +1,15 @@
+using TalveVio.Mobile.Models;
+using TalveVio.Mobile.Services;
+using TalveVio.Mobile.Services.Remote;
+using MediaManager;
+using MediaManager.Player;
+using Prism.Navigation;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using MediaManager;
-using MediaManager.Player;
-using Prism.Navigation;
-using TalveVio.Mobile.Models;
-using TalveVio.Mobile.Services;
-using TalveVio.Mobile.Services.Remote;
 using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels

@@ -1,13 +1,13 @@
-using System;
-using System.Threading.Tasks;
-using System.Windows.Input;
+using TalveVio.Mobile.Resx;
+using TalveVio.Mobile.Services;
+using TalveVio.Mobile.Services.Remote;
 using MediaManager;
 using MediaManager.Player;
 using Prism.AppModel;
 using Prism.Navigation;
-using TalveVio.Mobile.Resx;
-using TalveVio.Mobile.Services;
-using TalveVio.Mobile.Services.Remote;
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels

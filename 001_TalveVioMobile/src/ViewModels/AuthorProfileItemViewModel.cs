@@ -1,7 +1,7 @@
-using System.Collections.Generic;
-using System.Linq;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace TalveVio.Mobile.ViewModels
 {

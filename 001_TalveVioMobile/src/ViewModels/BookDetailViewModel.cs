@@ -1,15 +1,15 @@
-using System;
-using System.Threading.Tasks;
-using System.Windows.Input;
-using MediaManager;
-using MediaManager.Player;
-using Prism.Navigation;
-using Prism.Services.Dialogs;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.Services.Remote.Payment;
+using MediaManager;
+using MediaManager.Player;
+using Prism.Navigation;
+using Prism.Services.Dialogs;
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -1,7 +1,7 @@
+using TalveVio.Mobile.Services;
+using Prism.Navigation;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Prism.Navigation;
-using TalveVio.Mobile.Services;
 using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels

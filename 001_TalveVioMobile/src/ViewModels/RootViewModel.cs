@@ -1,10 +1,10 @@
+using TalveVio.Mobile.Services;
+using TalveVio.Mobile.Services.Remote.Setting;
+using Prism.Commands;
+using Prism.Navigation;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Prism.Commands;
-using Prism.Navigation;
-using TalveVio.Mobile.Services;
-using TalveVio.Mobile.Services.Remote.Setting;
 
 namespace TalveVio.Mobile.ViewModels
 {

@@ -1,12 +1,12 @@
-using System;
-using System.Threading.Tasks;
-using System.Windows.Input;
-using Acr.UserDialogs;
-using Prism.Navigation;
 using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.Services.Remote.Setting;
+using Acr.UserDialogs;
+using Prism.Navigation;
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

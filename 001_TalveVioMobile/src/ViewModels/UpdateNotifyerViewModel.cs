@@ -1,8 +1,8 @@
+using TalveVio.Mobile.Services;
+using Prism.Navigation;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Prism.Navigation;
-using TalveVio.Mobile.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -1,7 +1,7 @@
+using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Prism.Mvvm;
 
 namespace TalveVio.Mobile.ViewModels
 {

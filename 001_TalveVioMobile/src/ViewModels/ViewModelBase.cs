@@ -1,11 +1,11 @@
-using System;
-using System.Threading.Tasks;
-using System.Windows.Input;
+using TalveVio.Mobile.Resx;
+using TalveVio.Mobile.Services;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
-using TalveVio.Mobile.Resx;
-using TalveVio.Mobile.Services;
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
 
 namespace TalveVio.Mobile.ViewModels
 {

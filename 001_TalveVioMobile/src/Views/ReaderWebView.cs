@@ -1,10 +1,10 @@
+using TalveVio.Mobile.Models;
+using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
-using TalveVio.Mobile.Models;
 using Xam.Plugin.WebView.Abstractions;
 using Xamarin.Forms;
 

@@ -1,11 +1,11 @@
+using TalveVio.Mobile.Models;
+using TalveVio.Mobile.Services;
+using Prism.Navigation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Prism.Navigation;
-using TalveVio.Mobile.Models;
-using TalveVio.Mobile.Services;
 using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels.Account

@@ -1,13 +1,13 @@
-using System;
-using System.Threading.Tasks;
-using System.Windows.Input;
-using Acr.UserDialogs;
-using Prism.Commands;
-using Prism.Navigation;
 using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.Services.Remote.Account;
+using Acr.UserDialogs;
+using Prism.Commands;
+using Prism.Navigation;
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -1,9 +1,9 @@
-using System.Threading.Tasks;
-using System.Windows.Input;
-using Prism.Navigation;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
+using Prism.Navigation;
+using System.Threading.Tasks;
+using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels.Account

@@ -1,12 +1,12 @@
-using System;
-using System.Threading.Tasks;
-using System.Windows.Input;
-using Prism.Navigation;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.Services.Remote.Account;
+using Prism.Navigation;
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels.Account

@@ -1,8 +1,8 @@
-using System;
-using System.Windows.Input;
+using TalveVio.Mobile.Services;
 using Prism.Commands;
 using Prism.Navigation;
-using TalveVio.Mobile.Services;
+using System;
+using System.Windows.Input;
 
 namespace TalveVio.Mobile.ViewModels.Popups
 {

@@ -1,5 +1,5 @@
-using Prism.Navigation;
 using TalveVio.Mobile.Services;
+using Prism.Navigation;
 using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels.Popups

@@ -1,12 +1,12 @@
+using TalveVio.Mobile.Models;
+using TalveVio.Mobile.Services;
+using TalveVio.Mobile.Services.Remote;
+using Prism.Navigation;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using Prism.Navigation;
-using TalveVio.Mobile.Models;
-using TalveVio.Mobile.Services;
-using TalveVio.Mobile.Services.Remote;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 

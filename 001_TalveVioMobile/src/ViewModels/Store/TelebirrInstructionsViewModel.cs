@@ -1,8 +1,8 @@
-using System;
-using System.Windows.Input;
+using TalveVio.Mobile.Services;
 using Prism.Navigation;
 using Prism.Services.Dialogs;
-using TalveVio.Mobile.Services;
+using System;
+using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace TalveVio.Mobile.ViewModels.Store
