@@ -9,7 +9,6 @@ namespace TalveVio.Mobile.Themes
         public Styles()
         {
             // Adds the XAML-defined styles; without this call none are available.
-            // Loads the XAML-defined resources, so it must run before any entry is read.
             InitializeComponent();
         }
     }

@@ -3,9 +3,6 @@
 namespace TalveVio.Mobile.Droid
 {
 	/// <summary>Helper type that provides static properties for accessing M# resources.</summary>
-	/// <summary>
-	///  Fake reference Resource Class for backward compatibility with Visual Studio 2013 and NuGet Packages.
-	/// </summary>
 	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
 	public partial class Resource
 	{
