@@ -13,19 +13,10 @@ namespace TalveVio.Mobile.Views
     /// <summary>
     /// The web view the readers show a book in, through the page layout.html. Calls to the page's
     /// functions wait in a queue until the page has loaded and then go out in order; the page's
-    /// calls back (named below) come out as this view's events, on the main thread.
+    /// calls back come out as this view's events, on the main thread.
     /// </summary>
     public class ReaderWebView : FormsWebView
     {
-        // The names of the callbacks the page's script calls with one string argument.
-        public const string ChapterRequestCallback = "chapterRequest";
-        public const string JSDebugCallback = "jsDebug";
-        public const string NextChapterRequestCallback = "nextChapterRequest";
-        public const string OpenQuickPanelRequestCallback = "openQuickPanelRequest";
-        public const string OpenUrlCallback = "openUrl";
-        public const string PageChangeCallback = "pageChange";
-        public const string PrevChapterRequestCallback = "prevChapterRequest";
-
         private readonly Queue<string> queuedCalls = new Queue<string>();
         private bool isPageLoaded;
         private bool isSending;
@@ -38,13 +29,14 @@ namespace TalveVio.Mobile.Views
                 _ = SendQueuedCallsAsync();
             });
 
-            AddLocalCallback(NextChapterRequestCallback, data => RunOnMainThread(() => OnNextChapterRequest?.Invoke(this, EventArgs.Empty)));
-            AddLocalCallback(PrevChapterRequestCallback, data => RunOnMainThread(() => OnPrevChapterRequest?.Invoke(this, EventArgs.Empty)));
-            AddLocalCallback(OpenQuickPanelRequestCallback, data => RunOnMainThread(() => OnOpenQuickPanelRequest?.Invoke(this, EventArgs.Empty)));
-            AddLocalCallback(PageChangeCallback, data => Raise<PageChange>(data, value => OnPageChange?.Invoke(this, value)));
-            AddLocalCallback(ChapterRequestCallback, data => Raise<ChapterRequest>(data, value => OnChapterRequest?.Invoke(this, value)));
-            AddLocalCallback(OpenUrlCallback, data => Raise<OpenUrl>(data, value => OnOpenUrl?.Invoke(this, value)));
-            AddLocalCallback(JSDebugCallback, data => RunOnMainThread(() => OnJSDebug?.Invoke(this, new JSDebug(data))));
+            // The callbacks the page's script calls with one string argument.
+            AddLocalCallback("nextChapterRequest", data => RunOnMainThread(() => OnNextChapterRequest?.Invoke(this, EventArgs.Empty)));
+            AddLocalCallback("prevChapterRequest", data => RunOnMainThread(() => OnPrevChapterRequest?.Invoke(this, EventArgs.Empty)));
+            AddLocalCallback("openQuickPanelRequest", data => RunOnMainThread(() => OnOpenQuickPanelRequest?.Invoke(this, EventArgs.Empty)));
+            AddLocalCallback("pageChange", data => Raise<PageChange>(data, value => OnPageChange?.Invoke(this, value)));
+            AddLocalCallback("chapterRequest", data => Raise<ChapterRequest>(data, value => OnChapterRequest?.Invoke(this, value)));
+            AddLocalCallback("openUrl", data => Raise<OpenUrl>(data, value => OnOpenUrl?.Invoke(this, value)));
+            AddLocalCallback("jsDebug", data => RunOnMainThread(() => OnJSDebug?.Invoke(this, new JSDebug(data))));
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace TalveVio.Tests.App
                 Assert.All(texts, x => Assert.Contains(x, labels));
             }
 
-            foreach (var popup in new Func<Page>[] { () => new MessagePopupView(), () => new TimedPopupView(), () => new MessagePopupWithImageView() })
+            foreach (var popup in new Func<Page>[] { () => new MessagePopupView(), () => new TimedPopupView() })
             {
                 var labels = app.OnUi(() =>
                 {

@@ -1,23 +1,9 @@
-using System.Collections.Generic;
-using System.Threading.Tasks;
-
 namespace TalveVio.Mobile.Services.EventMetrics
 {
     /// <summary>
-    /// Metrics travel as analytics events.
+    /// The metric logger ServiceRegistry registers; nothing in the app logs a metric yet.
     /// </summary>
     public class EventMetricLogger : IEventMetricLogger
     {
-        private readonly IAnalyticsService analyticsService;
-
-        public EventMetricLogger(IAnalyticsService analyticsService)
-        {
-            this.analyticsService = analyticsService;
-        }
-
-        public Task LogMetricAsync(string metricName, IDictionary<string, string> metricData = null)
-        {
-            return analyticsService.TrackEventAsync(metricName, metricData);
-        }
     }
 }
