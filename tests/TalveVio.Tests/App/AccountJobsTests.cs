@@ -1,7 +1,4 @@
-using System;
 using System.Threading.Tasks;
-using TalveVio.Mobile.Models;
-using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.ViewModels.Account;
@@ -25,15 +22,8 @@ namespace TalveVio.Tests.App
         [Fact]
         public async Task DeletedAccountIsSignedOutAndTheStoreStaysListed()
         {
-            var email = $"user-{Guid.NewGuid():N}@talvevio.test";
-            var settings = new SettingService();
-            Assert.Equal(SignUpResponse.Succeeded, await new SignUpService(settings, new WebRequestProvider(settings, () => null)).SignUpUserAsync("Test User", email, "Passw0rd-1"));
-            app.SignIn(email, "Passw0rd-1");
-            app.ShowHome();
-            var home = app.ViewModel<HomeViewModel>();
-            app.Execute(home.OpenSettingCommand);
-            app.WaitUntil(() => app.ViewModel<SettingViewModel>()?.IsUserLoggedIn == true, "the settings page");
-            app.Execute(app.ViewModel<SettingViewModel>().DeleteAccountCommand);
+            var email = await app.SignInNewUserAsync();
+            app.Execute(app.OpenSettings().DeleteAccountCommand);
             app.WaitUntil(() => app.ViewModel<DeleteAccountViewModel>() != null, "the deletion page");
             var deletion = app.ViewModel<DeleteAccountViewModel>();
             app.OnUi(() =>
@@ -51,9 +41,10 @@ namespace TalveVio.Tests.App
             app.OnUi(() => deletion.Code = code);
             app.Execute(deletion.DeleteAccountCommand);
 
-            app.WaitUntil(() => app.ViewModel<DeleteAccountViewModel>() == null && !home.IsUserLoggedIn, "the account is deleted");
-            app.ShowHome();
-            Assert.True(app.OnUi(() => app.ViewModel<HomeViewModel>().NewArrivalBooks.Count > 0));
+            app.WaitUntil(() => app.ViewModel<DeleteAccountViewModel>() == null && app.ViewModel<SettingViewModel>()?.IsUserLoggedIn == false, "the account is deleted");
+            Assert.False((await app.Resolve<IAuthenticationService>().LoginAsync(email, AppFixture.NewUserPassword)).Succeeded);
+            var home = app.ShowHome();
+            Assert.True(app.OnUi(() => home.NewArrivalBooks.Count > 0));
         }
     }
 }

@@ -1,5 +1,8 @@
 using Xunit;
 
+// One app runs in the test process, with one data folder, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TalveVio.Tests.App
 {
     /// <summary>

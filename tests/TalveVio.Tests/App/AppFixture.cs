@@ -2,13 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Input;
+using Prism;
+using Prism.Ioc;
 using Rg.Plugins.Popup.Services;
+using TalveVio.Mobile.Models;
+using TalveVio.Mobile.Resx;
+using TalveVio.Mobile.Services;
+using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.ViewModels.Account;
-using TalveVio.Tests.Remote;
-using Xamarin.Essentials;
+using TalveVio.Mobile.ViewModels.Popups;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -16,26 +23,63 @@ using Xunit;
 namespace TalveVio.Tests.App
 {
     /// <summary>
-    /// The app started as a phone starts it: its MainLauncher activity, pointed at a BookServer,
-    /// with the first-run currency already chosen. Tests drive it through its view models on the
-    /// UI thread, as taps would.
+    /// The app started fresh as a phone starts it: its MainLauncher activity, pointed at a
+    /// BookServer, with no settings. The first run is done as a user does it (Ethiopia is chosen),
+    /// and what the start showed is kept for the tests that check it. Tests drive the app through
+    /// its view models on the UI thread, as taps would, and take services from its container.
     /// </summary>
     public sealed class AppFixture : IDisposable
     {
+        public const string NewUserPassword = "Passw0rd-1";
+
         private string signedInEmail;
 
         public AppFixture()
         {
             Server = new BookServerFixture();
-            Preferences.Set("currency", "USD");
             Forms.Init(null, null);
             ActivityHost.Launch(ActivityHost.FindMainLauncher(typeof(TalveVio.Mobile.Droid.MainActivity).Assembly));
+            WaitUntil(() => ViewModel<RequiredSettingsViewModel>() != null || ViewModel<HomeViewModel>() != null, "the first page");
+            FirstPage = OnUi(() => PageLifecycle.PagesOnScreen(Application.Current).Last().GetType());
+            var required = ViewModel<RequiredSettingsViewModel>();
+            if (required != null)
+            {
+                Execute(required.OpenCountrySelectorCommand);
+                WaitUntil(() => ViewModel<CountrySelectorViewModel>() != null, "the country selector");
+                var selector = ViewModel<CountrySelectorViewModel>();
+                Execute(selector.SearchForCountryCommand, "Ethiopia");
+                OnUi(() => selector.SelectedCountry = selector.VisibleCountries.Single());
+                Execute(selector.SubmitSelectionCommand);
+                WaitUntil(() => required.SelectedCountry?.Name == "Ethiopia", "Ethiopia is chosen");
+                Execute(required.SubmitMissingSettingsCommand);
+            }
             WaitUntil(() => ViewModel<HomeViewModel>()?.NewArrivalBooks.Count > 0, "the home page loads");
+            FirstRunCurrency = Resolve<ISettingService>()["currency"] as string;
+            UpdateNoticeShown = Within(() => ViewModel<UpdateNotifyerViewModel>() != null, 20);
+            if (UpdateNoticeShown)
+            {
+                Execute(ViewModel<UpdateNotifyerViewModel>().GoBackCommand);
+            }
         }
+
+        /// <summary>
+        /// The page the fresh app showed first.
+        /// </summary>
+        public Type FirstPage { get; }
+
+        /// <summary>
+        /// The currency setting right after the first run.
+        /// </summary>
+        public string FirstRunCurrency { get; }
+
+        public TabbedPage Root => OnUi(() => PageLifecycle.PagesOnScreen(Application.Current).OfType<TabbedPage>().First());
 
         public BookServerFixture Server { get; }
 
-        public TabbedPage Root => OnUi(() => PageLifecycle.PagesOnScreen(Application.Current).OfType<TabbedPage>().First());
+        /// <summary>
+        /// Whether the update notice showed over the root after the first run.
+        /// </summary>
+        public bool UpdateNoticeShown { get; }
 
         public void Dispose()
         {
@@ -52,6 +96,15 @@ namespace TalveVio.Tests.App
         public void OnUi(Action action) => UiThread.Run(action);
 
         /// <summary>
+        /// The service the running app's container gives.
+        /// </summary>
+        public T Resolve<T>()
+        {
+            var container = typeof(PrismApplicationBase).GetProperty("Container", BindingFlags.Instance | BindingFlags.NonPublic);
+            return OnUi(() => ((IContainerProvider)container.GetValue(Application.Current)).Resolve<T>());
+        }
+
+        /// <summary>
         /// The view model of the page on screen (or of a tab, popup or dialog on it) of that type.
         /// </summary>
         public T ViewModel<T>() where T : class
@@ -59,16 +112,10 @@ namespace TalveVio.Tests.App
             return OnUi(() => Elements().Select(x => x.BindingContext).OfType<T>().LastOrDefault());
         }
 
-        public T ShowTab<T>() where T : class
-        {
-            OnUi(() => Root.CurrentPage = Root.Children.First(x => x.BindingContext is T));
-            return ViewModel<T>();
-        }
-
         /// <summary>
-        /// Back to the home tab with nothing open over it.
+        /// Shows the tab of that view model, with nothing open over it.
         /// </summary>
-        public void ShowHome()
+        public T ShowTab<T>() where T : class
         {
             OnUi(() =>
             {
@@ -82,17 +129,42 @@ namespace TalveVio.Tests.App
                 {
                     PopupNavigation.Instance.PopAsync(false);
                 }
+                Root.CurrentPage = Root.Children.First(x => x.BindingContext is T);
             });
-            ShowTab<HomeViewModel>();
+            return ViewModel<T>();
+        }
+
+        public HomeViewModel ShowHome() => ShowTab<HomeViewModel>();
+
+        /// <summary>
+        /// Opens the settings page from the home page.
+        /// </summary>
+        public SettingViewModel OpenSettings()
+        {
+            Execute(ShowHome().OpenSettingCommand);
+            WaitUntil(() => ViewModel<SettingViewModel>()?.LocalCacheSize != null, "the settings page");
+            return ViewModel<SettingViewModel>();
+        }
+
+        /// <summary>
+        /// Signs a new account up through the app's sign-up service and signs it in on the
+        /// sign-in page; gives its email.
+        /// </summary>
+        public async Task<string> SignInNewUserAsync()
+        {
+            var email = $"user-{Guid.NewGuid():N}@talvevio.test";
+            Assert.Equal(SignUpResponse.Succeeded, await Resolve<ISignUpService>().SignUpUserAsync("Test User", email, NewUserPassword));
+            SignIn(email, NewUserPassword);
+            return email;
         }
 
         /// <summary>
         /// Signs in through the sign-in page, as a user would, after signing out through the
-        /// settings page whoever else is signed in.
+        /// settings page whoever else is signed in, and waits for the shelf's sign-in refresh.
         /// </summary>
         public void SignIn(string email, string password)
         {
-            if (signedInEmail == email)
+            if (signedInEmail == email && Resolve<IAuthenticationService>().CheckLoginStatus())
             {
                 return;
             }
@@ -104,6 +176,8 @@ namespace TalveVio.Tests.App
             });
             Execute(signIn.LoginCommand);
             WaitUntil(() => ViewModel<SignInViewModel>() == null && ViewModel<HomeViewModel>().IsUserLoggedIn, "the user is signed in");
+            var shelf = Resolve<ShelfViewModel>();
+            WaitUntil(() => !shelf.IsBusy && !shelf.IsRefreshingShelf, "the user's shelf loads");
             signedInEmail = email;
         }
 
@@ -114,20 +188,26 @@ namespace TalveVio.Tests.App
         public SignInViewModel OpenSignIn()
         {
             signedInEmail = null;
-            ShowHome();
-            var home = ViewModel<HomeViewModel>();
+            var home = ShowHome();
             if (OnUi(() => home.IsUserLoggedIn))
             {
-                Execute(home.OpenSettingCommand);
-                WaitUntil(() => ViewModel<SettingViewModel>()?.IsUserLoggedIn == true, "the settings page opens");
-                Execute(ViewModel<SettingViewModel>().SignOutCommand);
-                Answer("OK");
+                Execute(OpenSettings().SignOutCommand);
+                Answer(AppResources.setting_logout_Ok_label);
                 WaitUntil(() => !home.IsUserLoggedIn, "the user is signed out");
                 ShowHome();
             }
             Execute(home.GotoLoginCommand);
             WaitUntil(() => ViewModel<SignInViewModel>() != null, "the sign-in page opens");
             return ViewModel<SignInViewModel>();
+        }
+
+        /// <summary>
+        /// Closes the message popup once it shows that text.
+        /// </summary>
+        public void CloseMessage(string text)
+        {
+            WaitUntil(() => ViewModel<MessagePopupViewModel>()?.MessageText == text, $"the message \"{text}\"");
+            Execute(ViewModel<MessagePopupViewModel>().ClosePopupCommand);
         }
 
         /// <summary>
@@ -139,23 +219,46 @@ namespace TalveVio.Tests.App
             Acr.UserDialogs.UserDialogs.Instance.Answer(button);
         }
 
+        /// <summary>
+        /// Taps each view on screen that shows the text, as a finger would.
+        /// </summary>
+        public void Tap(string text)
+        {
+            OnUi(() =>
+            {
+                foreach (var tap in Elements().OfType<Label>().Where(x => x.Text == text && IsShown(x)).SelectMany(x => x.GestureRecognizers.OfType<TapGestureRecognizer>()).ToList())
+                {
+                    tap.Command.Execute(tap.CommandParameter);
+                }
+            });
+        }
+
         public void WaitUntil(Func<bool> condition, string what, int seconds = 20)
+        {
+            if (!Within(condition, seconds))
+            {
+                Assert.Fail($"Waited {seconds} s for: {what}.");
+            }
+        }
+
+        private bool Within(Func<bool> condition, int seconds)
         {
             var watch = Stopwatch.StartNew();
             while (!OnUi(condition))
             {
                 if (watch.Elapsed > TimeSpan.FromSeconds(seconds))
                 {
-                    Assert.Fail($"Waited {seconds} s for: {what}.");
+                    return false;
                 }
                 Thread.Sleep(50);
             }
+            return true;
         }
 
         private static IEnumerable<Element> Elements()
         {
             var pages = PageLifecycle.PagesOnScreen(Application.Current).Cast<Element>().Concat(PopupNavigation.Instance.PopupStack);
-            return pages.SelectMany(Descendants);
+            return pages.SelectMany(Descendants).Distinct();
         }
 
         private static IEnumerable<Element> Descendants(Element element)
@@ -165,6 +268,18 @@ namespace TalveVio.Tests.App
             {
                 yield return child;
             }
+        }
+
+        private static bool IsShown(Element element)
+        {
+            for (var item = element; item != null; item = item.Parent)
+            {
+                if (item is VisualElement visual && !visual.IsVisible)
+                {
+                    return false;
+                }
+            }
+            return true;
         }
     }
 }

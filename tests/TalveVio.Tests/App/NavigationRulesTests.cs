@@ -1,7 +1,6 @@
 using System.Linq;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.Views;
-using TalveVio.Tests.Remote;
 using Xamarin.Forms;
 using Xunit;
 
@@ -25,7 +24,7 @@ namespace TalveVio.Tests.App
         [Fact]
         public void PushReplaceModalAndBack()
         {
-            app.SignIn("buyer@talvevio.test", "Buyer-2024");
+            app.SignIn(Seed.BuyerEmail, Seed.BuyerPassword);
             app.ShowHome();
             var navigation = app.OnUi(() => Application.Current.MainPage.Navigation);
             Assert.IsType<RootView>(app.OnUi(() => ((NavigationPage)Application.Current.MainPage).RootPage));

@@ -1,17 +1,17 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
-using TalveVio.Tests.Remote;
-using Xamarin.Forms;
 using Xunit;
 
 namespace TalveVio.Tests.App
 {
     /// <summary>
-    /// The signed-in user's shelf: downloading, reading, rating, the mini player and samples.
+    /// The signed-in user's shelf: downloading, reading, the mini player and rating.
     /// </summary>
     [Collection(AppCollection.Name)]
     public class ShelfJobsTests
@@ -22,27 +22,27 @@ namespace TalveVio.Tests.App
         public ShelfJobsTests(AppFixture app)
         {
             this.app = app;
-            app.SignIn("buyer@talvevio.test", "Buyer-2024");
+            app.SignIn(Seed.BuyerEmail, Seed.BuyerPassword);
             app.ShowHome();
             shelf = app.ShowTab<ShelfViewModel>();
             app.WaitUntil(() => shelf.BooksInShelf.Count == 3 && !shelf.IsRefreshingShelf, "the buyer's shelf");
         }
 
         [Fact]
-        public void ShelfRefreshesAndDownloadsABook()
+        public async Task DownloadAndServerProgressSortTheShelfIntoItsLists()
         {
-            var settings = new SettingService();
-            var progress = new ReadingProgress { BookId = Seed.HighlandRain, Chapter = "chapter-1", Position = 1, Status = "InProgress", LastSync = System.DateTime.UtcNow };
-            Assert.True(new ReadingProgressService(settings, new WebRequestProvider(settings, () => null)).SaveProgressAsync(progress).Result);
-            app.Execute(shelf.RefreshShelfCommand);
-            app.WaitUntil(() => shelf.BooksInShelfInProgress.Any(x => x.Id == Seed.HighlandRain), "the server's progress on the shelf");
-            var book = Book(Seed.HighlandRain);
-
+            var book = Book(Seed.MarketDay);
             app.Execute(shelf.DownloadEBookCommand, book);
+            app.WaitUntil(() => Book(Seed.MarketDay).IsAlreadyDownloaded, "the download");
+            Assert.True(File.Exists(app.Resolve<ILocalCacheService>().GetLocalFilePathById(book.Id, book.Type)));
+            var progress = new ReadingProgress { BookId = Seed.HighlandRain, Chapter = "chapter-1", Position = 1, Status = "InProgress", LastSync = DateTime.UtcNow };
+            Assert.True(await app.Resolve<IReadingProgressService>().SaveProgressAsync(progress));
 
-            app.WaitUntil(() => Book(Seed.HighlandRain).IsAlreadyDownloaded, "the download");
-            Assert.True(File.Exists(new LocalCacheService(new CacheService()).GetLocalFilePathById(book.Id, book.Type)));
-            Assert.Equal(new[] { "Ebook", "Ebook", "Audio" }, app.OnUi(() => shelf.BooksInShelf.Select(x => x.Type.ToString()).OrderByDescending(x => x).ToArray()));
+            app.Execute(shelf.RefreshShelfCommand);
+
+            app.WaitUntil(() => !shelf.IsRefreshingShelf, "the shelf refreshes");
+            Assert.Contains(app.OnUi(() => shelf.BooksInShelfInProgress.ToList()), x => x.Id == Seed.HighlandRain);
+            Assert.Contains(app.OnUi(() => shelf.BooksInShelfDownloaded.ToList()), x => x.Id == Seed.MarketDay);
         }
 
         [Fact]
@@ -53,12 +53,9 @@ namespace TalveVio.Tests.App
 
             app.Execute(reader.HandlePageChangedCommand, new PageChange { CurrentPage = 2, TotalPages = 4, Position = 42 });
 
-            var repository = new EBookShelfRepositoryService(new BookShelfLocalStoreFactory());
+            var repository = app.Resolve<IEBookShelfRepositoryService>();
             app.WaitUntil(() => repository.GetReadingProgressForBookAsync(Seed.SaltRoad).Result?.Position == 42, "the progress saved on the device");
-            var settings = new SettingService();
-            var progressService = new ReadingProgressService(settings, new WebRequestProvider(settings, () => null));
-            ReadingProgress saved = null;
-            app.WaitUntil(() => (saved = progressService.FetchAllReadingProgressAsync().Result.SingleOrDefault(x => x.BookId == Seed.SaltRoad))?.Position == 42, "the progress saved on the server");
+            var saved = ServerProgress(Seed.SaltRoad, x => x?.Position == 42, "the progress saved on the server");
             Assert.Equal((section.ContentId, "InProgress"), (saved.Chapter, saved.Status));
             app.Execute(reader.GoBackCommand);
         }
@@ -79,7 +76,7 @@ namespace TalveVio.Tests.App
         }
 
         [Fact]
-        public void RatingIsSent()
+        public async Task RatingIsSent()
         {
             app.Execute(shelf.ReviewEBookCommand, Book(Seed.HighlandRain));
             app.WaitUntil(() => app.ViewModel<RateBookViewModel>()?.CurrentEbook != null, "the rating dialog");
@@ -94,26 +91,8 @@ namespace TalveVio.Tests.App
             app.Execute(rating.SubmitRatingCommand);
 
             app.WaitUntil(() => app.ViewModel<RateBookViewModel>() == null, "the dialog closes");
-            var settings = new SettingService();
-            var cache = new CacheService();
-            cache.ClearAll();
-            var ratings = new BookRatingService(settings, new WebRequestProvider(settings, () => null), cache).GetAllRatingAsync(Seed.HighlandRain).Result;
+            var ratings = await app.Resolve<IBookRatingService>().GetAllRatingAsync(Seed.HighlandRain);
             Assert.Contains(ratings, x => x.Rating == 5 && x.Review == "Rain on every page.");
-            app.WaitUntil(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count == 0, "the thank-you message goes away", 10);
-        }
-
-        [Fact]
-        public void SampleOpens()
-        {
-            var store = app.ShowTab<BookStoreViewModel>();
-            app.WaitUntil(() => store.BooksInStore.Any(x => x.Id == Seed.CountingStars), "the store");
-
-            app.Execute(store.OpenEBookCommand, app.OnUi(() => store.BooksInStore.First(x => x.Id == Seed.CountingStars)));
-            app.WaitUntil(() => app.ViewModel<BookDetailViewModel>()?.ShowBuyButton == true, "the book detail of a book not bought");
-            app.Execute(app.ViewModel<BookDetailViewModel>().SampleEbookCommand);
-
-            app.WaitUntil(() => app.ViewModel<SampleEBookViewModel>()?.CurrentEbookSample?.SampleContents?.Count > 0, "the sample");
-            Assert.Equal(Seed.CountingStars, app.OnUi(() => app.ViewModel<SampleEBookViewModel>().CurrentEbook.Id));
         }
 
         private ShelfItemViewModel Book(string id)
@@ -126,6 +105,17 @@ namespace TalveVio.Tests.App
             app.Execute(shelf.OpenEBookCommand, Book(id));
             app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>()?.CurrentLoadedContent != null, "the reader shows the book");
             return app.ViewModel<EbookReaderViewModel>();
+        }
+
+        /// <summary>
+        /// The reading progress the server has for the book, once it is as expected.
+        /// </summary>
+        private ReadingProgress ServerProgress(string id, Func<ReadingProgress, bool> expected, string what)
+        {
+            var service = app.Resolve<IReadingProgressService>();
+            ReadingProgress saved = null;
+            app.WaitUntil(() => expected(saved = service.FetchAllReadingProgressAsync().Result.SingleOrDefault(x => x.BookId == id)), what);
+            return saved;
         }
     }
 }

@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.ViewModels.Account;
-using TalveVio.Mobile.ViewModels.Popups;
-using TalveVio.Tests.Remote;
 using Xunit;
 
 namespace TalveVio.Tests.App
@@ -64,9 +62,8 @@ namespace TalveVio.Tests.App
 
             app.Execute(signUp.SignUpCommand);
 
-            app.WaitUntil(() => app.ViewModel<MessagePopupViewModel>()?.MessageText == AppResources.su_form_failure_message_dup_email, "the duplicate-email text");
+            app.CloseMessage(AppResources.su_form_failure_message_dup_email);
             Assert.Null(app.OnUi(() => signUp.SignUpMessage));
-            app.Execute(app.ViewModel<MessagePopupViewModel>().ClosePopupCommand);
         }
 
         private SignInViewModel OpenSignUp(string fullName, string email)

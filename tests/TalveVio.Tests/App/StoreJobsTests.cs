@@ -1,13 +1,14 @@
 using System.Linq;
+using TalveVio.Mobile.Services;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.ViewModels.Store;
-using TalveVio.Tests.Remote;
 using Xunit;
 
 namespace TalveVio.Tests.App
 {
     /// <summary>
-    /// Browsing the store: the home lists, the store tabs, a category, an author and a book's payment.
+    /// Browsing the store: the home lists, the store tabs, a category, an author, a book's sample
+    /// and its payment.
     /// </summary>
     [Collection(AppCollection.Name)]
     public class StoreJobsTests
@@ -17,19 +18,17 @@ namespace TalveVio.Tests.App
         public StoreJobsTests(AppFixture app)
         {
             this.app = app;
-            app.ShowHome();
         }
 
         [Fact]
         public void HomeListsLoad()
         {
-            var home = app.ViewModel<HomeViewModel>();
+            var home = app.ShowHome();
 
             app.WaitUntil(() => home.FreeEBooksList.Count == 4 && home.BooksForCategoryList.Count == 3 && home.TopAuthors.Count > 0, "every home list loads");
 
             Assert.Equal(6, app.OnUi(() => home.NewArrivalBooks.Count));
             Assert.All(app.OnUi(() => home.FreeEBooksList.ToList()), x => Assert.Null(x.Price));
-            Assert.Contains(app.OnUi(() => home.NewArrivalBooks.ToList()), x => x.Price?.PriceDisplay == "$4.99");
         }
 
         [Fact]
@@ -52,7 +51,7 @@ namespace TalveVio.Tests.App
         [Fact]
         public void CategoryListLoads()
         {
-            app.Execute(app.ViewModel<HomeViewModel>().GotoStoreKidsCategoryCommand);
+            app.Execute(app.ShowHome().GotoStoreKidsCategoryCommand);
 
             app.WaitUntil(() => app.ViewModel<BookStoreFilteredViewModel>()?.BooksInCategory.Count == 3, "the kids category");
             Assert.Equal("kids", app.OnUi(() => app.ViewModel<BookStoreFilteredViewModel>().Category));
@@ -62,7 +61,7 @@ namespace TalveVio.Tests.App
         public void AuthorProfileLoadsWithBooksAndTheAuthorsOwnSalesReport()
         {
             app.SignIn(Seed.AuthorEmail, Seed.AuthorPassword);
-            var home = app.ViewModel<HomeViewModel>();
+            var home = app.ShowHome();
             app.WaitUntil(() => home.TopAuthors.Any(x => x.Id == Seed.MeronTadesse), "the top authors");
 
             app.Execute(home.OpenAuthorProfileCommand, app.OnUi(() => home.TopAuthors.First(x => x.Id == Seed.MeronTadesse)));
@@ -72,7 +71,21 @@ namespace TalveVio.Tests.App
             Assert.True(app.OnUi(() => profile.IsLoggedInUserCurrentAuthor));
             Assert.Equal(app.OnUi(() => profile.Profile.BooksByAuthor.Count), app.OnUi(() => profile.BookSalesReport.Count));
             Assert.All(app.OnUi(() => profile.BookSalesReport.ToList()), x => Assert.Equal(x.BookId, x.BookDetail.Id));
-            Assert.All(app.OnUi(() => profile.Profile.BooksByAuthor.Where(x => !x.IsFree).ToList()), x => Assert.Equal("USD", x.Price?.CurrencyType));
+            var currency = app.Resolve<ISettingService>()["currency"];
+            Assert.All(app.OnUi(() => profile.Profile.BooksByAuthor.Where(x => !x.IsFree).ToList()), x => Assert.Equal(currency, x.Price?.CurrencyType));
+        }
+
+        [Fact]
+        public void SampleOpens()
+        {
+            var store = app.ShowTab<BookStoreViewModel>();
+            app.WaitUntil(() => store.BooksInStore.Any(x => x.Id == Seed.CountingStars), "the store");
+
+            app.Execute(store.OpenEBookCommand, app.OnUi(() => store.BooksInStore.First(x => x.Id == Seed.CountingStars)));
+            app.WaitUntil(() => app.ViewModel<BookDetailViewModel>()?.ShowBuyButton == true, "the book detail of a book not bought");
+            app.Execute(app.ViewModel<BookDetailViewModel>().SampleEbookCommand);
+
+            app.WaitUntil(() => app.ViewModel<SampleEBookViewModel>() is { } sample && sample.CurrentEbookSample?.SampleContents?.Count > 0 && sample.CurrentEbook?.Id == Seed.CountingStars, "the book's sample");
         }
 
         [Fact]

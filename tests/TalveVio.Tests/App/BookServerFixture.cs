@@ -10,15 +10,18 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
+using Xamarin.Essentials;
 
-namespace TalveVio.Tests.Remote
+namespace TalveVio.Tests.App
 {
     /// <summary>
-    /// Starts the built backend stand-in (stubs/BookServer) on 127.0.0.1 with a free port and its
-    /// test hooks, points the app's four endpoint settings at it, collects the codes it prints on
-    /// stdout, and stops it at the end.
+    /// Starts the built backend stand-in (stubs/BookServer) on 127.0.0.1 with a free port, its
+    /// test hooks and its catalogue naming an app version newer than the running one, points the
+    /// app's four endpoint settings at it, collects the codes it prints on stdout, and stops it at
+    /// the end.
     /// </summary>
     public sealed class BookServerFixture : IDisposable
     {
@@ -32,7 +35,7 @@ namespace TalveVio.Tests.Remote
         {
             BaseUrl = $"http://127.0.0.1:{FreePort()}/";
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-            foreach (var argument in new[] { ServerDll(), "--urls", BaseUrl.TrimEnd('/'), "--test-hooks" })
+            foreach (var argument in new[] { ServerDll(), "--urls", BaseUrl.TrimEnd('/'), "--test-hooks", "--catalogue", CatalogueWithNewerVersion() })
             {
                 start.ArgumentList.Add(argument);
             }
@@ -134,6 +137,18 @@ namespace TalveVio.Tests.Remote
                 Thread.Sleep(200);
             }
             throw new InvalidOperationException("BookServer did not answer at " + BaseUrl + ":\n" + string.Join("\n", output));
+        }
+
+        /// <summary>
+        /// The server's catalogue with a LatestAppVersion one major version above the app's.
+        /// </summary>
+        private static string CatalogueWithNewerVersion()
+        {
+            var catalogue = JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(ServerDll()), "catalogue.json")));
+            catalogue["appConfig"].Single(x => (string)x["key"] == "LatestAppVersion")["value"] = $"{Version.Parse(AppInfo.VersionString).Major + 1}.0.0";
+            var path = Path.Combine(TestEnvironment.DataFolder, "catalogue.json");
+            File.WriteAllText(path, catalogue.ToString());
+            return path;
         }
 
         private static int FreePort()

@@ -1,4 +1,4 @@
-namespace TalveVio.Tests.Remote
+namespace TalveVio.Tests.App
 {
     /// <summary>
     /// Books and accounts of the server's seed data (stubs/BookServer/catalogue.json).
@@ -19,5 +19,7 @@ namespace TalveVio.Tests.Remote
         public const string ReaderPhone = "+251911000001";
         public const string AuthorEmail = "meron@talvevio.test";
         public const string AuthorPassword = "Author-2024";
+        public const string BuyerEmail = "buyer@talvevio.test";
+        public const string BuyerPassword = "Buyer-2024";
     }
 }
