@@ -16,6 +16,7 @@ using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.ViewModels.Account;
 using TalveVio.Mobile.ViewModels.Popups;
+using TalveVio.Mobile.ViewModels.Store;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -144,6 +145,59 @@ namespace TalveVio.Tests.App
             Execute(ShowHome().OpenSettingCommand);
             WaitUntil(() => ViewModel<SettingViewModel>()?.LocalCacheSize != null, "the settings page");
             return ViewModel<SettingViewModel>();
+        }
+
+        /// <summary>
+        /// Opens the signed-in user's profile from the settings page, once it has loaded.
+        /// </summary>
+        public UserProfileViewModel OpenProfile()
+        {
+            Execute(OpenSettings().EditProfileCommand);
+            WaitUntil(() => ViewModel<UserProfileViewModel>()?.UserFullName.Value != null && !ViewModel<UserProfileViewModel>().IsBusy, "the profile");
+            return ViewModel<UserProfileViewModel>();
+        }
+
+        /// <summary>
+        /// Saves the profile page and closes the saved message.
+        /// </summary>
+        public void SaveProfile(UserProfileViewModel profile)
+        {
+            Execute(profile.SubmitMissingSettingsCommand);
+            CloseMessage(AppResources.Settings_Saved);
+            WaitUntil(() => ViewModel<UserProfileViewModel>() == null, "the profile page closes");
+        }
+
+        /// <summary>
+        /// Chooses the currency on the profile page, as a user would, when the app has another.
+        /// </summary>
+        public void UseCurrency(string currency)
+        {
+            if (Resolve<ISettingService>()["currency"] as string == currency)
+            {
+                return;
+            }
+            var profile = OpenProfile();
+            OnUi(() =>
+            {
+                profile.IsCurrencyETBSelected = currency == "ETB";
+                profile.IsCurrencyUSDSelected = currency == "USD";
+            });
+            SaveProfile(profile);
+        }
+
+        /// <summary>
+        /// Finds a book with the store's search bar and opens it.
+        /// </summary>
+        public T OpenFromSearch<T>(string term, string id) where T : class
+        {
+            var store = ShowTab<BookStoreViewModel>();
+            OnUi(() => store.SearchText = term);
+            Execute(store.SearchCommand);
+            WaitUntil(() => ViewModel<SearchViewModel>()?.BooksInStore.Any(x => x.Id == id) == true, "the search finds the book");
+            var search = ViewModel<SearchViewModel>();
+            Execute(search.OpenEBookCommand, OnUi(() => search.BooksInStore.First(x => x.Id == id)));
+            WaitUntil(() => ViewModel<T>() != null, "the book opens");
+            return ViewModel<T>();
         }
 
         /// <summary>

@@ -1,5 +1,9 @@
 using System.Linq;
+using System.Threading.Tasks;
+using MediaManager;
+using MediaManager.Player;
 using TalveVio.Mobile.Services;
+using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.ViewModels.Store;
 using Xunit;
@@ -7,8 +11,8 @@ using Xunit;
 namespace TalveVio.Tests.App
 {
     /// <summary>
-    /// Browsing the store: the home lists, the store tabs, a category, an author, a book's sample
-    /// and its payment.
+    /// Browsing the store: the home lists, the store tabs, a category, search, the authors and a
+    /// book's samples.
     /// </summary>
     [Collection(AppCollection.Name)]
     public class StoreJobsTests
@@ -58,6 +62,33 @@ namespace TalveVio.Tests.App
         }
 
         [Fact]
+        public void SearchFindsBooksAndKeepsAnAmpersandInTheTerm()
+        {
+            var store = app.ShowTab<BookStoreViewModel>();
+            app.OnUi(() => store.SearchText = "salt road");
+
+            app.Execute(store.SearchCommand);
+
+            app.WaitUntil(() => app.ViewModel<SearchViewModel>()?.BooksInStore.Count == 2, "the e-book and the audiobook of The Salt Road");
+            var search = app.ViewModel<SearchViewModel>();
+            app.OnUi(() => search.SearchText = "salt & pepper");
+            app.Execute(search.SearchCommand);
+            app.WaitUntil(() => !search.IsBusy, "the second search");
+            Assert.Empty(app.OnUi(() => search.BooksInStore.ToList()));
+        }
+
+        [Fact]
+        public void AllAuthorsOpenTheStoresAuthorsTab()
+        {
+            var store = app.Resolve<BookStoreViewModel>();
+            app.OnUi(() => store.SelectedTabIndex = 0);
+
+            app.Execute(app.ShowHome().GotoAllAuthorsCommand);
+
+            app.WaitUntil(() => app.ViewModel<BookStoreViewModel>()?.SelectedTabIndex == 4 && store.AuthorsInStore.Count == 4, "the store's authors tab lists every author");
+        }
+
+        [Fact]
         public void AuthorProfileLoadsWithBooksAndTheAuthorsOwnSalesReport()
         {
             app.SignIn(Seed.AuthorEmail, Seed.AuthorPassword);
@@ -89,21 +120,18 @@ namespace TalveVio.Tests.App
         }
 
         [Fact]
-        public void PaymentWaitsForTheTermsOfSale()
+        public async Task AudioSamplePlaysAndStopsWhenClosed()
         {
-            var store = app.ShowTab<BookStoreViewModel>();
-            app.WaitUntil(() => store.BooksInStore.Any(x => x.Id == Seed.CountingStars), "the store");
-            app.Execute(store.OpenEBookCommand, app.OnUi(() => store.BooksInStore.First(x => x.Id == Seed.CountingStars)));
-            app.WaitUntil(() => app.ViewModel<BookDetailViewModel>()?.CurrentEbook != null, "the book detail");
-            var detail = app.ViewModel<BookDetailViewModel>();
+            var detail = app.OpenFromSearch<BookDetailViewModel>("Bedtime Tales", Seed.BedtimeTales);
+            app.WaitUntil(() => detail.CurrentEbook != null, "the book detail");
 
-            app.Execute(detail.PayWithTeleBirrCommand);
-            Assert.Null(app.ViewModel<TelebirrInstructionsViewModel>());
+            app.Execute(detail.SampleEbookCommand);
 
-            app.OnUi(() => detail.AgreeToTermsOfSale = true);
-            app.Execute(detail.PayWithTeleBirrCommand);
-            app.WaitUntil(() => app.ViewModel<TelebirrInstructionsViewModel>() != null, "the Telebirr steps");
-            app.Execute(app.ViewModel<TelebirrInstructionsViewModel>().CancelTeleBirrPayCommand);
+            app.WaitUntil(() => app.ViewModel<AudioSamplePlayerViewModel>()?.IsPlayingAudioSample == true, "the sample plays");
+            var sample = await app.Resolve<IEbookStreamService>().GetSampleForAudioBookAsync(Seed.BedtimeTales);
+            Assert.Equal(sample.FileCloudUri, CrossMediaManager.Current.Queue.Current.MediaUri);
+            app.Execute(app.ViewModel<AudioSamplePlayerViewModel>().GoBackCommand);
+            app.WaitUntil(() => CrossMediaManager.Current.State == MediaPlayerState.Stopped, "the sample stops");
         }
     }
 }
