@@ -114,6 +114,14 @@ namespace TalveVio.Tests.App
         }
 
         /// <summary>
+        /// The view of that type on screen.
+        /// </summary>
+        public T View<T>() where T : Element
+        {
+            return OnUi(() => Elements().OfType<T>().LastOrDefault());
+        }
+
+        /// <summary>
         /// Shows the tab of that view model, with nothing open over it.
         /// </summary>
         public T ShowTab<T>() where T : class
@@ -284,6 +292,18 @@ namespace TalveVio.Tests.App
                 {
                     tap.Command.Execute(tap.CommandParameter);
                 }
+            });
+        }
+
+        /// <summary>
+        /// Taps the image button on screen that shows the app's icon of that resource key.
+        /// </summary>
+        public void TapIcon(string resourceKey)
+        {
+            OnUi(() =>
+            {
+                Application.Current.Resources.TryGetValue(resourceKey, out var glyph);
+                ((IButtonController)Elements().OfType<ImageButton>().First(x => (x.Source as FontImageSource)?.Glyph == (string)glyph)).SendClicked();
             });
         }
 

@@ -2,16 +2,19 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using MediaManager;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
+using TalveVio.Mobile.Views;
 using Xunit;
 
 namespace TalveVio.Tests.App
 {
     /// <summary>
-    /// The signed-in user's shelf: downloading, reading, the mini player and rating.
+    /// The signed-in user's shelf: downloading, reading, the reader's settings, finishing a book,
+    /// listening, the mini player and rating.
     /// </summary>
     [Collection(AppCollection.Name)]
     public class ShelfJobsTests
@@ -58,6 +61,55 @@ namespace TalveVio.Tests.App
             var saved = ServerProgress(Seed.SaltRoad, x => x?.Position == 42, "the progress saved on the server");
             Assert.Equal((section.ContentId, "InProgress"), (saved.Chapter, saved.Status));
             app.Execute(reader.GoBackCommand);
+        }
+
+        [Fact]
+        public void ReaderFontSizeChangesTheOpenBook()
+        {
+            var reader = OpenInReader(Seed.SaltRoad);
+            app.TapIcon("IconFontSize");
+            app.WaitUntil(() => app.ViewModel<ReaderSettingViewModel>() != null, "the reader settings");
+            var size = app.Resolve<ISettingService>().ReaderFontSize + 2;
+
+            app.Execute(app.ViewModel<ReaderSettingViewModel>().ChangeFontSizeCommand, true);
+
+            Assert.Equal(size, app.Resolve<ISettingService>().ReaderFontSize);
+            app.WaitUntil(() => app.View<ReaderWebView>().InjectedScripts.Contains($"changeFontSize({size});"), "the page gets the new size");
+            app.Execute(app.ViewModel<ReaderSettingViewModel>().GoBackCommand);
+            app.Execute(reader.GoBackCommand);
+        }
+
+        [Fact]
+        public void EbookLeftNearItsEndIsMarkedFinished()
+        {
+            var reader = OpenInReader(Seed.HighlandRain);
+            for (var i = app.OnUi(() => reader.CurrentEbookViewModel.SectionList.Count); i > 0; i--)
+            {
+                app.Execute(reader.LoadNextChapterCommand);
+            }
+            var (start, length, total) = app.OnUi(() => (reader.CurrentLoadedSection.StartCharacterCount, reader.CurrentLoadedSection.CharacterCount, reader.CurrentEbookViewModel.TotalCharacterCount));
+            app.Execute(reader.HandlePageChangedCommand, new PageChange { CurrentPage = (int)Math.Ceiling((0.97 * total - start) * 100 / length), TotalPages = 100, Position = 7 });
+            Assert.InRange(app.OnUi(() => reader.ReadingProgressPercentage), 95, 99);
+
+            app.Execute(reader.GoBackCommand);
+
+            app.WaitUntil(() => app.ViewModel<MarkFinishedViewModel>() != null, "the question whether the book is finished");
+            app.Execute(app.ViewModel<MarkFinishedViewModel>().MarkBookAsCompleteCommand);
+            ServerProgress(Seed.HighlandRain, x => x?.Status == "Completed", "the book saved as finished");
+        }
+
+        [Fact]
+        public void AudiobookPlaysItsChaptersAtTheChosenSpeedAndSavesWhereItStopped()
+        {
+            app.Execute(shelf.OpenEBookCommand, Book(Seed.MarketDay));
+
+            app.WaitUntil(() => app.ViewModel<AudioBookPlayerViewModel>()?.IsPlayingAudio == true, "the audiobook plays");
+            var player = app.ViewModel<AudioBookPlayerViewModel>();
+            Assert.Equal(app.OnUi(() => player.Chapters.First()), app.OnUi(() => player.CurrentChapter));
+            app.Execute(player.ChangeSpeedCommand, "1.5");
+            Assert.Equal(1.5f, CrossMediaManager.Current.Speed);
+            app.Execute(player.GoBackCommand);
+            ServerProgress(Seed.MarketDay, x => x?.Chapter == player.Chapters.First().Title, "the place saved on the server");
         }
 
         [Fact]
