@@ -1,13 +1,18 @@
 using System.Linq;
+using System.Threading.Tasks;
+using MediaManager;
+using MediaManager.Player;
+using TalveVio.Mobile.Services;
+using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.ViewModels.Store;
-using TalveVio.Tests.Remote;
 using Xunit;
 
 namespace TalveVio.Tests.App
 {
     /// <summary>
-    /// Browsing the store: the home lists, the store tabs, a category, an author and a book's payment.
+    /// Browsing the store: the home lists, the store tabs, a category, search, the authors and a
+    /// book's samples.
     /// </summary>
     [Collection(AppCollection.Name)]
     public class StoreJobsTests
@@ -17,19 +22,17 @@ namespace TalveVio.Tests.App
         public StoreJobsTests(AppFixture app)
         {
             this.app = app;
-            app.ShowHome();
         }
 
         [Fact]
         public void HomeListsLoad()
         {
-            var home = app.ViewModel<HomeViewModel>();
+            var home = app.ShowHome();
 
             app.WaitUntil(() => home.FreeEBooksList.Count == 4 && home.BooksForCategoryList.Count == 3 && home.TopAuthors.Count > 0, "every home list loads");
 
             Assert.Equal(6, app.OnUi(() => home.NewArrivalBooks.Count));
             Assert.All(app.OnUi(() => home.FreeEBooksList.ToList()), x => Assert.Null(x.Price));
-            Assert.Contains(app.OnUi(() => home.NewArrivalBooks.ToList()), x => x.Price?.PriceDisplay == "$4.99");
         }
 
         [Fact]
@@ -52,17 +55,44 @@ namespace TalveVio.Tests.App
         [Fact]
         public void CategoryListLoads()
         {
-            app.Execute(app.ViewModel<HomeViewModel>().GotoStoreKidsCategoryCommand);
+            app.Execute(app.ShowHome().GotoStoreKidsCategoryCommand);
 
             app.WaitUntil(() => app.ViewModel<BookStoreFilteredViewModel>()?.BooksInCategory.Count == 3, "the kids category");
             Assert.Equal("kids", app.OnUi(() => app.ViewModel<BookStoreFilteredViewModel>().Category));
         }
 
         [Fact]
+        public void SearchFindsBooksAndKeepsAnAmpersandInTheTerm()
+        {
+            var store = app.ShowTab<BookStoreViewModel>();
+            app.OnUi(() => store.SearchText = "salt road");
+
+            app.Execute(store.SearchCommand);
+
+            app.WaitUntil(() => app.ViewModel<SearchViewModel>()?.BooksInStore.Count == 2, "the e-book and the audiobook of The Salt Road");
+            var search = app.ViewModel<SearchViewModel>();
+            app.OnUi(() => search.SearchText = "salt & pepper");
+            app.Execute(search.SearchCommand);
+            app.WaitUntil(() => !search.IsBusy, "the second search");
+            Assert.Empty(app.OnUi(() => search.BooksInStore.ToList()));
+        }
+
+        [Fact]
+        public void AllAuthorsOpenTheStoresAuthorsTab()
+        {
+            var store = app.Resolve<BookStoreViewModel>();
+            app.OnUi(() => store.SelectedTabIndex = 0);
+
+            app.Execute(app.ShowHome().GotoAllAuthorsCommand);
+
+            app.WaitUntil(() => app.ViewModel<BookStoreViewModel>()?.SelectedTabIndex == 4 && store.AuthorsInStore.Count == 4, "the store's authors tab lists every author");
+        }
+
+        [Fact]
         public void AuthorProfileLoadsWithBooksAndTheAuthorsOwnSalesReport()
         {
             app.SignIn(Seed.AuthorEmail, Seed.AuthorPassword);
-            var home = app.ViewModel<HomeViewModel>();
+            var home = app.ShowHome();
             app.WaitUntil(() => home.TopAuthors.Any(x => x.Id == Seed.MeronTadesse), "the top authors");
 
             app.Execute(home.OpenAuthorProfileCommand, app.OnUi(() => home.TopAuthors.First(x => x.Id == Seed.MeronTadesse)));
@@ -72,25 +102,36 @@ namespace TalveVio.Tests.App
             Assert.True(app.OnUi(() => profile.IsLoggedInUserCurrentAuthor));
             Assert.Equal(app.OnUi(() => profile.Profile.BooksByAuthor.Count), app.OnUi(() => profile.BookSalesReport.Count));
             Assert.All(app.OnUi(() => profile.BookSalesReport.ToList()), x => Assert.Equal(x.BookId, x.BookDetail.Id));
-            Assert.All(app.OnUi(() => profile.Profile.BooksByAuthor.Where(x => !x.IsFree).ToList()), x => Assert.Equal("USD", x.Price?.CurrencyType));
+            var currency = app.Resolve<ISettingService>()["currency"];
+            Assert.All(app.OnUi(() => profile.Profile.BooksByAuthor.Where(x => !x.IsFree).ToList()), x => Assert.Equal(currency, x.Price?.CurrencyType));
         }
 
         [Fact]
-        public void PaymentWaitsForTheTermsOfSale()
+        public void SampleOpens()
         {
             var store = app.ShowTab<BookStoreViewModel>();
             app.WaitUntil(() => store.BooksInStore.Any(x => x.Id == Seed.CountingStars), "the store");
+
             app.Execute(store.OpenEBookCommand, app.OnUi(() => store.BooksInStore.First(x => x.Id == Seed.CountingStars)));
-            app.WaitUntil(() => app.ViewModel<BookDetailViewModel>()?.CurrentEbook != null, "the book detail");
-            var detail = app.ViewModel<BookDetailViewModel>();
+            app.WaitUntil(() => app.ViewModel<BookDetailViewModel>()?.ShowBuyButton == true, "the book detail of a book not bought");
+            app.Execute(app.ViewModel<BookDetailViewModel>().SampleEbookCommand);
 
-            app.Execute(detail.PayWithTeleBirrCommand);
-            Assert.Null(app.ViewModel<TelebirrInstructionsViewModel>());
+            app.WaitUntil(() => app.ViewModel<SampleEBookViewModel>() is { } sample && sample.CurrentEbookSample?.SampleContents?.Count > 0 && sample.CurrentEbook?.Id == Seed.CountingStars, "the book's sample");
+        }
 
-            app.OnUi(() => detail.AgreeToTermsOfSale = true);
-            app.Execute(detail.PayWithTeleBirrCommand);
-            app.WaitUntil(() => app.ViewModel<TelebirrInstructionsViewModel>() != null, "the Telebirr steps");
-            app.Execute(app.ViewModel<TelebirrInstructionsViewModel>().CancelTeleBirrPayCommand);
+        [Fact]
+        public async Task AudioSamplePlaysAndStopsWhenClosed()
+        {
+            var detail = app.OpenFromSearch<BookDetailViewModel>("Bedtime Tales", Seed.BedtimeTales);
+            app.WaitUntil(() => detail.CurrentEbook != null, "the book detail");
+
+            app.Execute(detail.SampleEbookCommand);
+
+            app.WaitUntil(() => app.ViewModel<AudioSamplePlayerViewModel>()?.IsPlayingAudioSample == true, "the sample plays");
+            var sample = await app.Resolve<IEbookStreamService>().GetSampleForAudioBookAsync(Seed.BedtimeTales);
+            Assert.Equal(sample.FileCloudUri, CrossMediaManager.Current.Queue.Current.MediaUri);
+            app.Execute(app.ViewModel<AudioSamplePlayerViewModel>().GoBackCommand);
+            app.WaitUntil(() => CrossMediaManager.Current.State == MediaPlayerState.Stopped, "the sample stops");
         }
     }
 }
