@@ -370,8 +370,9 @@ namespace TalveVio.Device
                     node.Line = $"{node.Text}: {(checkBox.IsChecked ? "on" : "off")}";
                     return;
                 case Image image:
-                    var source = ImageName(image.Source);
-                    node.Line = source == null ? null : "image: " + source;
+                    // Named by its source, so an image that takes taps is tapped by its icon.
+                    node.Text = ImageName(image.Source);
+                    node.Line = node.Text == null ? null : "image: " + node.Text;
                     return;
                 case ProgressBar progressBar:
                     node.Line = string.Format(CultureInfo.InvariantCulture, "progress: {0:0}%", progressBar.Progress * 100);
