@@ -16,7 +16,8 @@ namespace TalveVio.Mobile.ViewModels
             ProfileName = (authorProfile.FirstName + " " + authorProfile.LastName).Trim();
             ThumbnailPicUrl = authorProfile.ProfilePictureUrl;
             Biography = authorProfile.Biography;
-            BooksByAuthor = (authorProfile.BooksByAuthor ?? Enumerable.Empty<BookInfo>()).Select(x => new BookStoreItemViewModel(x, new SettingService()["currency"] as string ?? "USD")).ToList();
+            var currency = new SettingService()["currency"] as string ?? "USD";
+            BooksByAuthor = (authorProfile.BooksByAuthor ?? Enumerable.Empty<BookInfo>()).Select(x => new BookStoreItemViewModel(x, currency)).ToList();
         }
 
         public string Biography { get; }
