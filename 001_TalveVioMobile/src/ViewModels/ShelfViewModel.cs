@@ -134,6 +134,10 @@ namespace TalveVio.Mobile.ViewModels
                         await ebookShelfRepoService.ResetBookShelfAsync().ConfigureAwait(false);
                         await ebookShelfRepoService.ResetProgressDbAsync().ConfigureAwait(false);
                         SelectedTabIndex = 0;
+                        // Progress has to be saved before the shelf refresh. RefreshShelfAsync
+                        // reads progress from the local store, and items built without it would
+                        // all sort into New.
+                        await RefreshReadingProgressAsync();
                         await RefreshShelfAsync();
                         IsBusy = false;
                     }
@@ -345,7 +349,9 @@ namespace TalveVio.Mobile.ViewModels
                 IsOffline = Connectivity.NetworkAccess != NetworkAccess.Internet;
                 IsUserLoggedIn = authService.CheckLoginStatus();
 
-                if (IsUserLoggedIn)
+                // While the sign-in handler resets the stores and fetches the progress (it holds
+                // IsBusy), its own refresh builds the lists.
+                if (IsUserLoggedIn && !IsBusy)
                 {
                     await RefreshShelfAsync();
                     // Runs only on the first appearance after sign-in, so later appearances keep
@@ -769,9 +775,6 @@ namespace TalveVio.Mobile.ViewModels
             {
                 IsRefreshingShelf = true;
                 var ebookInfoList = await ebookShelfService.GetBookShelfAsync().ConfigureAwait(false);
-                // The server's progress is saved locally first, as the items are built from the
-                // local progress, and items built without it would all sort into New.
-                await RefreshReadingProgressAsync();
                 var readingProgressList = await ebookShelfRepoService.GetAllReadingProgressForUserAsync().ConfigureAwait(false);
                 if (ebookInfoList != null && ebookInfoList.Any())
                 {

@@ -221,16 +221,17 @@ namespace TalveVio.Tests.App
         }
 
         /// <summary>
-        /// Signs in through the sign-in page, as a user would, after signing out through the
-        /// settings page whoever else is signed in, and waits for the shelf's sign-in refresh.
+        /// Signs in through the sign-in page (opened from the home page, or from My Library), as a
+        /// user would, after signing out through the settings page whoever else is signed in, and
+        /// waits for the shelf's sign-in refresh.
         /// </summary>
-        public void SignIn(string email, string password)
+        public void SignIn(string email, string password, bool fromMyLibrary = false)
         {
             if (signedInEmail == email && Resolve<IAuthenticationService>().CheckLoginStatus())
             {
                 return;
             }
-            var signIn = OpenSignIn();
+            var signIn = OpenSignIn(fromMyLibrary);
             OnUi(() =>
             {
                 signIn.Email = email;
@@ -244,10 +245,21 @@ namespace TalveVio.Tests.App
         }
 
         /// <summary>
-        /// Opens the sign-in page from the home page, after signing out through the settings page
-        /// whoever is signed in.
+        /// Opens the sign-in page from the home page (or My Library), after signing out whoever is
+        /// signed in.
         /// </summary>
-        public SignInViewModel OpenSignIn()
+        public SignInViewModel OpenSignIn(bool fromMyLibrary = false)
+        {
+            SignOut();
+            Execute(fromMyLibrary ? ShowTab<ShelfViewModel>().GotoLoginCommand : ShowHome().GotoLoginCommand);
+            WaitUntil(() => ViewModel<SignInViewModel>() != null, "the sign-in page opens");
+            return ViewModel<SignInViewModel>();
+        }
+
+        /// <summary>
+        /// Signs out through the settings page whoever is signed in.
+        /// </summary>
+        public void SignOut()
         {
             signedInEmail = null;
             var home = ShowHome();
@@ -256,11 +268,7 @@ namespace TalveVio.Tests.App
                 Execute(OpenSettings().SignOutCommand);
                 Answer(AppResources.setting_logout_Ok_label);
                 WaitUntil(() => !home.IsUserLoggedIn, "the user is signed out");
-                ShowHome();
             }
-            Execute(home.GotoLoginCommand);
-            WaitUntil(() => ViewModel<SignInViewModel>() != null, "the sign-in page opens");
-            return ViewModel<SignInViewModel>();
         }
 
         /// <summary>

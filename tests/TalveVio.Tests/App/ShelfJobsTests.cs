@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using MediaManager;
 using TalveVio.Mobile.Models;
@@ -8,6 +9,7 @@ using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace TalveVio.Tests.App
@@ -32,17 +34,22 @@ namespace TalveVio.Tests.App
         }
 
         [Fact]
-        public async Task DownloadAndServerProgressSortTheShelfIntoItsLists()
+        public async Task SignInFromMyLibrarySortsTheServersProgressAndADownloadIntoTheLists()
         {
+            var service = app.Resolve<IReadingProgressService>();
+            Assert.True(await service.SaveProgressAsync(new ReadingProgress { BookId = Seed.HighlandRain, Chapter = "chapter-1", Position = 1, Status = "InProgress", LastSync = DateTime.UtcNow }));
+            Assert.True(await service.SaveProgressAsync(new ReadingProgress { BookId = Seed.MarketDay, Chapter = "The Honey Thief", Position = 290, Status = "Completed", LastSync = DateTime.UtcNow }));
+
+            app.SignOut();
+            app.SignIn(Seed.BuyerEmail, Seed.BuyerPassword, fromMyLibrary: true);
+
+            Assert.Contains(app.OnUi(() => shelf.BooksInShelfInProgress.ToList()), x => x.Id == Seed.HighlandRain);
+            Assert.Contains(app.OnUi(() => shelf.BooksInShelfFinished.ToList()), x => x.Id == Seed.MarketDay);
             var book = Book(Seed.MarketDay);
             app.Execute(shelf.DownloadEBookCommand, book);
             app.WaitUntil(() => Book(Seed.MarketDay).IsAlreadyDownloaded, "the download");
             Assert.True(File.Exists(app.Resolve<ILocalCacheService>().GetLocalFilePathById(book.Id, book.Type)));
-            var progress = new ReadingProgress { BookId = Seed.HighlandRain, Chapter = "chapter-1", Position = 1, Status = "InProgress", LastSync = DateTime.UtcNow };
-            Assert.True(await app.Resolve<IReadingProgressService>().SaveProgressAsync(progress));
-
             app.Execute(shelf.RefreshShelfCommand);
-
             app.WaitUntil(() => !shelf.IsRefreshingShelf, "the shelf refreshes");
             Assert.Contains(app.OnUi(() => shelf.BooksInShelfInProgress.ToList()), x => x.Id == Seed.HighlandRain);
             Assert.Contains(app.OnUi(() => shelf.BooksInShelfDownloaded.ToList()), x => x.Id == Seed.MarketDay);
@@ -99,17 +106,35 @@ namespace TalveVio.Tests.App
         }
 
         [Fact]
-        public void AudiobookPlaysItsChaptersAtTheChosenSpeedAndSavesWhereItStopped()
+        public void AudiobookPlaysAtTheChosenSpeedAndResumesInTheChapterLeftAfterMyLibraryRefreshes()
         {
-            app.Execute(shelf.OpenEBookCommand, Book(Seed.MarketDay));
-
-            app.WaitUntil(() => app.ViewModel<AudioBookPlayerViewModel>()?.IsPlayingAudio == true, "the audiobook plays");
-            var player = app.ViewModel<AudioBookPlayerViewModel>();
-            Assert.Equal(app.OnUi(() => player.Chapters.First()), app.OnUi(() => player.CurrentChapter));
+            var player = OpenPlayer(Seed.MarketDay);
+            var first = app.OnUi(() => player.Chapters.First());
+            Assert.Equal(first, app.OnUi(() => player.CurrentChapter));
             app.Execute(player.ChangeSpeedCommand, "1.5");
             Assert.Equal(1.5f, CrossMediaManager.Current.Speed);
             app.Execute(player.GoBackCommand);
-            ServerProgress(Seed.MarketDay, x => x?.Chapter == player.Chapters.First().Title, "the place saved on the server");
+            ServerProgress(Seed.MarketDay, x => x?.Chapter == first.Title, "the place saved on the server");
+            player = OpenPlayer(Seed.MarketDay);
+            var last = app.OnUi(() => player.Chapters.Last());
+            // My Library keeps the UI thread busy a moment as it appears, as a phone drawing it does,
+            // so the player's post to the server waits behind the shelf's refresh.
+            var shelfView = app.View<ShelfView>();
+            EventHandler drawing = (sender, e) => Device.BeginInvokeOnMainThread(() => Thread.Sleep(500));
+            app.OnUi(() => shelfView.Appearing += drawing);
+
+            app.OnUi(() =>
+            {
+                player.CurrentChapter = last;
+                player.GoBackCommand.Execute(null);
+            });
+
+            app.WaitUntil(() => app.ViewModel<AudioBookPlayerViewModel>() == null && !shelf.IsRefreshingShelf, "My Library shows again and refreshes");
+            app.OnUi(() => shelfView.Appearing -= drawing);
+            player = OpenPlayer(Seed.MarketDay);
+            Assert.Equal(last.Title, app.OnUi(() => player.CurrentChapter.Title));
+            app.Execute(player.GoBackCommand);
+            ServerProgress(Seed.MarketDay, x => x?.Chapter == last.Title, "the place kept on the server");
         }
 
         [Fact]
@@ -150,6 +175,13 @@ namespace TalveVio.Tests.App
         private ShelfItemViewModel Book(string id)
         {
             return app.OnUi(() => shelf.BooksInShelf.First(x => x.Id == id));
+        }
+
+        private AudioBookPlayerViewModel OpenPlayer(string id)
+        {
+            app.Execute(shelf.OpenEBookCommand, Book(id));
+            app.WaitUntil(() => app.ViewModel<AudioBookPlayerViewModel>()?.IsPlayingAudio == true, "the audiobook plays");
+            return app.ViewModel<AudioBookPlayerViewModel>();
         }
 
         private EbookReaderViewModel OpenInReader(string id)
