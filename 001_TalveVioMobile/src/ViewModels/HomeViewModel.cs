@@ -12,6 +12,7 @@ using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.Views;
 using TalveVio.Mobile.Views.Account;
 using Prism.AppModel;
+using Prism.Commands;
 using Prism.Navigation;
 using Prism.Navigation.TabbedPages;
 using Xamarin.CommunityToolkit.ObjectModel;
@@ -169,7 +170,8 @@ namespace TalveVio.Mobile.ViewModels
         public IList<BookStoreItemViewModel> FreeEBooksList { get; set; }
 
         public ICommand GotoAllAuthorsCommand => gotoAllAuthorsCommand ?? (gotoAllAuthorsCommand = new Command(GotoAllAuthorsAsync));
-        public ICommand GotoLoginCommand => gotoLoginCommand ?? (gotoLoginCommand = new Command(async () => await GotoLoginAsync(), CanGotoLogin));
+        public ICommand GotoLoginCommand => gotoLoginCommand ?? (gotoLoginCommand = new DelegateCommand(async () => await GotoLoginAsync(), CanGotoLogin)
+            .ObservesProperty(() => IsOffline).ObservesProperty(() => IsUserLoggedIn).ObservesProperty(() => IsBusy));
         public ICommand GotoStoreCommand => gotoStoreCommand ?? (gotoStoreCommand = new Command(() => GotoStoreAsync()));
         public ICommand GotoStoreFreeBookCommand => gotoStoreFreeBookCommand ?? (gotoStoreFreeBookCommand = new Command(() => GotoStoreFreeBookAsync()));
         public ICommand GotoStoreKidsCategoryCommand => gotoStoreKidsCategoryCommand ?? (gotoStoreKidsCategoryCommand = new Command(() => GotoStoreKidsCategoryAsync()));

@@ -272,6 +272,14 @@ namespace TalveVio.Tests.App
         }
 
         /// <summary>
+        /// The button on screen that runs the command.
+        /// </summary>
+        public Button ButtonFor(ICommand command)
+        {
+            return OnUi(() => Elements().OfType<Button>().First(x => x.Command == command));
+        }
+
+        /// <summary>
         /// Closes the message popup once it shows that text.
         /// </summary>
         public void CloseMessage(string text)

@@ -6,6 +6,7 @@ using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.ViewModels.Store;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace TalveVio.Tests.App
@@ -25,14 +26,27 @@ namespace TalveVio.Tests.App
         }
 
         [Fact]
-        public void HomeListsLoad()
+        public void HomeListsLoadAndLogInIsOfferedOnlyOnline()
         {
+            app.SignOut();
             var home = app.ShowHome();
+            var logIn = app.ButtonFor(home.GotoLoginCommand);
 
             app.WaitUntil(() => home.FreeEBooksList.Count == 4 && home.BooksForCategoryList.Count == 3 && home.TopAuthors.Count > 0, "every home list loads");
 
             Assert.Equal(6, app.OnUi(() => home.NewArrivalBooks.Count));
             Assert.All(app.OnUi(() => home.FreeEBooksList.ToList()), x => Assert.Null(x.Price));
+            app.WaitUntil(() => logIn.IsEnabled, "Log In offered to a signed-out user");
+            app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.None));
+            try
+            {
+                app.WaitUntil(() => !logIn.IsEnabled, "Log In disabled offline");
+            }
+            finally
+            {
+                app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.Internet));
+            }
+            app.WaitUntil(() => logIn.IsEnabled, "Log In enabled again online");
         }
 
         [Fact]
