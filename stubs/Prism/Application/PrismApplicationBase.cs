@@ -1,6 +1,7 @@
 // Stand-in for Prism (not the real library): the application base. Its constructor builds the
 // container (Prism's own services, then the platform's, then the app's), sets the view model
-// factory and calls OnInitialized, as Prism does before the app's constructor body runs.
+// factory and calls OnInitialized, as Prism does before the app's constructor body runs. A modal
+// page that the system pops (the back button) is told to the view models as going back.
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Navigation;
@@ -16,6 +17,7 @@ namespace Prism
         protected PrismApplicationBase(IPlatformInitializer platformInitializer)
         {
             ConfigureViewModelLocator();
+            ModalPopped += (sender, e) => PageNavigationService.OnSystemPopped(e.Modal);
             container.RegisterInstance(typeof(IContainerProvider), container);
             container.RegisterInstance(typeof(IContainerRegistry), container);
             container.Register(typeof(INavigationService), typeof(PageNavigationService));

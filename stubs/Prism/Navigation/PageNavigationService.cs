@@ -15,6 +15,11 @@ namespace Prism.Navigation
     {
         private readonly IContainerProvider container;
 
+        /// <summary>
+        /// Set while a service pops a page itself, so that its pops are told to the view models once.
+        /// </summary>
+        private static bool popping;
+
         public PageNavigationService(IContainerProvider container)
         {
             this.container = container;
@@ -34,9 +39,17 @@ namespace Prism.Navigation
             {
                 var page = SourcePage;
                 var backParameters = WithMode(parameters, NavigationMode.Back);
-                if (!await PopAsync(page).ConfigureAwait(true))
+                popping = true;
+                try
                 {
-                    return new NavigationResult { Success = false };
+                    if (!await PopAsync(page).ConfigureAwait(true))
+                    {
+                        return new NavigationResult { Success = false };
+                    }
+                }
+                finally
+                {
+                    popping = false;
                 }
                 PageUtilities.OnNavigatedFrom(page, backParameters);
                 PageUtilities.OnNavigatedTo(PageUtilities.GetVisiblePage(), backParameters);
@@ -104,7 +117,25 @@ namespace Prism.Navigation
                 ViewModelLocator.SetAutowireViewModel(page, true);
             }
             PageUtilities.ApplyPageLifecycle(page);
+            if (page is NavigationPage navigationPage)
+            {
+                navigationPage.Popped += (sender, e) => OnSystemPopped(e.Page);
+            }
             return page;
+        }
+
+        /// <summary>
+        /// A page that the system popped (the back button), not a service: its view models are
+        /// told as for going back.
+        /// </summary>
+        internal static void OnSystemPopped(Page page)
+        {
+            if (!popping)
+            {
+                var backParameters = WithMode(null, NavigationMode.Back);
+                PageUtilities.OnNavigatedFrom(page, backParameters);
+                PageUtilities.OnNavigatedTo(PageUtilities.GetVisiblePage(), backParameters);
+            }
         }
 
         protected virtual async Task<bool> PopAsync(Page page)

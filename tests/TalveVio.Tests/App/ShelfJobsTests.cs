@@ -4,12 +4,14 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using MediaManager;
+using TalveVio.Mobile;
 using TalveVio.Mobile.Models;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.Views;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace TalveVio.Tests.App
@@ -90,18 +92,13 @@ namespace TalveVio.Tests.App
         public void EbookLeftNearItsEndIsMarkedFinished()
         {
             var reader = OpenInReader(Seed.HighlandRain);
-            for (var i = app.OnUi(() => reader.CurrentEbookViewModel.SectionList.Count); i > 0; i--)
-            {
-                app.Execute(reader.LoadNextChapterCommand);
-            }
-            var (start, length, total) = app.OnUi(() => (reader.CurrentLoadedSection.StartCharacterCount, reader.CurrentLoadedSection.CharacterCount, reader.CurrentEbookViewModel.TotalCharacterCount));
-            app.Execute(reader.HandlePageChangedCommand, new PageChange { CurrentPage = (int)Math.Ceiling((0.97 * total - start) * 100 / length), TotalPages = 100, Position = 7 });
-            Assert.InRange(app.OnUi(() => reader.ReadingProgressPercentage), 95, 99);
+            ReadNearItsEnd(reader);
 
             app.Execute(reader.GoBackCommand);
 
             app.WaitUntil(() => app.ViewModel<MarkFinishedViewModel>() != null, "the question whether the book is finished");
             app.Execute(app.ViewModel<MarkFinishedViewModel>().MarkBookAsCompleteCommand);
+            app.WaitUntil(() => app.ViewModel<MarkFinishedViewModel>() == null, "the question, asked once, is answered");
             ServerProgress(Seed.HighlandRain, x => x?.Status == "Completed", "the book saved as finished");
         }
 
@@ -138,6 +135,35 @@ namespace TalveVio.Tests.App
         }
 
         [Fact]
+        public void ReaderAndPlayerLeftByThePhonesBackButtonAskToMarkFinishedAndSaveThePlaceOnce()
+        {
+            ReadNearItsEnd(OpenInReader(Seed.HighlandRain));
+            if (app.ViewModel<ReaderHelpViewModel>() != null)
+            {
+                // The reader's help, shown on its first open, is closed by back first.
+                ActivityHost.Back();
+            }
+
+            ActivityHost.Back();
+
+            app.WaitUntil(() => app.ViewModel<MarkFinishedViewModel>() != null, "the question whether the book is finished");
+            app.Execute(app.ViewModel<MarkFinishedViewModel>().MarkBookAsCompleteCommand);
+            var player = OpenPlayer(Seed.MarketDay);
+            var first = app.OnUi(() => player.Chapters.First());
+
+            var left = app.OnUi(() =>
+            {
+                player.CurrentChapter = first;
+                ActivityHost.Back();
+                return (int)CrossMediaManager.Current.Position.TotalSeconds;
+            });
+
+            ServerProgress(Seed.MarketDay, x => x?.Chapter == first.Title && x.Position == left, "the place saved on leaving");
+            Thread.Sleep(TimeSpan.FromSeconds(GlobalSetting.Instance.AudioBookProgressSaveIntervalInSec + 1));
+            Assert.Equal(left, ServerProgress(Seed.MarketDay, x => x != null, "the place").Position);
+        }
+
+        [Fact]
         public void MiniPlayerResumesTheLastBook()
         {
             var reader = OpenInReader(Seed.SaltRoad);
@@ -170,6 +196,20 @@ namespace TalveVio.Tests.App
             app.WaitUntil(() => app.ViewModel<RateBookViewModel>() == null, "the dialog closes");
             var ratings = await app.Resolve<IBookRatingService>().GetAllRatingAsync(Seed.HighlandRain);
             Assert.Contains(ratings, x => x.Rating == 5 && x.Review == "Rain on every page.");
+        }
+
+        /// <summary>
+        /// Reads the open book to its last chapter and turns to a page near its end.
+        /// </summary>
+        private void ReadNearItsEnd(EbookReaderViewModel reader)
+        {
+            for (var i = app.OnUi(() => reader.CurrentEbookViewModel.SectionList.Count); i > 0; i--)
+            {
+                app.Execute(reader.LoadNextChapterCommand);
+            }
+            var (start, length, total) = app.OnUi(() => (reader.CurrentLoadedSection.StartCharacterCount, reader.CurrentLoadedSection.CharacterCount, reader.CurrentEbookViewModel.TotalCharacterCount));
+            app.Execute(reader.HandlePageChangedCommand, new PageChange { CurrentPage = (int)Math.Ceiling((0.97 * total - start) * 100 / length), TotalPages = 100, Position = 7 });
+            Assert.InRange(app.OnUi(() => reader.ReadingProgressPercentage), 95, 99);
         }
 
         private ShelfItemViewModel Book(string id)
