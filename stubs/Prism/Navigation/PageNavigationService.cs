@@ -51,8 +51,7 @@ namespace Prism.Navigation
                 {
                     popping = false;
                 }
-                PageUtilities.OnNavigatedFrom(page, backParameters);
-                PageUtilities.OnNavigatedTo(PageUtilities.GetVisiblePage(), backParameters);
+                NavigatedBack(page, backParameters);
                 return new NavigationResult { Success = true };
             }
             catch (Exception ex)
@@ -132,10 +131,17 @@ namespace Prism.Navigation
         {
             if (!popping)
             {
-                var backParameters = WithMode(null, NavigationMode.Back);
-                PageUtilities.OnNavigatedFrom(page, backParameters);
-                PageUtilities.OnNavigatedTo(PageUtilities.GetVisiblePage(), backParameters);
+                NavigatedBack(page, WithMode(null, NavigationMode.Back));
             }
+        }
+
+        /// <summary>
+        /// Tells the page left, and the page the user sees again, that the user went back.
+        /// </summary>
+        private static void NavigatedBack(Page page, INavigationParameters backParameters)
+        {
+            PageUtilities.OnNavigatedFrom(page, backParameters);
+            PageUtilities.OnNavigatedTo(PageUtilities.GetVisiblePage(), backParameters);
         }
 
         protected virtual async Task<bool> PopAsync(Page page)
