@@ -119,7 +119,7 @@ namespace TalveVio.Mobile
             AppCenter.Start($"{GlobalSetting.AppCenteriOsKey}" +
                             $"{GlobalSetting.AppCenterAndroidKey}", typeof(Analytics), typeof(Crashes));
 
-            base.OnResume();
+            OnResume();
         }
 
         protected override void RegisterTypes(IContainerRegistry containerRegistry)

@@ -56,6 +56,7 @@ namespace TalveVio.Tests.App
             }
             WaitUntil(() => ViewModel<HomeViewModel>()?.NewArrivalBooks.Count > 0, "the home page loads");
             FirstRunCurrency = Resolve<ISettingService>()["currency"] as string;
+            StartStatusBarColor = OnUi(() => ActivityHost.Current.Window.StatusBarColor.ToString());
             UpdateNoticeShown = Within(() => ViewModel<UpdateNotifyerViewModel>() != null, 20);
             if (UpdateNoticeShown)
             {
@@ -76,6 +77,11 @@ namespace TalveVio.Tests.App
         public TabbedPage Root => OnUi(() => PageLifecycle.PagesOnScreen(Application.Current).OfType<TabbedPage>().First());
 
         public BookServerFixture Server { get; }
+
+        /// <summary>
+        /// The status bar's colour once the first run is done, before the app ever sleeps.
+        /// </summary>
+        public string StartStatusBarColor { get; }
 
         /// <summary>
         /// Whether the update notice showed over the root after the first run.

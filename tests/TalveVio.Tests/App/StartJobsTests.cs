@@ -32,6 +32,7 @@ namespace TalveVio.Tests.App
             Assert.NotEmpty(priced);
             Assert.All(priced, x => Assert.Equal("ETB", x.Price.CurrencyType));
             Assert.Equal("books", app.Resolve<ISettingService>().AzureStorageContainerName);
+            Assert.Equal("#FF5F4056", app.StartStatusBarColor);
         }
 
         [Fact]
