@@ -65,29 +65,28 @@ namespace TalveVio.Mobile.Services
 
         public string AuthAccessToken
         {
-            // The getter waits synchronously for the secure-storage read to finish.
+            // The getter waits synchronously for the secure-storage read to finish, and the setter
+            // for the write, so a read straight after a set returns the new value.
             get => TryGetFromSecureStorage(AuthAccessTokenKey, AuthTokenDefault).Result;
-            // The write is started but not awaited, so a read straight after a set can still
-            // return the previous value.
-            set => TrySetToSecureStorage(AuthAccessTokenKey, value);
+            set => TrySetToSecureStorage(AuthAccessTokenKey, value).Wait();
         }
 
         public string AuthRefreshToken
         {
             get => TryGetFromSecureStorage(AuthRefreshTokenKey, AuthTokenDefault).Result;
-            set => TrySetToSecureStorage(AuthRefreshTokenKey, value);
+            set => TrySetToSecureStorage(AuthRefreshTokenKey, value).Wait();
         }
 
         public string AzureStorageAccountToken
         {
             get => TryGetFromSecureStorage(AzureStorageContainerKey, AzureStorageKeyDefault).Result;
-            set => TrySetToSecureStorage(AzureStorageContainerKey, value);
+            set => TrySetToSecureStorage(AzureStorageContainerKey, value).Wait();
         }
 
         public string AzureStorageContainerName
         {
             get => TryGetFromSecureStorage(AzureStorageTokenKey, AzureStorageContainerDefault).Result;
-            set => TrySetToSecureStorage(AzureStorageTokenKey, value);
+            set => TrySetToSecureStorage(AzureStorageTokenKey, value).Wait();
         }
 
         public string BookShelfEndPoint
@@ -112,7 +111,7 @@ namespace TalveVio.Mobile.Services
         {
             // A missing name reads as an empty string, not null.
             get => TryGetFromSecureStorage(CurrentUserFullNameKey, "").Result;
-            set => TrySetToSecureStorage(CurrentUserFullNameKey, value);
+            set => TrySetToSecureStorage(CurrentUserFullNameKey, value).Wait();
         }
 
         public long EBookAutoDownloadSizeLimit
@@ -177,18 +176,21 @@ namespace TalveVio.Mobile.Services
             try {
                 // A missing key (null) gives the default. Preferences is read only when the secure
                 // read throws, so a value saved by the fallback is visible only while secure reads
-                // keep failing.
-                return await SecureStorage.GetAsync(key) ?? defaultValue;
+                // keep failing. The read does not resume on the caller's thread, which the getters
+                // block while they wait.
+                return await SecureStorage.GetAsync(key).ConfigureAwait(false) ?? defaultValue;
             }
             catch (Exception) {
                 return Preferences.Get(key, defaultValue);
             }
         }
 
-        private async void TrySetToSecureStorage(string key, string value)
+        private async Task TrySetToSecureStorage(string key, string value)
         {
             try {
-                await SecureStorage.SetAsync(key, value);
+                // Secure storage takes no null, so null is kept as empty text, which reads back as
+                // the default of every key set here.
+                await SecureStorage.SetAsync(key, value ?? string.Empty).ConfigureAwait(false);
             }
             catch (Exception) {
                 // The fallback keeps the value as plain text in Preferences, under the same key
