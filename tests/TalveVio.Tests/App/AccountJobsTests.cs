@@ -6,6 +6,8 @@ using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.Services.Remote.Account;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.ViewModels.Account;
+using TalveVio.Mobile.Views.Account;
+using Xamarin.Forms;
 using Xunit;
 
 namespace TalveVio.Tests.App
@@ -56,7 +58,12 @@ namespace TalveVio.Tests.App
                 return Task.FromResult(true);
             });
             app.WaitUntil(() => signIn.IsPinSent, "the PIN boxes show");
-            app.OnUi(() => signIn.Pin = code);
+            var verify = app.ButtonFor(signIn.VerifyPinCommand);
+            var firstBox = app.OnUi(() => ((StackLayout)verify.Parent).Children.OfType<ConfirmationPinEntryView>().Single().FindByName<Entry>("Pin1"));
+            app.OnUi(() => firstBox.Text = " " + code);
+            Assert.Equal(("", code.Substring(0, 5)), app.OnUi(() => (firstBox.Text, signIn.Pin)));
+            app.OnUi(() => firstBox.Text = code);
+            Assert.Equal(code, app.OnUi(() => signIn.Pin));
             app.Execute(signIn.VerifyPinCommand);
 
             app.WaitUntil(() => app.ViewModel<SignInViewModel>() == null && app.ViewModel<HomeViewModel>()?.CurrentUserFullName == "Hana Girma", "the user is signed in");

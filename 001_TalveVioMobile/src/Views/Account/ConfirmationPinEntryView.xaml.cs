@@ -104,6 +104,10 @@ namespace TalveVio.Mobile.Views.Account
                     Pin1.Text = e.NewTextValue.Substring(0, 1);
                     Pin2.Focus();
                 }
+                else
+                {
+                    Pin1.Text = e.OldTextValue;
+                }
                 if (e.NewTextValue.Length >= 2 && !string.IsNullOrWhiteSpace(e.NewTextValue.Substring(1, 1)))
                 {
                     Pin2.Text = e.NewTextValue.Substring(1, 1);
