@@ -129,7 +129,7 @@ namespace TalveVio.Mobile.Views
                 Grid.SetRow(durationLabel, 0);
                 Grid.SetColumn(durationLabel, 1);
                 SetOnIdiom(durationLabel, Label.FontSizeProperty, 14d, 22d);
-                SetOnIdiom(durationLabel, Label.LineHeightProperty, 14d, 22d);
+                SetOnIdiom(durationLabel, Label.LineHeightProperty, 1d, 1d);
                 // Binding stringFormat goes through string.Format, so Duration is formatted with
                 // TimeSpan custom specifiers: 75 seconds shows as "01m15s". Hours are not shown,
                 // so a 1h02m03s part reads "02m03s".
