@@ -21,12 +21,9 @@ namespace MonkeyCache.FileStore
 
         public static string ApplicationId { get; set; }
 
-        public static IBarrel Current { get; private set; }
-
         public static IBarrel Create(string cacheDirectory)
         {
-            Current = new Barrel(cacheDirectory);
-            return Current;
+            return new Barrel(cacheDirectory);
         }
 
         public void Add<T>(string key, T data, TimeSpan expireIn)

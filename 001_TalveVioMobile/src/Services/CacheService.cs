@@ -1,11 +1,13 @@
 using System;
 
+using MonkeyCache;
 using MonkeyCache.FileStore;
 
 namespace TalveVio.Mobile.Services
 {
     public class CacheService : ICacheService
     {
+        private static readonly IBarrel barrel;
 
         /// <summary>
         /// Runs once before first use; ApplicationId must be set before Create, which roots the
@@ -14,7 +16,7 @@ namespace TalveVio.Mobile.Services
         static CacheService()
         {
             Barrel.ApplicationId = "{4B24F12D-A175-40C2-8E86-7CEF47B49C14}";
-            Barrel.Create(GlobalSetting.Instance.LocalGenericCacheFolder);
+            barrel = Barrel.Create(GlobalSetting.Instance.LocalGenericCacheFolder);
         }
 
         public void Add<TSource>(string key, TSource source, TimeSpan cacheDuration)
@@ -22,33 +24,33 @@ namespace TalveVio.Mobile.Services
             // Null values are ignored, leaving any existing entry for the key unchanged.
             if (source != null)
             {
-                Barrel.Current.Add<TSource>(key, source, cacheDuration);
+                barrel.Add<TSource>(key, source, cacheDuration);
             }
         }
 
         public void ClearAll()
         {
-            Barrel.Current.EmptyAll();
+            barrel.EmptyAll();
         }
 
         public void ClearAllExpired()
         {
-            Barrel.Current.EmptyExpired();
+            barrel.EmptyExpired();
         }
 
         public void ClearCache(string key)
         {
-            Barrel.Current.Empty(key);
+            barrel.Empty(key);
         }
 
         public TSource Get<TSource>(string key)
         {
-            return Barrel.Current.Get<TSource>(key);
+            return barrel.Get<TSource>(key);
         }
 
         public bool IsExpired(string key)
         {
-            return Barrel.Current.IsExpired(key);
+            return barrel.IsExpired(key);
         }
     }
 }
