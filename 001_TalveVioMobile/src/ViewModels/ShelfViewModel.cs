@@ -603,9 +603,11 @@ namespace TalveVio.Mobile.ViewModels
                                 }
                                 else
                                 {
+                                    // A paused task raises neither completion nor error, so the
+                                    // wait ends with it too.
                                     await Task.Run(() =>
                                     {
-                                        while (selectedEbook.IsDownloading)
+                                        while (selectedEbook.IsDownloading && task.Status != DownloadFileStatus.Paused)
                                         {
                                         }
                                     });
