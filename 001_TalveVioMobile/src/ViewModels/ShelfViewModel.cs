@@ -131,8 +131,8 @@ namespace TalveVio.Mobile.ViewModels
                     try
                     {
                         IsBusy = true;
-                        await ebookShelfRepoService.ResetBookShelfAsync().ConfigureAwait(false);
-                        await ebookShelfRepoService.ResetProgressDbAsync().ConfigureAwait(false);
+                        await ebookShelfRepoService.ResetBookShelfAsync();
+                        await ebookShelfRepoService.ResetProgressDbAsync();
                         SelectedTabIndex = 0;
                         // Progress has to be saved before the shelf refresh. RefreshShelfAsync
                         // reads progress from the local store, and items built without it would
