@@ -375,8 +375,8 @@ namespace TalveVio.Mobile.ViewModels
 
         private async void DownloadManager_DownloadCompletedEvent(object sender, DownloadCompletedEventArgs e)
         {
-            // Ignores completions when this screen is not tracking a download.
-            if (!IsDownloading)
+            // Ignores completions when this screen is not tracking a download, and other books'.
+            if (!IsDownloading || e.Identifier != CurrentEbook?.Id)
             {
                 return;
             }
@@ -401,6 +401,12 @@ namespace TalveVio.Mobile.ViewModels
 
         private async void DownloadManager_DownloadErrorEvent(object sender, DownloadErrorEventArgs e)
         {
+            // Other books' downloads do not concern this screen.
+            if (e.Identifier != CurrentEbook?.Id)
+            {
+                return;
+            }
+
             // Cleared first so the commands re-enable and any wait in OpenBookAsync ends.
             IsDownloading = false;
 
@@ -433,7 +439,6 @@ namespace TalveVio.Mobile.ViewModels
 
             if (e.Identifier != CurrentEbook?.Id)
             {
-                IsDownloading = false;
                 return;
             }
 

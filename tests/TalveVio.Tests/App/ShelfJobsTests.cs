@@ -1,14 +1,18 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using MediaManager;
+using TalveVio.DownloaderPlugin;
 using TalveVio.Mobile;
 using TalveVio.Mobile.Models;
+using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
+using TalveVio.Mobile.ViewModels.Popups;
 using TalveVio.Mobile.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -161,6 +165,51 @@ namespace TalveVio.Tests.App
             ServerProgress(Seed.MarketDay, x => x?.Chapter == first.Title && x.Position == left, "the place saved on leaving");
             Thread.Sleep(TimeSpan.FromSeconds(GlobalSetting.Instance.AudioBookProgressSaveIntervalInSec + 1));
             Assert.Equal(left, ServerProgress(Seed.MarketDay, x => x != null, "the place").Position);
+        }
+
+        [Fact]
+        public void ShelfItemDetailTakesOnlyItsOwnBooksDownload()
+        {
+            var cache = app.Resolve<ILocalCacheService>();
+            File.Delete(cache.GetLocalFilePathById(Seed.SaltRoad, BookType.Ebook));
+            File.Delete(cache.GetLocalFilePathById(Seed.HighlandRain, BookType.Ebook));
+            app.Execute(shelf.RefreshShelfCommand);
+            app.WaitUntil(() => !shelf.IsRefreshingShelf, "My Library without the files");
+            app.Execute(shelf.OpenEBookDetailCommand, Book(Seed.HighlandRain));
+            app.WaitUntil(() => app.ViewModel<ShelfItemDetailViewModel>()?.CurrentEbook != null && !app.ViewModel<ShelfItemDetailViewModel>().IsBusy, "the book's details");
+            var detail = app.ViewModel<ShelfItemDetailViewModel>();
+            // My Library is told of a finished download before the details are; held there, this
+            // book's download stays unfinished on the details while another book downloads.
+            var inMyLibrary = Book(Seed.HighlandRain);
+            using var reached = new ManualResetEventSlim();
+            using var held = new ManualResetEventSlim();
+            PropertyChangedEventHandler hold = (sender, e) =>
+            {
+                if (e.PropertyName == nameof(ShelfItemViewModel.IsAlreadyDownloaded) && !UiThread.IsCurrent)
+                {
+                    reached.Set();
+                    held.Wait();
+                }
+            };
+            inMyLibrary.PropertyChanged += hold;
+            try
+            {
+                app.Execute(detail.DownloadBookCommand);
+                Assert.True(reached.Wait(TimeSpan.FromSeconds(20)));
+                app.Execute(shelf.DownloadEBookCommand, Book(Seed.SaltRoad));
+                app.WaitUntil(() => Book(Seed.SaltRoad).IsAlreadyDownloaded && app.Resolve<IDownloadManager>().GetDownloadTaskById(Seed.SaltRoad) == null, "the other book's download");
+
+                Assert.True(app.OnUi(() => detail.IsDownloading && !detail.CurrentEbook.IsAlreadyDownloaded));
+                Assert.Null(app.ViewModel<MessagePopupViewModel>());
+            }
+            finally
+            {
+                held.Set();
+                inMyLibrary.PropertyChanged -= hold;
+            }
+            app.CloseMessage(AppResources.book_details_download_succeed);
+            app.WaitUntil(() => detail.CurrentEbook.IsAlreadyDownloaded && !detail.IsDownloading && !shelf.IsRefreshingShelf, "the book's own download");
+            app.Execute(detail.GoBackCommand);
         }
 
         [Fact]
