@@ -187,6 +187,15 @@ namespace TalveVio.Mobile.ViewModels
 
         public void OnNavigatedFrom(INavigationParameters parameters)
         {
+            // Going back leaves this screen for good, so it stops listening to the network and the
+            // downloads.
+            if (parameters?.GetNavigationMode() == NavigationMode.Back)
+            {
+                Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+                this.downloadManager.DownloadErrorEvent -= DownloadManager_DownloadErrorEvent;
+                this.downloadManager.DownloadProgressEvent -= FileDownloadTask_DownloadProgress;
+                this.downloadManager.DownloadCompletedEvent -= DownloadManager_DownloadCompletedEvent;
+            }
         }
 
         public async void OnNavigatedTo(INavigationParameters parameters)

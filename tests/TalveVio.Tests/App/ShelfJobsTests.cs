@@ -14,6 +14,7 @@ using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.ViewModels.Popups;
 using TalveVio.Mobile.Views;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -168,7 +169,7 @@ namespace TalveVio.Tests.App
         }
 
         [Fact]
-        public void ShelfItemDetailTakesOnlyItsOwnBooksDownload()
+        public void ShelfItemDetailTakesOnlyItsOwnBooksDownloadAndStopsListeningWhenLeft()
         {
             var cache = app.Resolve<ILocalCacheService>();
             File.Delete(cache.GetLocalFilePathById(Seed.SaltRoad, BookType.Ebook));
@@ -209,7 +210,13 @@ namespace TalveVio.Tests.App
             }
             app.CloseMessage(AppResources.book_details_download_succeed);
             app.WaitUntil(() => detail.CurrentEbook.IsAlreadyDownloaded && !detail.IsDownloading && !shelf.IsRefreshingShelf, "the book's own download");
+
             app.Execute(detail.GoBackCommand);
+            app.WaitUntil(() => app.ViewModel<ShelfItemDetailViewModel>() == null, "My Library shows again");
+            app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.None));
+            var offline = app.OnUi(() => detail.IsOffline);
+            app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.Internet));
+            Assert.False(offline);
         }
 
         [Fact]
