@@ -266,8 +266,8 @@ namespace TalveVio.Mobile.ViewModels
                     }
                 }
 
-                // Null when the ratings could not be loaded.
-                var review = await GetReviewForBookAsync(CurrentEbook.Id).ConfigureAwait(false);
+                // Null when the ratings could not be loaded, or no book was.
+                var review = CurrentEbook is null ? null : await GetReviewForBookAsync(CurrentEbook.Id).ConfigureAwait(false);
                 Rating = review;
 
                 IsBusy = false;
