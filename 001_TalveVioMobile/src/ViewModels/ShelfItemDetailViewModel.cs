@@ -521,7 +521,9 @@ namespace TalveVio.Mobile.ViewModels
                 {
                     await crashReportingService.TrackErrorAsync(wsAuth);
 
-                    await navigationService.NavigateAsync("SignInView", null, false);
+                    // The ConfigureAwait(false) above may leave this catch off the main thread too.
+                    await MainThread.InvokeOnMainThreadAsync(async () =>
+                               await navigationService.NavigateAsync("SignInView", null, false));
                 }
                 catch (Exception ex)
                 {
