@@ -358,6 +358,7 @@ namespace TalveVio.Mobile.ViewModels
                     downloadManager.Start(fileDownloadTask, true);
 
                     IsDownloading = true;
+                    IsSilentDownload = false;
                 }
                 else
                 {
