@@ -150,19 +150,27 @@ namespace TalveVio.Mobile.ViewModels
 
         private async void SubmitRating()
         {
-            // Guid.Parse throws FormatException if the id is not a GUID. Convert.ToInt32 rounds
-            // half to even, so 3.5 gives 4 and 2.5 gives 2.
-            var isSucceed = await bookRatingService.SaveRatingAsync(new BookRating
+            try
             {
-                BookId = Guid.Parse(CurrentEbook.Id),
-                Rating = Convert.ToInt32(RatingValue),
-                Review = ReviewComment
-            });
+                // Guid.Parse throws FormatException if the id is not a GUID. Convert.ToInt32 rounds
+                // half to even, so 3.5 gives 4 and 2.5 gives 2.
+                var isSucceed = await bookRatingService.SaveRatingAsync(new BookRating
+                {
+                    BookId = Guid.Parse(CurrentEbook.Id),
+                    Rating = Convert.ToInt32(RatingValue),
+                    Review = ReviewComment
+                });
 
-            IsReviewSubmitted = isSucceed;
+                IsReviewSubmitted = isSucceed;
 
-            // The opener reads "success" to decide whether to show the thank-you message.
-            RequestClose?.Invoke(new DialogParameters { { "success", isSucceed } });
+                // The opener reads "success" to decide whether to show the thank-you message.
+                RequestClose?.Invoke(new DialogParameters { { "success", isSucceed } });
+            }
+            catch (Exception ex)
+            {
+                // Save errors are only reported, so the dialog stays open to try again or cancel.
+                await crashReportService.TrackErrorAsync(ex);
+            }
         }
 
     }
