@@ -88,6 +88,7 @@ namespace TalveVio.Mobile.ViewModels
         public ICommand CloseMiniPlayerCommand => closeMiniplayerCommand ??
                                                   (closeMiniplayerCommand = new Command(() =>
                                                   {
+                                                      IsActive = false;
                                                       CurrentEBookInfo = null;
                                                   }));
 

@@ -220,7 +220,7 @@ namespace TalveVio.Tests.App
         }
 
         [Fact]
-        public void MiniPlayerResumesTheLastBook()
+        public void MiniPlayerResumesTheLastBookAndCloses()
         {
             var reader = OpenInReader(Seed.SaltRoad);
             app.Execute(reader.GoBackCommand);
@@ -232,6 +232,9 @@ namespace TalveVio.Tests.App
 
             app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>()?.CurrentEbook?.Id == Seed.SaltRoad, "the reader opens the same book");
             app.Execute(app.ViewModel<EbookReaderViewModel>().GoBackCommand);
+            app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>() == null, "the reader closes again");
+            app.Execute(miniPlayer.CloseMiniPlayerCommand);
+            Assert.False(app.OnUi(() => miniPlayer.IsActive));
         }
 
         [Fact]
