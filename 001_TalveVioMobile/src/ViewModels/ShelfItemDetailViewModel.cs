@@ -187,6 +187,15 @@ namespace TalveVio.Mobile.ViewModels
 
         public void OnNavigatedFrom(INavigationParameters parameters)
         {
+            // Going back leaves this screen for good, so it stops listening to the network and the
+            // downloads.
+            if (parameters?.GetNavigationMode() == NavigationMode.Back)
+            {
+                Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+                this.downloadManager.DownloadErrorEvent -= DownloadManager_DownloadErrorEvent;
+                this.downloadManager.DownloadProgressEvent -= FileDownloadTask_DownloadProgress;
+                this.downloadManager.DownloadCompletedEvent -= DownloadManager_DownloadCompletedEvent;
+            }
         }
 
         public async void OnNavigatedTo(INavigationParameters parameters)
@@ -257,8 +266,8 @@ namespace TalveVio.Mobile.ViewModels
                     }
                 }
 
-                // Null when the ratings could not be loaded.
-                var review = await GetReviewForBookAsync(CurrentEbook.Id).ConfigureAwait(false);
+                // Null when the ratings could not be loaded, or no book was.
+                var review = CurrentEbook is null ? null : await GetReviewForBookAsync(CurrentEbook.Id).ConfigureAwait(false);
                 Rating = review;
 
                 IsBusy = false;
@@ -349,6 +358,7 @@ namespace TalveVio.Mobile.ViewModels
                     downloadManager.Start(fileDownloadTask, true);
 
                     IsDownloading = true;
+                    IsSilentDownload = false;
                 }
                 else
                 {
@@ -375,8 +385,8 @@ namespace TalveVio.Mobile.ViewModels
 
         private async void DownloadManager_DownloadCompletedEvent(object sender, DownloadCompletedEventArgs e)
         {
-            // Ignores completions when this screen is not tracking a download.
-            if (!IsDownloading)
+            // Ignores completions when this screen is not tracking a download, and other books'.
+            if (!IsDownloading || e.Identifier != CurrentEbook?.Id)
             {
                 return;
             }
@@ -401,6 +411,12 @@ namespace TalveVio.Mobile.ViewModels
 
         private async void DownloadManager_DownloadErrorEvent(object sender, DownloadErrorEventArgs e)
         {
+            // Other books' downloads do not concern this screen.
+            if (e.Identifier != CurrentEbook?.Id)
+            {
+                return;
+            }
+
             // Cleared first so the commands re-enable and any wait in OpenBookAsync ends.
             IsDownloading = false;
 
@@ -433,7 +449,6 @@ namespace TalveVio.Mobile.ViewModels
 
             if (e.Identifier != CurrentEbook?.Id)
             {
-                IsDownloading = false;
                 return;
             }
 
@@ -507,7 +522,9 @@ namespace TalveVio.Mobile.ViewModels
                 {
                     await crashReportingService.TrackErrorAsync(wsAuth);
 
-                    await navigationService.NavigateAsync("SignInView", null, false);
+                    // The ConfigureAwait(false) above may leave this catch off the main thread too.
+                    await MainThread.InvokeOnMainThreadAsync(async () =>
+                               await navigationService.NavigateAsync("SignInView", null, false));
                 }
                 catch (Exception ex)
                 {

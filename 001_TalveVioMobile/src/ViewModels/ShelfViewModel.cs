@@ -131,8 +131,8 @@ namespace TalveVio.Mobile.ViewModels
                     try
                     {
                         IsBusy = true;
-                        await ebookShelfRepoService.ResetBookShelfAsync().ConfigureAwait(false);
-                        await ebookShelfRepoService.ResetProgressDbAsync().ConfigureAwait(false);
+                        await ebookShelfRepoService.ResetBookShelfAsync();
+                        await ebookShelfRepoService.ResetProgressDbAsync();
                         SelectedTabIndex = 0;
                         // Progress has to be saved before the shelf refresh. RefreshShelfAsync
                         // reads progress from the local store, and items built without it would
@@ -603,9 +603,11 @@ namespace TalveVio.Mobile.ViewModels
                                 }
                                 else
                                 {
+                                    // A paused task raises neither completion nor error, so the
+                                    // wait ends with it too.
                                     await Task.Run(() =>
                                     {
-                                        while (selectedEbook.IsDownloading)
+                                        while (selectedEbook.IsDownloading && task.Status != DownloadFileStatus.Paused)
                                         {
                                         }
                                     });
