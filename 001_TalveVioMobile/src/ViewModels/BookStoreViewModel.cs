@@ -464,9 +464,9 @@ namespace TalveVio.Mobile.ViewModels
                 IsLoadingAudioBooks = true;
                 IsBusy = true;
                 // The page counter is advanced before the request, so the first call asks for page
-                // 1. When the service returns null or an empty batch, the counter is stepped back.
-                // The next call then asks for the same page again instead of skipping past the
-                // end.
+                // 1. When the service returns null or an empty batch, or the request fails, the
+                // counter is stepped back. The next call then asks for the same page again instead
+                // of skipping it.
                 BookStoreAudioBooksCurrentPage++;
                 // After ConfigureAwait(false) the rest of this method may run off the UI thread.
                 // For that reason the additions to the bound collection are marshalled to the main
@@ -492,6 +492,7 @@ namespace TalveVio.Mobile.ViewModels
             }
             catch (Exception exc)
             {
+                BookStoreAudioBooksCurrentPage--;
                 await crashReportingService.TrackErrorAsync(exc);
             }
             finally
@@ -533,6 +534,7 @@ namespace TalveVio.Mobile.ViewModels
             }
             catch (Exception exc)
             {
+                AuthorsCurrentPage--;
                 await crashReportingService.TrackErrorAsync(exc);
             }
             finally
@@ -576,6 +578,7 @@ namespace TalveVio.Mobile.ViewModels
             }
             catch (Exception exc)
             {
+                BookStoreAllBooksCurrentPage--;
                 await crashReportingService.TrackErrorAsync(exc);
             }
             finally
@@ -615,6 +618,7 @@ namespace TalveVio.Mobile.ViewModels
             }
             catch (Exception exc)
             {
+                BookStoreEBooksCurrentPage--;
                 await crashReportingService.TrackErrorAsync(exc);
             }
             finally
@@ -654,6 +658,7 @@ namespace TalveVio.Mobile.ViewModels
             }
             catch (Exception exc)
             {
+                BookStoreFreeBooksCurrentPage--;
                 await crashReportingService.TrackErrorAsync(exc);
             }
             finally
@@ -674,7 +679,8 @@ namespace TalveVio.Mobile.ViewModels
 
         /// <summary>
         /// A tab's list loads here only while its page counter is 0. That means the first visit, or
-        /// a later visit after the first page came back empty and the counter was rolled back to 0.
+        /// a later visit after the first page came back empty or failed and the counter was rolled
+        /// back to 0.
         /// Tabs already holding data are not reloaded, and indexes outside 0 to 4 do nothing.
         /// </summary>
         private async void OnSelectedTabChanged()

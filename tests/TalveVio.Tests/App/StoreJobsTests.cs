@@ -54,6 +54,18 @@ namespace TalveVio.Tests.App
         {
             var store = app.ShowTab<BookStoreViewModel>();
             app.WaitUntil(() => store.BooksInStore.Count == 9 && !store.IsLoadingAllBooks, "the first page of all books");
+            var settings = app.Resolve<ISettingService>();
+            settings.BookStoreEndPoint = "http://127.0.0.1:9/";
+            try
+            {
+                app.OnUi(() => store.SelectedTabIndex = 1);
+                app.WaitUntil(() => !store.IsLoadingAudioBooks, "the audiobooks fail to load while the server is unreachable");
+            }
+            finally
+            {
+                settings.BookStoreEndPoint = app.Server.BaseUrl;
+            }
+            app.OnUi(() => store.SelectedTabIndex = 0);
 
             app.OnUi(() => store.SelectedTabIndex = 1);
             app.WaitUntil(() => store.AudioBooksInStore.Count == 3, "the audiobooks tab");
