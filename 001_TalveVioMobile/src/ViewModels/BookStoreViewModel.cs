@@ -368,11 +368,10 @@ namespace TalveVio.Mobile.ViewModels
         }
 
         /// <summary>
-        /// Static, so every instance of this view model shares it. Once any instance finishes its
-        /// first appearance, later instances skip the setup in OnAppearing, including the initial
-        /// tab selection and the category fetch.
+        /// Per instance, so a view model made again (when the app starts again) runs the setup in
+        /// OnAppearing once too, including the initial tab selection and the category fetch.
         /// </summary>
-        private static bool IsFirstLoad = true;
+        private bool IsFirstLoad = true;
 
         private void ActivateSearch()
         {
