@@ -143,12 +143,10 @@ namespace TalveVio.Mobile.ViewModels
             {
                 try
                 {
-                    // Because of ConfigureAwait(false), the code after this await may run off the
-                    // UI thread. That is why the navigations further down are sent to the main
-                    // thread.
+                    // The awaits resume on the UI thread, so the bound profile and sales report
+                    // change there.
                     var authorProfileDetail = await authorProfileService
-                        .GetAuthorProfileByIdAsync(author.Id)
-                        .ConfigureAwait(false);
+                        .GetAuthorProfileByIdAsync(author.Id);
 
                     if (authorProfileDetail != null)
                     {
@@ -164,7 +162,7 @@ namespace TalveVio.Mobile.ViewModels
                     if (IsUserLoggedIn)
                     {
                         //Check if user is same author
-                        var currentAuthorId = await authorProfileService.GetAuthorIdForLoggedInUser().ConfigureAwait(false);
+                        var currentAuthorId = await authorProfileService.GetAuthorIdForLoggedInUser();
 
                         if (!string.IsNullOrWhiteSpace(currentAuthorId))
                         {
@@ -178,11 +176,10 @@ namespace TalveVio.Mobile.ViewModels
                             if (IsLoggedInUserCurrentAuthor)
                             {
                                 //Grab sales report
-                                var bookIds = authorProfileDetail.BooksByAuthor.Select(x => x.Id).ToArray();
+                                var bookIds = Profile.BooksByAuthor.Select(x => x.Id).ToArray();
 
                                 var report = await authorProfileService
-                                    .GetSalesReportforAuthor(author.Id, bookIds)
-                                    .ConfigureAwait(false);
+                                    .GetSalesReportforAuthor(author.Id, bookIds);
 
                                 if (report != null && report.Any())
                                 {
@@ -202,11 +199,12 @@ namespace TalveVio.Mobile.ViewModels
                 }
                 catch (WebServiceAuthenticationException)
                 {
-                    // An authentication failure marks the user as signed out. The sign-in step
-                    // runs on the main thread.
+                    // An authentication failure marks the user as signed out and, the load being
+                    // over, opens the sign-in page. The sign-in step runs on the main thread.
                     await Device.InvokeOnMainThreadAsync(async () =>
                     {
                         IsUserLoggedIn = false;
+                        IsBusy = false;
                         await GotoLoginAsync();
                     });
                 }

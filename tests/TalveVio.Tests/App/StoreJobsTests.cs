@@ -1,3 +1,4 @@
+using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
 using MediaManager;
@@ -5,8 +6,11 @@ using MediaManager.Player;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
+using TalveVio.Mobile.ViewModels.Account;
+using TalveVio.Mobile.ViewModels.Popups;
 using TalveVio.Mobile.ViewModels.Store;
 using Xamarin.Essentials;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace TalveVio.Tests.App
@@ -121,15 +125,58 @@ namespace TalveVio.Tests.App
             var home = app.ShowHome();
             app.WaitUntil(() => home.TopAuthors.Any(x => x.Id == Seed.MeronTadesse), "the top authors");
 
-            app.Execute(home.OpenAuthorProfileCommand, app.OnUi(() => home.TopAuthors.First(x => x.Id == Seed.MeronTadesse)));
+            var author = app.OnUi(() => home.TopAuthors.First(x => x.Id == Seed.MeronTadesse));
+            var reportedOffUi = false;
+
+            app.OnUi(() =>
+            {
+                home.OpenAuthorProfileCommand.Execute(author);
+                ((INotifyCollectionChanged)app.ViewModel<AuthorProfileViewModel>().BookSalesReport).CollectionChanged += (sender, e) => reportedOffUi |= !UiThread.IsCurrent;
+            });
 
             app.WaitUntil(() => app.ViewModel<AuthorProfileViewModel>()?.BookSalesReport.Count > 0, "the profile and the sales report");
             var profile = app.ViewModel<AuthorProfileViewModel>();
+            Assert.False(reportedOffUi);
             Assert.True(app.OnUi(() => profile.IsLoggedInUserCurrentAuthor));
             Assert.Equal(app.OnUi(() => profile.Profile.BooksByAuthor.Count), app.OnUi(() => profile.BookSalesReport.Count));
             Assert.All(app.OnUi(() => profile.BookSalesReport.ToList()), x => Assert.Equal(x.BookId, x.BookDetail.Id));
             var currency = app.Resolve<ISettingService>()["currency"];
             Assert.All(app.OnUi(() => profile.Profile.BooksByAuthor.Where(x => !x.IsFree).ToList()), x => Assert.Equal(currency, x.Price?.CurrencyType));
+
+            app.Resolve<ICacheService>().ClearAll();
+            app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.None));
+            try
+            {
+                app.Execute(app.ShowHome().OpenAuthorProfileCommand, author);
+                app.WaitUntil(() => app.ViewModel<AuthorProfileViewModel>() is { } offline && offline != profile && !offline.IsBusy, "the profile opens offline with nothing cached");
+                Assert.True(app.OnUi(() => app.ViewModel<AuthorProfileViewModel>().IsLoggedInUserCurrentAuthor));
+                Assert.Null(app.ViewModel<MessagePopupViewModel>());
+            }
+            finally
+            {
+                app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.Internet));
+            }
+        }
+
+        [Fact]
+        public async Task AuthorProfileSendsASessionThatCannotBeRenewedToSignIn()
+        {
+            app.SignIn(Seed.ReaderEmail, Seed.ReaderPassword);
+            var home = app.ShowHome();
+            app.WaitUntil(() => home.TopAuthors.Count > 0, "the top authors");
+            var settings = app.Resolve<ISettingService>();
+            settings.AuthAccessToken = (await app.Server.ExpiredTokensAsync(Seed.ReaderEmail)).AccessToken;
+            settings.AuthRefreshToken = string.Empty;
+            try
+            {
+                app.Execute(home.OpenAuthorProfileCommand, app.OnUi(() => home.TopAuthors.First()));
+
+                app.WaitUntil(() => app.ViewModel<SignInViewModel>() != null, "the sign-in page");
+            }
+            finally
+            {
+                app.SignOut();
+            }
         }
 
         [Fact]
