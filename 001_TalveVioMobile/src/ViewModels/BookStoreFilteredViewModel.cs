@@ -107,7 +107,13 @@ namespace TalveVio.Mobile.ViewModels
 
         public void OnNavigatedFrom(INavigationParameters parameters)
         {
-
+            // Going back closes this page for good, so its view model stops listening.
+            if (parameters?.GetNavigationMode() == NavigationMode.Back)
+            {
+                Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+                MessagingCenter.Unsubscribe<ViewModelBase>(this, "UserLoggedIn");
+                MessagingCenter.Unsubscribe<ViewModelBase>(this, "UserLoggedOut");
+            }
         }
 
         public async void OnNavigatedTo(INavigationParameters parameters)

@@ -88,7 +88,22 @@ namespace TalveVio.Tests.App
             app.Execute(app.ShowHome().GotoStoreKidsCategoryCommand);
 
             app.WaitUntil(() => app.ViewModel<BookStoreFilteredViewModel>()?.BooksInCategory.Count == 3, "the kids category");
-            Assert.Equal("kids", app.OnUi(() => app.ViewModel<BookStoreFilteredViewModel>().Category));
+            var left = app.ViewModel<BookStoreFilteredViewModel>();
+            Assert.Equal("kids", app.OnUi(() => left.Category));
+            ActivityHost.Back();
+            app.Execute(app.ShowHome().GotoStoreKidsCategoryCommand);
+            app.WaitUntil(() => app.ViewModel<BookStoreFilteredViewModel>() is { } again && again != left && again.BooksInCategory.Count == 3, "the kids category again");
+            var shown = app.ViewModel<BookStoreFilteredViewModel>();
+            app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.None));
+            try
+            {
+                Assert.True(app.OnUi(() => shown.IsOffline));
+                Assert.False(app.OnUi(() => left.IsOffline));
+            }
+            finally
+            {
+                app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.Internet));
+            }
         }
 
         [Fact]
