@@ -199,31 +199,37 @@ namespace TalveVio.Mobile.ViewModels
             if (isOpenEbookHandlerRunning) return;
             isOpenEbookHandlerRunning = true;
 
-            if (item is BookStoreItemViewModel selectedBook)
+            try
             {
-                var isBookInShelex = await bookShelfRepoService.CheckBookExistsInShelfAsync(selectedBook.Id);
-                // The shelf copy opens only when the user is also signed in. Otherwise the store
-                // details open, even for a book already on the shelf.
-                if (isBookInShelex && IsUserLoggedIn)
+                if (item is BookStoreItemViewModel selectedBook)
                 {
-                    var parameters = new NavigationParameters
+                    var isBookInShelex = await bookShelfRepoService.CheckBookExistsInShelfAsync(selectedBook.Id);
+                    // The shelf copy opens only when the user is also signed in. Otherwise the store
+                    // details open, even for a book already on the shelf.
+                    if (isBookInShelex && IsUserLoggedIn)
                     {
-                        {"selectedBook", selectedBook.Id }
-                    };
-                    await navigationService.NavigateAsync("ShelfDetail", parameters);
+                        var parameters = new NavigationParameters
+                        {
+                            {"selectedBook", selectedBook.Id }
+                        };
+                        await navigationService.NavigateAsync("ShelfDetail", parameters);
+
+                    }
+                    else
+                    {
+                        var parameters = new NavigationParameters
+                        {
+                            {"selectedBook", selectedBook }
+                        };
+                        await navigationService.NavigateAsync("BookDetail", parameters);
+                    }
 
                 }
-                else
-                {
-                    var parameters = new NavigationParameters
-                    {
-                        {"selectedBook", selectedBook }
-                    };
-                    await navigationService.NavigateAsync("BookDetail", parameters);
-                }
-
             }
-            isOpenEbookHandlerRunning = false;
+            finally
+            {
+                isOpenEbookHandlerRunning = false;
+            }
         }
 
     }

@@ -758,30 +758,36 @@ namespace TalveVio.Mobile.ViewModels
 
             isOpenEbookHandlerRunning = true;
 
-            BookStoreItemViewModel selectedBook = item as BookStoreItemViewModel;
-            if (selectedBook != null)
+            try
             {
-                // The shelf detail opens only for a logged-in user who already has the book on the
-                // shelf, and it receives just the book id. In every other case the store detail
-                // page receives the whole item view model.
-                if (await bookShelfRepoService.CheckBookExistsInShelfAsync(selectedBook.Id) && IsUserLoggedIn)
+                BookStoreItemViewModel selectedBook = item as BookStoreItemViewModel;
+                if (selectedBook != null)
                 {
-                    var parameters = new NavigationParameters
+                    // The shelf detail opens only for a logged-in user who already has the book on the
+                    // shelf, and it receives just the book id. In every other case the store detail
+                    // page receives the whole item view model.
+                    if (await bookShelfRepoService.CheckBookExistsInShelfAsync(selectedBook.Id) && IsUserLoggedIn)
                     {
-                        { "selectedBook", selectedBook.Id }
-                    };
-                    await navigationService.NavigateAsync("ShelfDetail", parameters);
-                }
-                else
-                {
-                    var parameters = new NavigationParameters
+                        var parameters = new NavigationParameters
+                        {
+                            { "selectedBook", selectedBook.Id }
+                        };
+                        await navigationService.NavigateAsync("ShelfDetail", parameters);
+                    }
+                    else
                     {
-                        { "selectedBook", selectedBook }
-                    };
-                    await navigationService.NavigateAsync("BookDetail", parameters);
+                        var parameters = new NavigationParameters
+                        {
+                            { "selectedBook", selectedBook }
+                        };
+                        await navigationService.NavigateAsync("BookDetail", parameters);
+                    }
                 }
             }
-            isOpenEbookHandlerRunning = false;
+            finally
+            {
+                isOpenEbookHandlerRunning = false;
+            }
         }
 
         private async Task OpenFilteredBookStore(object category)
