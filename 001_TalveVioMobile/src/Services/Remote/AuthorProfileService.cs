@@ -8,9 +8,9 @@ using Xamarin.Essentials;
 namespace TalveVio.Mobile.Services.Remote
 {
     /// <summary>
-    /// Author lists and profiles are cached for 30 days and sales reports for 60 minutes, always
-    /// keyed by the request URI. Offline reads are served from the cache only while the entry is
-    /// unexpired.
+    /// Author lists and profiles are cached for 30 days and sales reports for 60 minutes, keyed by
+    /// the request URI (a sales report also by its author and books). Offline reads are served
+    /// from the cache only while the entry is unexpired.
     /// </summary>
     public class AuthorProfileService : IAuthorProfileService
     {
@@ -82,26 +82,26 @@ namespace TalveVio.Mobile.Services.Remote
 
         public async Task<IEnumerable<SalesReport>> GetSalesReportforAuthor(string authorId, IEnumerable<string> bookIdList)
         {
-            // The cache key is this fixed URI and contains neither authorId nor the book ids. An
-            // offline read therefore returns the last report fetched, whatever list it was fetched
-            // for.
+            // The posted URI is fixed, so the cache key adds the author and the book ids: an
+            // offline read returns only the report fetched for them.
             string uri = UriHelper.CombineUri(settingService.BookStoreEndPoint, $"{SalesReportApiEndPoint}/sales-count");
+            string cacheKey = $"{uri}?authorId={authorId}&bookIds={string.Join(",", bookIdList)}";
 
             if (Connectivity.NetworkAccess != NetworkAccess.Internet)
             {
-                if (cacheService.IsExpired(uri)) 
+                if (cacheService.IsExpired(cacheKey)) 
                 {
                     return null;
                 }
                 else 
                 {
-                    return cacheService.Get<IEnumerable<SalesReport>>(uri);
+                    return cacheService.Get<IEnumerable<SalesReport>>(cacheKey);
                 }
             }
             
             var salesReport = await webRequestProvider.PostAsync<IEnumerable<string>, IEnumerable<SalesReport>>(uri,bookIdList).ConfigureAwait(false);
 
-            cacheService.Add<IEnumerable<SalesReport>>(uri, salesReport,TimeSpan.FromMinutes(AuthorSalesReportCacheInMinutes));
+            cacheService.Add<IEnumerable<SalesReport>>(cacheKey, salesReport,TimeSpan.FromMinutes(AuthorSalesReportCacheInMinutes));
 
             return salesReport;
         }
