@@ -368,11 +368,10 @@ namespace TalveVio.Mobile.ViewModels
         }
 
         /// <summary>
-        /// Static, so every instance of this view model shares it. Once any instance finishes its
-        /// first appearance, later instances skip the setup in OnAppearing, including the initial
-        /// tab selection and the category fetch.
+        /// Per instance, so a view model made again (when the app starts again) runs the setup in
+        /// OnAppearing once too, including the initial tab selection and the category fetch.
         /// </summary>
-        private static bool IsFirstLoad = true;
+        private bool IsFirstLoad = true;
 
         private void ActivateSearch()
         {
@@ -464,9 +463,9 @@ namespace TalveVio.Mobile.ViewModels
                 IsLoadingAudioBooks = true;
                 IsBusy = true;
                 // The page counter is advanced before the request, so the first call asks for page
-                // 1. When the service returns null or an empty batch, the counter is stepped back.
-                // The next call then asks for the same page again instead of skipping past the
-                // end.
+                // 1. When the service returns null or an empty batch, or the request fails, the
+                // counter is stepped back. The next call then asks for the same page again instead
+                // of skipping it.
                 BookStoreAudioBooksCurrentPage++;
                 // After ConfigureAwait(false) the rest of this method may run off the UI thread.
                 // For that reason the additions to the bound collection are marshalled to the main
@@ -492,6 +491,7 @@ namespace TalveVio.Mobile.ViewModels
             }
             catch (Exception exc)
             {
+                BookStoreAudioBooksCurrentPage--;
                 await crashReportingService.TrackErrorAsync(exc);
             }
             finally
@@ -533,6 +533,7 @@ namespace TalveVio.Mobile.ViewModels
             }
             catch (Exception exc)
             {
+                AuthorsCurrentPage--;
                 await crashReportingService.TrackErrorAsync(exc);
             }
             finally
@@ -576,6 +577,7 @@ namespace TalveVio.Mobile.ViewModels
             }
             catch (Exception exc)
             {
+                BookStoreAllBooksCurrentPage--;
                 await crashReportingService.TrackErrorAsync(exc);
             }
             finally
@@ -615,6 +617,7 @@ namespace TalveVio.Mobile.ViewModels
             }
             catch (Exception exc)
             {
+                BookStoreEBooksCurrentPage--;
                 await crashReportingService.TrackErrorAsync(exc);
             }
             finally
@@ -654,6 +657,7 @@ namespace TalveVio.Mobile.ViewModels
             }
             catch (Exception exc)
             {
+                BookStoreFreeBooksCurrentPage--;
                 await crashReportingService.TrackErrorAsync(exc);
             }
             finally
@@ -674,7 +678,8 @@ namespace TalveVio.Mobile.ViewModels
 
         /// <summary>
         /// A tab's list loads here only while its page counter is 0. That means the first visit, or
-        /// a later visit after the first page came back empty and the counter was rolled back to 0.
+        /// a later visit after the first page came back empty or failed and the counter was rolled
+        /// back to 0.
         /// Tabs already holding data are not reloaded, and indexes outside 0 to 4 do nothing.
         /// </summary>
         private async void OnSelectedTabChanged()
@@ -753,30 +758,36 @@ namespace TalveVio.Mobile.ViewModels
 
             isOpenEbookHandlerRunning = true;
 
-            BookStoreItemViewModel selectedBook = item as BookStoreItemViewModel;
-            if (selectedBook != null)
+            try
             {
-                // The shelf detail opens only for a logged-in user who already has the book on the
-                // shelf, and it receives just the book id. In every other case the store detail
-                // page receives the whole item view model.
-                if (await bookShelfRepoService.CheckBookExistsInShelfAsync(selectedBook.Id) && IsUserLoggedIn)
+                BookStoreItemViewModel selectedBook = item as BookStoreItemViewModel;
+                if (selectedBook != null)
                 {
-                    var parameters = new NavigationParameters
+                    // The shelf detail opens only for a logged-in user who already has the book on the
+                    // shelf, and it receives just the book id. In every other case the store detail
+                    // page receives the whole item view model.
+                    if (await bookShelfRepoService.CheckBookExistsInShelfAsync(selectedBook.Id) && IsUserLoggedIn)
                     {
-                        { "selectedBook", selectedBook.Id }
-                    };
-                    await navigationService.NavigateAsync("ShelfDetail", parameters);
-                }
-                else
-                {
-                    var parameters = new NavigationParameters
+                        var parameters = new NavigationParameters
+                        {
+                            { "selectedBook", selectedBook.Id }
+                        };
+                        await navigationService.NavigateAsync("ShelfDetail", parameters);
+                    }
+                    else
                     {
-                        { "selectedBook", selectedBook }
-                    };
-                    await navigationService.NavigateAsync("BookDetail", parameters);
+                        var parameters = new NavigationParameters
+                        {
+                            { "selectedBook", selectedBook }
+                        };
+                        await navigationService.NavigateAsync("BookDetail", parameters);
+                    }
                 }
             }
-            isOpenEbookHandlerRunning = false;
+            finally
+            {
+                isOpenEbookHandlerRunning = false;
+            }
         }
 
         private async Task OpenFilteredBookStore(object category)
