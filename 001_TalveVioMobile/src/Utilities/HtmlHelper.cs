@@ -12,7 +12,7 @@ namespace TalveVio.Mobile.Utilities
         private static readonly Regex BodyRegex = new Regex(@"<body[^>]*>(.*)</body\s*>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex CssCommentRegex = new Regex(@"/\*.*?\*/", RegexOptions.Singleline);
         private static readonly Regex ImageReferenceRegex = new Regex(@"(\b(?:src|xlink:href|href)\s*=\s*)([""'])(.*?)\2", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-        private static readonly Regex ScriptRegex = new Regex(@"<script\b[^>]*>.*?</script\s*>|<script\b[^>]*/>|<!--.*?-->", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex ScriptRegex = new Regex(@"<script\b[^>]*/>|<script\b[^>]*>.*?</script\s*>|<!--.*?-->", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex WhiteSpaceRegex = new Regex(@"\s+");
 
         /// <summary>

@@ -5,13 +5,14 @@ using System.Text;
 namespace TalveVio.Tests.Builders
 {
     /// <summary>
-    /// Writes a small EPUB 3 book: two chapters, the second with an image and a script, a nav
-    /// document with a header over two links, and two authors.
+    /// Writes a small EPUB 3 book: two chapters, the second with an image and two scripts (the one
+    /// in its head written as an empty element), a nav document with a header over two links, and
+    /// two authors.
     /// </summary>
     internal static class EpubBuilder
     {
         public const string Chapter1 = "<?xml version=\"1.0\"?><html xmlns=\"http://www.w3.org/1999/xhtml\"><head><title>One</title></head><body><h1>One</h1><p>It begins.</p></body></html>";
-        public const string Chapter2 = "<?xml version=\"1.0\"?><html xmlns=\"http://www.w3.org/1999/xhtml\"><head><title>Two</title></head><body><p id=\"s2\">It goes on.</p><img src=\"images/pic.png\" alt=\"\"/><script>alert(1)</script></body></html>";
+        public const string Chapter2 = "<?xml version=\"1.0\"?><html xmlns=\"http://www.w3.org/1999/xhtml\"><head><title>Two</title><script type=\"text/javascript\" src=\"js/notes.js\"/></head><body><p id=\"s2\">It goes on.</p><img src=\"images/pic.png\" alt=\"\"/><script>alert(1)</script></body></html>";
 
         public static string Write(string path)
         {
