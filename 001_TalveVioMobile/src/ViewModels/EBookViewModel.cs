@@ -78,7 +78,7 @@ namespace TalveVio.Mobile.ViewModels
 
         /// <summary>
         /// Walks NavigationItems depth-first, testing each item before its children, and returns
-        /// the first match. Top-level items match on the last path segment only,
+        /// the first match. Items at every level match on the last path segment only,
         /// case-insensitively, so "Text/ch1.xhtml" finds an item with path "OEBPS/Text/CH1.xhtml".
         /// NavigationItems must be set before calling.
         /// </summary>
@@ -98,8 +98,7 @@ namespace TalveVio.Mobile.ViewModels
 
                 if (item.NestedItems != null && item.NestedItems.Any())
                 {
-                    // Nested levels go through FindNavItem, which compares the whole path rather
-                    // than the last segment.
+                    // Nested levels go through FindNavItem, which compares the last segment too.
                     EBookNavigationItemViewModel foundNavItem = FindNavItem(item.NestedItems, filePath);
 
                     if (foundNavItem != null)
@@ -127,8 +126,8 @@ namespace TalveVio.Mobile.ViewModels
         }
 
         /// <summary>
-        /// Recursive depth-first search comparing whole paths after ToLower. Returns null for an
-        /// empty list or a blank path.
+        /// Recursive depth-first search comparing last path segments after ToLower. Returns null for
+        /// an empty list or a blank path.
         /// </summary>
         private static EBookNavigationItemViewModel FindNavItem(IEnumerable<EBookNavigationItemViewModel> navitems, string filePath)
         {
@@ -144,7 +143,7 @@ namespace TalveVio.Mobile.ViewModels
 
             foreach (EBookNavigationItemViewModel item in navitems)
             {
-                if (!string.IsNullOrWhiteSpace(item.FilePath) && item.FilePath.ToLower().Equals(filePath.ToLower()))
+                if (!string.IsNullOrWhiteSpace(item.FilePath) && item.FilePath.Split('/').Last().ToLower().Equals(filePath.Split('/').Last().ToLower()))
                 {
                     return item;
                 }

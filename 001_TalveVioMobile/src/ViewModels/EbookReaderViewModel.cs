@@ -673,10 +673,10 @@ namespace TalveVio.Mobile.ViewModels
                             }
                             else
                             {
-                                // The saved chapter is compared with the last segment of each file
-                                // path, ignoring case. If nothing matches, the content is null and
-                                // nothing is shown.
-                                CurrentLoadedContent = ebook.ContentElements?.FirstOrDefault(x => x.FilePath.Split('/').Last().ToLower().Equals(lastReadingProgress?.Chapter?.ToLower()));
+                                // The last segment of the saved chapter is compared with the last
+                                // segment of each file path, ignoring case. If nothing matches, the
+                                // content is null and nothing is shown.
+                                CurrentLoadedContent = ebook.ContentElements?.FirstOrDefault(x => x.FilePath.Split('/').Last().ToLower().Equals(lastReadingProgress?.Chapter?.Split('/').Last().ToLower()));
                                 CurrentLoadedSection = CurrentEbookViewModel.SectionList?.FirstOrDefault(x => x.ContentId.Equals(CurrentLoadedContent?.FilePath, StringComparison.OrdinalIgnoreCase));
                                 await LoadContentOnReaderAsync(CurrentLoadedContent?.HtmlContent, position: lastReadingProgress.Position);
                             }
@@ -736,7 +736,7 @@ namespace TalveVio.Mobile.ViewModels
                         else
                         {
                             // If the saved chapter is not found, the first section is used.
-                            var section = CurrentEbookViewModel.SectionList?.FirstOrDefault(x => x.ContentId.Split('/').Last().ToLower().Equals(lastReadingProgress.Chapter.ToLower())) ?? CurrentEbookViewModel.SectionList?.FirstOrDefault();
+                            var section = CurrentEbookViewModel.SectionList?.FirstOrDefault(x => x.ContentId.Split('/').Last().ToLower().Equals(lastReadingProgress.Chapter.Split('/').Last().ToLower())) ?? CurrentEbookViewModel.SectionList?.FirstOrDefault();
                             var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, section.ContentId).ConfigureAwait(false);
 
                             if (ebookSection != null)

@@ -37,7 +37,7 @@ namespace TalveVio.Tests.App
             Assert.False(part.IsLinkItem);
             Assert.Equal(new[] { "ch1.xhtml", "ch2.xhtml" }, part.NestedItems.Select(x => x.FilePath));
             Assert.Equal("s2", part.NestedItems[1].Anchor);
-            Assert.Equal(new[] { "ch1.xhtml", "ch2.xhtml" }, book.Sections.Select(x => x.ContentId));
+            Assert.Equal(new[] { "Text/ch1.xhtml", "Text/ch2.xhtml" }, book.Sections.Select(x => x.ContentId));
             Assert.Equal(0, book.Sections[0].CharacterCountStart);
             Assert.Equal(book.Sections[0].CharacterCountLength, book.Sections[1].CharacterCountStart);
             Assert.Equal(book.Sections.Sum(x => x.CharacterCountLength), book.BookCharacterCount);

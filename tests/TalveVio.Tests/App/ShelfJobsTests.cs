@@ -10,6 +10,7 @@ using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.Views;
+using TalveVio.Tests.Builders;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -70,6 +71,30 @@ namespace TalveVio.Tests.App
             var saved = ServerProgress(Seed.SaltRoad, x => x?.Position == 42, "the progress saved on the server");
             Assert.Equal((section.ContentId, "InProgress"), (saved.Chapter, saved.Status));
             app.Execute(reader.GoBackCommand);
+        }
+
+        [Fact]
+        public async Task DownloadedEbookWithItsChaptersInAFolderReopensAtTheSavedChapter()
+        {
+            app.SignIn(Seed.AuthorEmail, Seed.AuthorPassword);
+            var path = app.Resolve<ILocalCacheService>().GetLocalFilePathById(Seed.CoffeeStories, BookType.Ebook);
+            EpubBuilder.Write(path);
+            try
+            {
+                // The file is there, so Download only marks the book downloaded.
+                app.Execute(shelf.DownloadEBookCommand, Book(Seed.CoffeeStories));
+                // The reader saves the chapter as the content's path in the book, folder and all.
+                await app.Resolve<IEBookShelfRepositoryService>().SaveProgressAsync(new ReadingProgress { BookId = Seed.CoffeeStories, Chapter = "Text/ch2.xhtml", Position = 5, Status = "InProgress" });
+
+                var reader = OpenInReader(Seed.CoffeeStories);
+
+                Assert.Equal(("Text/ch2.xhtml", "Chapter Two"), app.OnUi(() => (reader.CurrentLoadedContent.FilePath, reader.CurrentNavigationItem?.Title)));
+                app.Execute(reader.GoBackCommand);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         [Fact]
