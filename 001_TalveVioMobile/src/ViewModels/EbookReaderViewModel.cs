@@ -323,7 +323,7 @@ namespace TalveVio.Mobile.ViewModels
                         try
                         {
                             var nextSection = CurrentEbookViewModel.SectionList[currentIndex + 1];
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, nextSection.ContentId).ConfigureAwait(false);
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, nextSection.ContentId);
 
                             if (ebookSection != null)
                             {
@@ -395,7 +395,7 @@ namespace TalveVio.Mobile.ViewModels
                         try
                         {
                             var prevSection = CurrentEbookViewModel.SectionList[currentIndex - 1];
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, prevSection.ContentId).ConfigureAwait(false);
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, prevSection.ContentId);
 
                             if (ebookSection != null)
                             {
@@ -468,7 +468,7 @@ namespace TalveVio.Mobile.ViewModels
                         try
                         {
                             IsLoadingEbook = true;
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, tocchapter.ContentId).ConfigureAwait(false);
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, tocchapter.ContentId);
 
                             if (ebookSection != null)
                             {
@@ -531,7 +531,7 @@ namespace TalveVio.Mobile.ViewModels
                         IsLoadingEbook = true;
                         try
                         {
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, navItemViewModel.FilePath).ConfigureAwait(false);
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, navItemViewModel.FilePath);
 
                             if (ebookSection != null)
                             {
@@ -694,7 +694,7 @@ namespace TalveVio.Mobile.ViewModels
                     {
                         // Without a local file, only metadata is fetched here. Section content is
                         // streamed on demand.
-                        var ebookMetadata = await ebookStreamService.GetEbookMetadataAsync(CurrentEbook.Id, CurrentEbook.BookFileUri).ConfigureAwait(false);
+                        var ebookMetadata = await ebookStreamService.GetEbookMetadataAsync(CurrentEbook.Id, CurrentEbook.BookFileUri);
 
                         if (ebookMetadata != null)
                         {
@@ -724,7 +724,7 @@ namespace TalveVio.Mobile.ViewModels
                         // caught and reported below.
                         if (lastReadingProgress == null)
                         {
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, CurrentEbookViewModel.SectionList.FirstOrDefault().ContentId).ConfigureAwait(false);
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, CurrentEbookViewModel.SectionList.FirstOrDefault().ContentId);
 
                             if (ebookSection != null)
                             {
@@ -737,7 +737,7 @@ namespace TalveVio.Mobile.ViewModels
                         {
                             // If the saved chapter is not found, the first section is used.
                             var section = CurrentEbookViewModel.SectionList?.FirstOrDefault(x => x.ContentId.Split('/').Last().ToLower().Equals(lastReadingProgress.Chapter.Split('/').Last().ToLower())) ?? CurrentEbookViewModel.SectionList?.FirstOrDefault();
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, section.ContentId).ConfigureAwait(false);
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, section.ContentId);
 
                             if (ebookSection != null)
                             {

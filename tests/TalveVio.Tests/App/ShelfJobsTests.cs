@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -6,6 +7,7 @@ using System.Threading.Tasks;
 using MediaManager;
 using TalveVio.Mobile;
 using TalveVio.Mobile.Models;
+using TalveVio.Mobile.Resx;
 using TalveVio.Mobile.Services;
 using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
@@ -95,6 +97,29 @@ namespace TalveVio.Tests.App
             {
                 File.Delete(path);
             }
+        }
+
+        [Fact]
+        public void EbookWhoseDownloadIsClearedStreamsOnTheUiThreadWhenTheMiniPlayerResumesIt()
+        {
+            var reader = OpenInReader(Seed.SaltRoad);
+            app.Execute(reader.GoBackCommand);
+            app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>() == null, "the reader closes");
+            var download = app.Resolve<ILocalCacheService>().GetLocalFilePathById(Seed.SaltRoad, BookType.Ebook);
+            app.Execute(app.OpenSettings().DeleteLocalCahceCommand);
+            app.Answer(AppResources.setting_cache_delete_confirm_yes);
+            app.WaitUntil(() => !File.Exists(download), "the download is cleared");
+            app.ShowTab<ShelfViewModel>();
+            var loadsOnUi = new List<bool>();
+            MessagingCenter.Subscribe<EbookReaderViewModel, EBookSectionData>(loadsOnUi, "LoadContentOnReader", (sender, data) => loadsOnUi.Add(UiThread.IsCurrent));
+
+            app.Execute(app.ViewModel<MiniPlayerViewModel>().OpenCurrentEBookCommand);
+
+            app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>()?.CurrentLoadedContent != null, "the reader streams the book");
+            MessagingCenter.Unsubscribe<EbookReaderViewModel, EBookSectionData>(loadsOnUi, "LoadContentOnReader");
+            Assert.False(app.OnUi(() => app.ViewModel<EbookReaderViewModel>().CurrentEbookViewModel.IsDownloaded));
+            Assert.Equal(new[] { true }, loadsOnUi);
+            app.Execute(app.ViewModel<EbookReaderViewModel>().GoBackCommand);
         }
 
         [Fact]
