@@ -38,7 +38,7 @@ namespace TalveVio.Mobile.Services.Remote
         /// </summary>
         public async Task<EPubBookMetadata> GetEbookMetadataAsync(string bookId, string fileUri)
         {
-            var uri = UriHelper.CombineUri(settingService.BookShelfEndPoint, EbookStreamMetaUri + "?bookId="+bookId + "&fileUri="+fileUri);
+            var uri = UriHelper.CombineUri(settingService.BookShelfEndPoint, EbookStreamMetaUri + "?bookId="+bookId + "&fileUri="+Uri.EscapeDataString(fileUri));
 
             // Unlike ratings, a live cache entry is returned even when online.
             if (!cacheService.IsExpired(uri))
@@ -59,7 +59,7 @@ namespace TalveVio.Mobile.Services.Remote
         public async Task<EpubContentElement> GetEbookSectionAsync(string bookId, string fileUri, string sectionId)
         {
             var uri = UriHelper.CombineUri(
-                settingService.BookStoreEndPoint, EbookStreamContentUri + "?bookId="+bookId + "&fileUri="+fileUri + "&contentId="+sectionId);
+                settingService.BookStoreEndPoint, EbookStreamContentUri + "?bookId="+bookId + "&fileUri="+Uri.EscapeDataString(fileUri) + "&contentId="+Uri.EscapeDataString(sectionId));
 
             // The section id is part of the key, so each section is cached on its own.
             if (!cacheService.IsExpired(uri))
