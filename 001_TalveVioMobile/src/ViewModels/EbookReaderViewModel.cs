@@ -111,6 +111,12 @@ namespace TalveVio.Mobile.ViewModels
 
         public async void OnNavigatedFrom(INavigationParameters parameters)
         {
+            // Leaving by back closes the reader, so it stops listening to connectivity changes.
+            if (parameters?.GetNavigationMode() == NavigationMode.Back)
+            {
+                Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            }
+
             await Device.InvokeOnMainThreadAsync(() =>
             {
                 // Keep-screen-on is only turned off if it was off when the reader was entered.

@@ -13,6 +13,7 @@ using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.Views;
 using TalveVio.Tests.Builders;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -120,6 +121,24 @@ namespace TalveVio.Tests.App
             Assert.False(app.OnUi(() => app.ViewModel<EbookReaderViewModel>().CurrentEbookViewModel.IsDownloaded));
             Assert.Equal(new[] { true }, loadsOnUi);
             app.Execute(app.ViewModel<EbookReaderViewModel>().GoBackCommand);
+        }
+
+        [Fact]
+        public void ReaderLeftByBackNoLongerFollowsTheNetwork()
+        {
+            var reader = OpenInReader(Seed.SaltRoad);
+            app.Execute(reader.GoBackCommand);
+            app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>() == null, "the reader closes");
+
+            app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.None));
+            try
+            {
+                Assert.False(app.OnUi(() => reader.IsOffline));
+            }
+            finally
+            {
+                app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.Internet));
+            }
         }
 
         [Fact]
