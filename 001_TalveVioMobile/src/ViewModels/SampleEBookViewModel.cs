@@ -90,10 +90,16 @@ namespace TalveVio.Mobile.ViewModels
 
         /// <summary>
         /// Landscape is switched off only when leaving by back and only if this page forced it. A
-        /// landscape the user already had, or a page pushed on top, keeps its orientation.
+        /// landscape the user already had, or a page pushed on top, keeps its orientation. Leaving by
+        /// back also ends the overlay timer at its next tick.
         /// </summary>
         public void OnNavigatedFrom(INavigationParameters parameters)
         {
+            if (parameters?.GetNavigationMode() == NavigationMode.Back)
+            {
+                overlayDismissTimerAlive = false;
+            }
+
             Device.BeginInvokeOnMainThread(() =>
             {
                 if (!IsKeepScreenOnEnabled)

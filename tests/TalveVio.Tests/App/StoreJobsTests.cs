@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using MediaManager;
 using MediaManager.Player;
@@ -121,7 +123,7 @@ namespace TalveVio.Tests.App
         }
 
         [Fact]
-        public void SampleOpens()
+        public void SampleOpensAndItsPanelsTimerEndsOnceLeftByBack()
         {
             var store = app.ShowTab<BookStoreViewModel>();
             app.WaitUntil(() => store.BooksInStore.Any(x => x.Id == Seed.CountingStars), "the store");
@@ -130,7 +132,14 @@ namespace TalveVio.Tests.App
             app.WaitUntil(() => app.ViewModel<BookDetailViewModel>()?.ShowBuyButton == true, "the book detail of a book not bought");
             app.Execute(app.ViewModel<BookDetailViewModel>().SampleEbookCommand);
 
-            app.WaitUntil(() => app.ViewModel<SampleEBookViewModel>() is { } sample && sample.CurrentEbookSample?.SampleContents?.Count > 0 && sample.CurrentEbook?.Id == Seed.CountingStars, "the book's sample");
+            app.WaitUntil(() => app.ViewModel<SampleEBookViewModel>() is { } shown && shown.CurrentEbookSample?.SampleContents?.Count > 0 && shown.CurrentEbook?.Id == Seed.CountingStars, "the book's sample");
+            var sample = app.ViewModel<SampleEBookViewModel>();
+            app.Execute(sample.GoBackCommand);
+            app.WaitUntil(() => app.ViewModel<SampleEBookViewModel>() == null, "the sample closes");
+            // The panels' timer first ticks ten seconds after the sample opened; on a page left by
+            // back it hides nothing.
+            Thread.Sleep(TimeSpan.FromSeconds(11));
+            Assert.True(app.OnUi(() => sample.IsHeaderAndFooterOpen));
         }
 
         [Fact]
