@@ -145,7 +145,7 @@ namespace TalveVio.Mobile.ViewModels
                     {
                         if ((string)result.Parameters["REPLY"] == "NO")
                         {
-                            await SaveReadinProgressAsync().ConfigureAwait(false);
+                            await SaveReadinProgressAsync("InProgress").ConfigureAwait(false);
                         }
                         else
                         {
@@ -166,10 +166,12 @@ namespace TalveVio.Mobile.ViewModels
             // OnNavigatedFrom then only switches it off if it was off before the reader opened.
             IsKeepScreenOnEnabled = DeviceDisplay.KeepScreenOn;
 
-            // On back navigation the book is already loaded, so only the busy state is reset.
+            // On back navigation the book is already loaded, so only the busy state is reset and
+            // the screen is kept on again.
             if (parameters?.GetNavigationMode() == NavigationMode.Back)
             {
                 IsBusy = false;
+                DeviceDisplay.KeepScreenOn = true;
                 return;
             }
 
@@ -794,9 +796,10 @@ namespace TalveVio.Mobile.ViewModels
             }
         }
         /// <summary>
-        /// Saves locally, then remotely. Remote failures are only reported.
+        /// Saves locally, then remotely. Remote failures are only reported. Without a status, it
+        /// follows the percentage.
         /// </summary>
-        private async Task SaveReadinProgressAsync()
+        private async Task SaveReadinProgressAsync(string status = null)
         {
             if (CurrentLoadedContent == null || CurrentPageDetail == null)
             {
@@ -809,7 +812,7 @@ namespace TalveVio.Mobile.ViewModels
                 Chapter = CurrentLoadedContent.FilePath,
                 LastSync = DateTime.Now,
                 Position = CurrentPageDetail != null ? CurrentPageDetail.Position : 0,
-                Status = ReadingProgressPercentage < 99 ? "InProgress" : "Completed"
+                Status = status ?? (ReadingProgressPercentage < 99 ? "InProgress" : "Completed")
             };
 
             await ebookShelfRepoService.SaveProgressAsync(progress).ConfigureAwait(false);

@@ -118,10 +118,11 @@ namespace TalveVio.Mobile.ViewModels
             IsHeaderAndFooterOpen = true;
 
             // Returning from a page on top: content is already loaded, so no reload and no new
-            // overlay timer.
+            // overlay timer, but the screen is kept on again.
             if (parameters?.GetNavigationMode() == NavigationMode.Back)
             {
                 IsBusy = false;
+                DeviceDisplay.KeepScreenOn = true;
 
                 return;
             }
@@ -244,12 +245,12 @@ namespace TalveVio.Mobile.ViewModels
 
             if (CurrentEbookSample.SampleContents != null)
             {
-                // Order comes from SectionMetas, but the upper bound uses SampleContents.Count.
-                // With 3 contents, index 1 loads index 2, while index 2 or -1 shows the
-                // end-of-sample message.
+                // Order comes from SectionMetas, and the upper bound is the smaller of the two
+                // counts. With 3 contents and 3 sections, index 1 loads index 2, while index 2 or
+                // -1 shows the end-of-sample message.
                 int currentSectionIndex = CurrentEbookSample.SampleMetadata.SectionMetas.FindIndex(x => x.FilePath == CurrentConentFilePath);
 
-                if (currentSectionIndex < CurrentEbookSample.SampleContents.Count - 1 && currentSectionIndex >= 0)
+                if (currentSectionIndex < CurrentEbookSample.SampleContents.Count - 1 && currentSectionIndex < CurrentEbookSample.SampleMetadata.SectionMetas.Count - 1 && currentSectionIndex >= 0)
                 {
                     try
                     {
