@@ -111,6 +111,12 @@ namespace TalveVio.Mobile.ViewModels
 
         public async void OnNavigatedFrom(INavigationParameters parameters)
         {
+            // Leaving by back closes the reader, so it stops listening to connectivity changes.
+            if (parameters?.GetNavigationMode() == NavigationMode.Back)
+            {
+                Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            }
+
             await Device.InvokeOnMainThreadAsync(() =>
             {
                 // Keep-screen-on is only turned off if it was off when the reader was entered.
@@ -139,7 +145,7 @@ namespace TalveVio.Mobile.ViewModels
                     {
                         if ((string)result.Parameters["REPLY"] == "NO")
                         {
-                            await SaveReadinProgressAsync().ConfigureAwait(false);
+                            await SaveReadinProgressAsync("InProgress").ConfigureAwait(false);
                         }
                         else
                         {
@@ -160,10 +166,12 @@ namespace TalveVio.Mobile.ViewModels
             // OnNavigatedFrom then only switches it off if it was off before the reader opened.
             IsKeepScreenOnEnabled = DeviceDisplay.KeepScreenOn;
 
-            // On back navigation the book is already loaded, so only the busy state is reset.
+            // On back navigation the book is already loaded, so only the busy state is reset and
+            // the screen is kept on again.
             if (parameters?.GetNavigationMode() == NavigationMode.Back)
             {
                 IsBusy = false;
+                DeviceDisplay.KeepScreenOn = true;
                 return;
             }
 
@@ -323,7 +331,7 @@ namespace TalveVio.Mobile.ViewModels
                         try
                         {
                             var nextSection = CurrentEbookViewModel.SectionList[currentIndex + 1];
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, nextSection.ContentId).ConfigureAwait(false);
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, nextSection.ContentId);
 
                             if (ebookSection != null)
                             {
@@ -395,7 +403,7 @@ namespace TalveVio.Mobile.ViewModels
                         try
                         {
                             var prevSection = CurrentEbookViewModel.SectionList[currentIndex - 1];
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, prevSection.ContentId).ConfigureAwait(false);
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, prevSection.ContentId);
 
                             if (ebookSection != null)
                             {
@@ -468,7 +476,7 @@ namespace TalveVio.Mobile.ViewModels
                         try
                         {
                             IsLoadingEbook = true;
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, tocchapter.ContentId).ConfigureAwait(false);
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, tocchapter.ContentId);
 
                             if (ebookSection != null)
                             {
@@ -531,7 +539,7 @@ namespace TalveVio.Mobile.ViewModels
                         IsLoadingEbook = true;
                         try
                         {
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, navItemViewModel.FilePath).ConfigureAwait(false);
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, navItemViewModel.FilePath);
 
                             if (ebookSection != null)
                             {
@@ -673,10 +681,10 @@ namespace TalveVio.Mobile.ViewModels
                             }
                             else
                             {
-                                // The saved chapter is compared with the last segment of each file
-                                // path, ignoring case. If nothing matches, the content is null and
-                                // nothing is shown.
-                                CurrentLoadedContent = ebook.ContentElements?.FirstOrDefault(x => x.FilePath.Split('/').Last().ToLower().Equals(lastReadingProgress?.Chapter?.ToLower()));
+                                // The last segment of the saved chapter is compared with the last
+                                // segment of each file path, ignoring case. If nothing matches, the
+                                // content is null and nothing is shown.
+                                CurrentLoadedContent = ebook.ContentElements?.FirstOrDefault(x => x.FilePath.Split('/').Last().ToLower().Equals(lastReadingProgress?.Chapter?.Split('/').Last().ToLower()));
                                 CurrentLoadedSection = CurrentEbookViewModel.SectionList?.FirstOrDefault(x => x.ContentId.Equals(CurrentLoadedContent?.FilePath, StringComparison.OrdinalIgnoreCase));
                                 await LoadContentOnReaderAsync(CurrentLoadedContent?.HtmlContent, position: lastReadingProgress.Position);
                             }
@@ -694,7 +702,7 @@ namespace TalveVio.Mobile.ViewModels
                     {
                         // Without a local file, only metadata is fetched here. Section content is
                         // streamed on demand.
-                        var ebookMetadata = await ebookStreamService.GetEbookMetadataAsync(CurrentEbook.Id, CurrentEbook.BookFileUri).ConfigureAwait(false);
+                        var ebookMetadata = await ebookStreamService.GetEbookMetadataAsync(CurrentEbook.Id, CurrentEbook.BookFileUri);
 
                         if (ebookMetadata != null)
                         {
@@ -724,7 +732,7 @@ namespace TalveVio.Mobile.ViewModels
                         // caught and reported below.
                         if (lastReadingProgress == null)
                         {
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, CurrentEbookViewModel.SectionList.FirstOrDefault().ContentId).ConfigureAwait(false);
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, CurrentEbookViewModel.SectionList.FirstOrDefault().ContentId);
 
                             if (ebookSection != null)
                             {
@@ -736,8 +744,8 @@ namespace TalveVio.Mobile.ViewModels
                         else
                         {
                             // If the saved chapter is not found, the first section is used.
-                            var section = CurrentEbookViewModel.SectionList?.FirstOrDefault(x => x.ContentId.Split('/').Last().ToLower().Equals(lastReadingProgress.Chapter.ToLower())) ?? CurrentEbookViewModel.SectionList?.FirstOrDefault();
-                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, section.ContentId).ConfigureAwait(false);
+                            var section = CurrentEbookViewModel.SectionList?.FirstOrDefault(x => x.ContentId.Split('/').Last().ToLower().Equals(lastReadingProgress.Chapter.Split('/').Last().ToLower())) ?? CurrentEbookViewModel.SectionList?.FirstOrDefault();
+                            var ebookSection = await ebookStreamService.GetEbookSectionAsync(CurrentEbook.Id, CurrentEbook.BookFileUri, section.ContentId);
 
                             if (ebookSection != null)
                             {
@@ -788,9 +796,10 @@ namespace TalveVio.Mobile.ViewModels
             }
         }
         /// <summary>
-        /// Saves locally, then remotely. Remote failures are only reported.
+        /// Saves locally, then remotely. Remote failures are only reported. Without a status, it
+        /// follows the percentage.
         /// </summary>
-        private async Task SaveReadinProgressAsync()
+        private async Task SaveReadinProgressAsync(string status = null)
         {
             if (CurrentLoadedContent == null || CurrentPageDetail == null)
             {
@@ -803,7 +812,7 @@ namespace TalveVio.Mobile.ViewModels
                 Chapter = CurrentLoadedContent.FilePath,
                 LastSync = DateTime.Now,
                 Position = CurrentPageDetail != null ? CurrentPageDetail.Position : 0,
-                Status = ReadingProgressPercentage < 99 ? "InProgress" : "Completed"
+                Status = status ?? (ReadingProgressPercentage < 99 ? "InProgress" : "Completed")
             };
 
             await ebookShelfRepoService.SaveProgressAsync(progress).ConfigureAwait(false);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -14,6 +15,7 @@ using TalveVio.Mobile.Services.Remote;
 using TalveVio.Mobile.ViewModels;
 using TalveVio.Mobile.ViewModels.Popups;
 using TalveVio.Mobile.Views;
+using TalveVio.Tests.Builders;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -75,6 +77,71 @@ namespace TalveVio.Tests.App
             var saved = ServerProgress(Seed.SaltRoad, x => x?.Position == 42, "the progress saved on the server");
             Assert.Equal((section.ContentId, "InProgress"), (saved.Chapter, saved.Status));
             app.Execute(reader.GoBackCommand);
+        }
+
+        [Fact]
+        public async Task DownloadedEbookWithItsChaptersInAFolderReopensAtTheSavedChapter()
+        {
+            app.SignIn(Seed.AuthorEmail, Seed.AuthorPassword);
+            var path = app.Resolve<ILocalCacheService>().GetLocalFilePathById(Seed.CoffeeStories, BookType.Ebook);
+            EpubBuilder.Write(path);
+            try
+            {
+                // The file is there, so Download only marks the book downloaded.
+                app.Execute(shelf.DownloadEBookCommand, Book(Seed.CoffeeStories));
+                // The reader saves the chapter as the content's path in the book, folder and all.
+                await app.Resolve<IEBookShelfRepositoryService>().SaveProgressAsync(new ReadingProgress { BookId = Seed.CoffeeStories, Chapter = "Text/ch2.xhtml", Position = 5, Status = "InProgress" });
+
+                var reader = OpenInReader(Seed.CoffeeStories);
+
+                Assert.Equal(("Text/ch2.xhtml", "Chapter Two"), app.OnUi(() => (reader.CurrentLoadedContent.FilePath, reader.CurrentNavigationItem?.Title)));
+                app.Execute(reader.GoBackCommand);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void EbookWhoseDownloadIsClearedStreamsOnTheUiThreadWhenTheMiniPlayerResumesIt()
+        {
+            var reader = OpenInReader(Seed.SaltRoad);
+            app.Execute(reader.GoBackCommand);
+            app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>() == null, "the reader closes");
+            var download = app.Resolve<ILocalCacheService>().GetLocalFilePathById(Seed.SaltRoad, BookType.Ebook);
+            app.Execute(app.OpenSettings().DeleteLocalCahceCommand);
+            app.Answer(AppResources.setting_cache_delete_confirm_yes);
+            app.WaitUntil(() => !File.Exists(download), "the download is cleared");
+            app.ShowTab<ShelfViewModel>();
+            var loadsOnUi = new List<bool>();
+            MessagingCenter.Subscribe<EbookReaderViewModel, EBookSectionData>(loadsOnUi, "LoadContentOnReader", (sender, data) => loadsOnUi.Add(UiThread.IsCurrent));
+
+            app.Execute(app.ViewModel<MiniPlayerViewModel>().OpenCurrentEBookCommand);
+
+            app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>()?.CurrentLoadedContent != null, "the reader streams the book");
+            MessagingCenter.Unsubscribe<EbookReaderViewModel, EBookSectionData>(loadsOnUi, "LoadContentOnReader");
+            Assert.False(app.OnUi(() => app.ViewModel<EbookReaderViewModel>().CurrentEbookViewModel.IsDownloaded));
+            Assert.Equal(new[] { true }, loadsOnUi);
+            app.Execute(app.ViewModel<EbookReaderViewModel>().GoBackCommand);
+        }
+
+        [Fact]
+        public void ReaderLeftByBackNoLongerFollowsTheNetwork()
+        {
+            var reader = OpenInReader(Seed.SaltRoad);
+            app.Execute(reader.GoBackCommand);
+            app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>() == null, "the reader closes");
+
+            app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.None));
+            try
+            {
+                Assert.False(app.OnUi(() => reader.IsOffline));
+            }
+            finally
+            {
+                app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.Internet));
+            }
         }
 
         [Fact]
