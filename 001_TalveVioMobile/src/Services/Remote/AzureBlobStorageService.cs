@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using TalveVio.Mobile.Utilities;
 
@@ -24,7 +25,7 @@ namespace TalveVio.Mobile.Services.Remote
         public async Task<string> GetEbookFileDownloadUriAsync(string bookFileUri)
         {
             var uri = UriHelper.CombineUri(settingService.BookShelfEndPoint,
-                $"{FileUriApiUrl}?container={settingService.AzureStorageContainerName}&fileUri={bookFileUri}");
+                $"{FileUriApiUrl}?container={settingService.AzureStorageContainerName}&fileUri={Uri.EscapeDataString(bookFileUri)}");
 
             return await webRequestProvider.GetAsync<string>(uri).ConfigureAwait(false);
         }
