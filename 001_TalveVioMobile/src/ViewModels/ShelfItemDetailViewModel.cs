@@ -569,10 +569,11 @@ namespace TalveVio.Mobile.ViewModels
                                 }
 
                                 // Spins on a pool thread until the completion or error handler
-                                // clears IsDownloading.
+                                // clears IsDownloading, or the task is paused, which raises
+                                // neither.
                                 await Task.Run(() =>
                                 {
-                                    while (IsDownloading)
+                                    while (IsDownloading && fileDownloadTask.Status != DownloadFileStatus.Paused)
                                     {
                                     }
                                 });
