@@ -77,6 +77,16 @@ namespace TalveVio.Tests.App
             var saved = ServerProgress(Seed.SaltRoad, x => x?.Position == 42, "the progress saved on the server");
             Assert.Equal((section.ContentId, "InProgress"), (saved.Chapter, saved.Status));
             app.Execute(reader.GoBackCommand);
+            app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>() == null, "the reader closes");
+            app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.None));
+            try
+            {
+                Assert.False(app.OnUi(() => reader.IsOffline), "a reader left by back no longer follows the network");
+            }
+            finally
+            {
+                app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.Internet));
+            }
         }
 
         [Fact]
@@ -124,24 +134,6 @@ namespace TalveVio.Tests.App
             Assert.False(app.OnUi(() => app.ViewModel<EbookReaderViewModel>().CurrentEbookViewModel.IsDownloaded));
             Assert.Equal(new[] { true }, loadsOnUi);
             app.Execute(app.ViewModel<EbookReaderViewModel>().GoBackCommand);
-        }
-
-        [Fact]
-        public void ReaderLeftByBackNoLongerFollowsTheNetwork()
-        {
-            var reader = OpenInReader(Seed.SaltRoad);
-            app.Execute(reader.GoBackCommand);
-            app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>() == null, "the reader closes");
-
-            app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.None));
-            try
-            {
-                Assert.False(app.OnUi(() => reader.IsOffline));
-            }
-            finally
-            {
-                app.OnUi(() => Connectivity.SimulateNetworkAccess(NetworkAccess.Internet));
-            }
         }
 
         [Fact]
