@@ -289,7 +289,7 @@ namespace TalveVio.Tests.App
 
             app.Execute(miniPlayer.OpenCurrentEBookCommand);
 
-            app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>()?.CurrentEbook?.Id == Seed.SaltRoad, "the reader opens the same book");
+            app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>() is { } again && again.CurrentEbook?.Id == Seed.SaltRoad && again.CurrentLoadedContent != null && !again.IsBusy, "the reader opens the same book");
             app.Execute(app.ViewModel<EbookReaderViewModel>().GoBackCommand);
             app.WaitUntil(() => app.ViewModel<EbookReaderViewModel>() == null, "the reader closes again");
             app.Execute(miniPlayer.CloseMiniPlayerCommand);
