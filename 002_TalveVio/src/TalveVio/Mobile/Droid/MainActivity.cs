@@ -19,7 +19,6 @@ using FFImageLoading.Forms.Platform;
 using System.Threading.Tasks;
 using System.IO.Compression;
 using MediaManager.Playback;
-using Android.App;
 using FFImageLoading;
 using TalveVio.Mobile.Services;
 using Sharpnado.Tabs;
