@@ -102,16 +102,16 @@ namespace TalveVio.Mobile.Droid
         {
             if ((int)Build.VERSION.SdkInt >= 21)
             {
-                var windowManagerType = typeof(Xamarin.Forms.Platform.Android.FormsAppCompatActivity);
+                var activityType = typeof(Xamarin.Forms.Platform.Android.FormsAppCompatActivity);
                 // The field name is looked up under both spellings, and if neither exists nothing
                 // is set. This runs before base.OnCreate so the zero is in place before the base
                 // class starts its own setup.
-                var windowManagerField = windowManagerType.GetField("statusBarHeight", BindingFlags.NonPublic | BindingFlags.Instance);
-                if (windowManagerField == null)
+                var statusBarHeightField = activityType.GetField("statusBarHeight", BindingFlags.NonPublic | BindingFlags.Instance);
+                if (statusBarHeightField == null)
                 {
-                    windowManagerField = windowManagerType.GetField("_statusBarHeight", BindingFlags.NonPublic | BindingFlags.Instance);
+                    statusBarHeightField = activityType.GetField("_statusBarHeight", BindingFlags.NonPublic | BindingFlags.Instance);
                 }
-                windowManagerField?.SetValue(this, 0);
+                statusBarHeightField?.SetValue(this, 0);
             }
             base.OnCreate(savedInstanceState);
 
