@@ -49,7 +49,7 @@ namespace TalveVio.Mobile.Droid
                 var packageManager = global::Android.App.Application.Context.PackageManager;
                 if (packageManager != null)
                 {
-                    var installedApp = packageManager.GetPackageInfo(packageName, global::Android.Content.PM.PackageInfoFlags.Activities);
+                    packageManager.GetPackageInfo(packageName, global::Android.Content.PM.PackageInfoFlags.Activities);
 
                     isAppInstalled = true;
                 }
