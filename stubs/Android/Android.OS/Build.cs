@@ -12,6 +12,8 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        Lollipop = 21,
+        M = 23,
         Tiramisu = 33
     }
 }

@@ -189,7 +189,7 @@ namespace TalveVio.Mobile.Droid
         public void SetStatusBarColor(System.Drawing.Color color, bool darkStatusBarTint)
         {
             // Bar colouring needs API 21, so older devices return without any change.
-            if ((int)global::Android.OS.Build.VERSION.SdkInt < 21) return;
+            if (global::Android.OS.Build.VERSION.SdkInt < global::Android.OS.BuildVersionCodes.Lollipop) return;
 
             var window = global::Xamarin.Essentials.Platform.CurrentActivity.Window;
 
@@ -202,7 +202,7 @@ namespace TalveVio.Mobile.Droid
             window.SetNavigationBarColor(color.ToPlatformColor());
 
             // LightStatusBar needs API 23.
-            if ((int)global::Android.OS.Build.VERSION.SdkInt >= 23)
+            if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.M)
             {
                 var visibilityFlags = (Android.Views.StatusBarVisibility)Android.Views.SystemUiFlags.LightStatusBar;
                 // This assignment replaces all system UI flags, not just the light-bar bit, so it

@@ -100,7 +100,7 @@ namespace TalveVio.Mobile.Droid
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 var activityType = typeof(Xamarin.Forms.Platform.Android.FormsAppCompatActivity);
                 // The field name is looked up under both spellings, and if neither exists nothing
