@@ -20,7 +20,6 @@ using Syncfusion.Licensing;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using VersionTrackingEssentials = Xamarin.Essentials.VersionTracking;
-using PlebBook = TalveVio.Mobile.Models.BookShelfItem;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
@@ -275,13 +274,13 @@ namespace TalveVio.Mobile
         {
             // Opening an e-book stops any playing audio and empties the queue, so playback does
             // not continue behind the reader.
-            MessagingCenter.Subscribe<EbookReaderViewModel, PlebBook>(this, "NavigatedToEBook", async (sender, args) =>
+            MessagingCenter.Subscribe<EbookReaderViewModel, BookShelfItem>(this, "NavigatedToEBook", async (sender, args) =>
             {
                 await CrossMediaManager.Current.Stop();
                 CrossMediaManager.Current.Queue.Clear();
             });
 
-            MessagingCenter.Subscribe<AudioBookPlayerViewModel, PlebBook>(this, "NavigatedToAudioBook", async (sender, args) =>
+            MessagingCenter.Subscribe<AudioBookPlayerViewModel, BookShelfItem>(this, "NavigatedToAudioBook", async (sender, args) =>
             {
             });
         }
