@@ -76,9 +76,9 @@ namespace TalveVio.Mobile
             var settingService = new SettingService();
             // An empty or missing currency setting means first-run setup is incomplete, so the
             // user is sent to RequiredSettingsView instead of Root.
-            var isRequiredSettingsDone = settingService["currency"] as string;
+            var currency = settingService["currency"] as string;
 
-            if (string.IsNullOrWhiteSpace(isRequiredSettingsDone))
+            if (string.IsNullOrWhiteSpace(currency))
             {
                 NavigationService.NavigateAsync("/NavigationPage/RequiredSettingsView");
             }
