@@ -92,8 +92,7 @@ namespace TalveVio.Mobile
         {
             base.OnResume();
 
-            // The literal must stay equal to MessengerKeys.AppResumed, which subscribers use.
-            MessagingCenter.Send(this, "OnAppResume");
+            MessagingCenter.Send(this, MessengerKeys.AppResumed);
 
             SetStatusBarColor();
 

@@ -6,9 +6,6 @@ namespace TalveVio.Mobile
     /// </summary>
     public class MessengerKeys
     {
-        /// <summary>
-        /// App.OnResume sends this value as a literal, so change both together.
-        /// </summary>
         public const string AppResumed = "OnAppResume";
         public const string AudioBookPlayStarted = "AudioBookPlayStarted";
         public const string CompletedBook = "CompletedBook";
