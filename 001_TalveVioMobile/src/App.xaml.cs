@@ -273,13 +273,13 @@ namespace TalveVio.Mobile
         {
             // Opening an e-book stops any playing audio and empties the queue, so playback does
             // not continue behind the reader.
-            MessagingCenter.Subscribe<EbookReaderViewModel, BookShelfItem>(this, "NavigatedToEBook", async (sender, args) =>
+            MessagingCenter.Subscribe<EbookReaderViewModel, BookShelfItem>(this, MessengerKeys.NavigatedToEBook, async (sender, args) =>
             {
                 await CrossMediaManager.Current.Stop();
                 CrossMediaManager.Current.Queue.Clear();
             });
 
-            MessagingCenter.Subscribe<AudioBookPlayerViewModel, BookShelfItem>(this, "NavigatedToAudioBook", async (sender, args) =>
+            MessagingCenter.Subscribe<AudioBookPlayerViewModel, BookShelfItem>(this, MessengerKeys.NavigatedToAudioBook, async (sender, args) =>
             {
             });
         }

@@ -19,9 +19,6 @@ namespace TalveVio.Mobile
         public const string EbookPurchased = "EBookPurchased";
         public const string EBookPurchased = "EbookPurchased";
         public const string LoadContentOnReader = "LoadContentOnReader";
-        /// <summary>
-        /// App.SubscribeToAppWideEvents subscribes to these two values by literal.
-        /// </summary>
         public const string NavigatedToAudioBook = "NavigatedToAudioBook";
         public const string NavigatedToEBook = "NavigatedToEBook";
         public const string NewChapterLoaded = "NewChapterLoaded";
