@@ -191,18 +191,18 @@ namespace TalveVio.Mobile
 
                     if (settings != null)
                     {
-                        var dls = settings.Find(x => x.Key == "EBookAutoDownloadSizeLimit").Value;
-                        if (dls != null)
+                        var eBookSizeLimit = settings.Find(x => x.Key == "EBookAutoDownloadSizeLimit").Value;
+                        if (eBookSizeLimit != null)
                         {
                             // long.Parse throws on non-numeric text. That lands in the catch below
                             // and skips the remaining settings.
-                            settingService.EBookAutoDownloadSizeLimit = long.Parse(dls);
+                            settingService.EBookAutoDownloadSizeLimit = long.Parse(eBookSizeLimit);
                         }
 
-                        var dls2 = settings.Find(x => x.Key == "AudioBookAutoDownloadSizeLimit").Value;
-                        if (dls2 != null)
+                        var audioBookSizeLimit = settings.Find(x => x.Key == "AudioBookAutoDownloadSizeLimit").Value;
+                        if (audioBookSizeLimit != null)
                         {
-                            settingService.AudioBookAutoDownloadSizeLimit = long.Parse(dls2);
+                            settingService.AudioBookAutoDownloadSizeLimit = long.Parse(audioBookSizeLimit);
                         }
 
                         settingService.AzureStorageAccountToken = string.Empty;
