@@ -15,7 +15,7 @@ namespace TalveVio.Mobile.Services
         /// </summary>
         static CacheService()
         {
-            Barrel.ApplicationId = "{4B24F12D-A175-40C2-8E86-7CEF47B49C14}";
+            Barrel.ApplicationId = GlobalSetting.ApplicationCacheId;
             barrel = Barrel.Create(GlobalSetting.Instance.LocalGenericCacheFolder);
         }
 
