@@ -58,8 +58,7 @@ namespace TalveVio.Mobile.Services
 
         public async Task<IEnumerable<AudioBookChapter>> GetAudioBookChaptersFromStreamAsync(Stream stream)
         {
-            var audioBookChapters = await GetAudioBookChaptersAsync(stream);
-            return audioBookChapters;
+            return await GetAudioBookChaptersAsync(stream);
         }
 
         private async Task<IEnumerable<AudioBookChapter>> GetAudioBookChaptersAsync(Stream stream)

@@ -27,11 +27,9 @@ namespace TalveVio.Mobile.Services.Remote
         {
             var uri = UriHelper.CombineUri(_settingService.IdentityEndPoint, PasswordResetInitUrl);
 
-            var response = await _webRequestProvider
+            return await _webRequestProvider
                 .PostAsync<string, bool>(uri, email)
                 .ConfigureAwait(false);
-
-            return response;
         }
     }
 }

@@ -30,9 +30,7 @@ namespace TalveVio.Mobile.Services.Remote
             }
             var uri = UriHelper.CombineUri(_settingService.IdentityEndPoint, ResendConfirmationUri);
 
-            var resendResponse = await _webRequesProvider.PostAsync<string, bool>(uri, email).ConfigureAwait(false);
-
-            return resendResponse;
+            return await _webRequesProvider.PostAsync<string, bool>(uri, email).ConfigureAwait(false);
         }
 
         /// <summary>
