@@ -20,7 +20,6 @@ using Syncfusion.Licensing;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using VersionTrackingEssentials = Xamarin.Essentials.VersionTracking;
-using PlebBook = TalveVio.Mobile.Models.BookShelfItem;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
@@ -77,9 +76,9 @@ namespace TalveVio.Mobile
             var settingService = new SettingService();
             // An empty or missing currency setting means first-run setup is incomplete, so the
             // user is sent to RequiredSettingsView instead of Root.
-            var isRequiredSettingsDone = settingService["currency"] as string;
+            var currency = settingService["currency"] as string;
 
-            if (string.IsNullOrWhiteSpace(isRequiredSettingsDone))
+            if (string.IsNullOrWhiteSpace(currency))
             {
                 NavigationService.NavigateAsync("/NavigationPage/RequiredSettingsView");
             }
@@ -93,8 +92,7 @@ namespace TalveVio.Mobile
         {
             base.OnResume();
 
-            // The literal must stay equal to MessengerKeys.AppResumed, which subscribers use.
-            MessagingCenter.Send(this, "OnAppResume");
+            MessagingCenter.Send(this, MessengerKeys.AppResumed);
 
             SetStatusBarColor();
 
@@ -193,18 +191,18 @@ namespace TalveVio.Mobile
 
                     if (settings != null)
                     {
-                        var dls = settings.Find(x => x.Key == "EBookAutoDownloadSizeLimit").Value;
-                        if (dls != null)
+                        var eBookSizeLimit = settings.Find(x => x.Key == "EBookAutoDownloadSizeLimit").Value;
+                        if (eBookSizeLimit != null)
                         {
                             // long.Parse throws on non-numeric text. That lands in the catch below
                             // and skips the remaining settings.
-                            settingService.EBookAutoDownloadSizeLimit = long.Parse(dls);
+                            settingService.EBookAutoDownloadSizeLimit = long.Parse(eBookSizeLimit);
                         }
 
-                        var dls2 = settings.Find(x => x.Key == "AudioBookAutoDownloadSizeLimit").Value;
-                        if (dls2 != null)
+                        var audioBookSizeLimit = settings.Find(x => x.Key == "AudioBookAutoDownloadSizeLimit").Value;
+                        if (audioBookSizeLimit != null)
                         {
-                            settingService.AudioBookAutoDownloadSizeLimit = long.Parse(dls2);
+                            settingService.AudioBookAutoDownloadSizeLimit = long.Parse(audioBookSizeLimit);
                         }
 
                         settingService.AzureStorageAccountToken = string.Empty;
@@ -275,13 +273,13 @@ namespace TalveVio.Mobile
         {
             // Opening an e-book stops any playing audio and empties the queue, so playback does
             // not continue behind the reader.
-            MessagingCenter.Subscribe<EbookReaderViewModel, PlebBook>(this, "NavigatedToEBook", async (sender, args) =>
+            MessagingCenter.Subscribe<EbookReaderViewModel, BookShelfItem>(this, MessengerKeys.NavigatedToEBook, async (sender, args) =>
             {
                 await CrossMediaManager.Current.Stop();
                 CrossMediaManager.Current.Queue.Clear();
             });
 
-            MessagingCenter.Subscribe<AudioBookPlayerViewModel, PlebBook>(this, "NavigatedToAudioBook", async (sender, args) =>
+            MessagingCenter.Subscribe<AudioBookPlayerViewModel, BookShelfItem>(this, MessengerKeys.NavigatedToAudioBook, async (sender, args) =>
             {
             });
         }
