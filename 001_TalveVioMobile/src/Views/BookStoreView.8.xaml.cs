@@ -6,7 +6,7 @@ namespace TalveVio.Mobile.Views
 {
     public partial class BookStoreView : ContentPage
     {
-        private sealed partial class ch
+        private sealed partial class CategoryItemTemplate
         {
             internal object[] parentValues;
 

@@ -19,7 +19,7 @@ namespace TalveVio.Mobile.Views
                 Shell.SetNavBarIsVisible(this, false);
             }
 
-            categoryList.ItemTemplate = new DataTemplate(() => new ch().LoadDataTemplate());
+            categoryList.ItemTemplate = new DataTemplate(() => new CategoryItemTemplate().LoadDataTemplate());
 
             MessagingCenter.Subscribe<ViewModelBase, bool>(
                 this,
