@@ -16,7 +16,7 @@ namespace TalveVio.Mobile.Views
     {
         public ShelfView()
         {
-            ControlTemplate = new ControlTemplate(() => new bk().LoadDataTemplate());
+            ControlTemplate = new ControlTemplate(() => new PageContentTemplate().LoadDataTemplate());
             InitializeComponent();
             // Named elements exist only after InitializeComponent.
             ApplyShelfLayout();

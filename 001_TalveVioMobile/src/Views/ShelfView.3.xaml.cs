@@ -4,7 +4,7 @@ using Xamarin.Forms.Internals;
 
 namespace TalveVio.Mobile.Views {
 	public partial class ShelfView : Xamarin.Forms.ContentPage {
-		private sealed partial class bk {
+		private sealed partial class PageContentTemplate {
 			internal object[] parentValues;
 
 			internal object LoadDataTemplate ()
