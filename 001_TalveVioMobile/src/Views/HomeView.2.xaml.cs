@@ -7,11 +7,11 @@ namespace TalveVio.Mobile.Views
         /// <summary>
         /// The factory runs once per created cell, so rows never share a view instance.
         /// </summary>
-        private readonly DataTemplate firstBookItemTemplate = new DataTemplate(() => new ViewCell {
+        private readonly DataTemplate newArrivalsItemTemplate = new DataTemplate(() => new ViewCell {
             View = new HomePageItemTemplate()
         });
 
-        private readonly DataTemplate secondBookItemTemplate = new DataTemplate(() => new ViewCell {
+        private readonly DataTemplate freeBooksItemTemplate = new DataTemplate(() => new ViewCell {
             View = new HomePageItemTemplate()
         });
 
@@ -22,7 +22,7 @@ namespace TalveVio.Mobile.Views
             View = new AuthorProfileThumbnailTemplate()
         });
 
-        private readonly DataTemplate thirdBookItemTemplate = new DataTemplate(() => new ViewCell {
+        private readonly DataTemplate kidsBooksItemTemplate = new DataTemplate(() => new ViewCell {
             View = new HomePageItemTemplate()
         });
     }

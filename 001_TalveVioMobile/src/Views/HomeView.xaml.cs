@@ -11,9 +11,9 @@ namespace TalveVio.Mobile.Views
 		{
 			ControlTemplate = new ControlTemplate(CreatePageTemplate);
 			InitializeComponent();
-			newArrivalsList.ItemTemplate = firstBookItemTemplate;
-			freeBooksList.ItemTemplate = secondBookItemTemplate;
-			kidsBooksList.ItemTemplate = thirdBookItemTemplate;
+			newArrivalsList.ItemTemplate = newArrivalsItemTemplate;
+			freeBooksList.ItemTemplate = freeBooksItemTemplate;
+			kidsBooksList.ItemTemplate = kidsBooksItemTemplate;
 			topAuthorsList.ItemTemplate = authorItemTemplate;
 		}
 
