@@ -113,9 +113,9 @@ namespace TalveVio.Mobile.Views
             narrationSpeedPanel.Animate("anim", input => narrationSpeedPanel.HeightRequest = input, 0, mainDisplayHeight * 1 / 6, 32, 300, Easing.CubicOut);
         }
 
-        private void ToggleChaptersDisplayPanel(bool close)
+        private void ToggleChaptersDisplayPanel(bool toggle)
         {
-            if (!close)
+            if (!toggle)
             {
                 CloseChapterDisplayPanel();
                 return;
@@ -133,9 +133,9 @@ namespace TalveVio.Mobile.Views
             }
         }
 
-        private void ToggleNarrationSpeedPanel(bool close)
+        private void ToggleNarrationSpeedPanel(bool toggle)
         {
-            if(!close)
+            if(!toggle)
             {
                 CloseNarrationSpeedPane();
                 return;
