@@ -26,8 +26,6 @@ namespace TalveVio.Mobile.Views
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
-
-			var x = Navigation.NavigationStack;
 		}
 	}
 }
