@@ -3,10 +3,10 @@ namespace TalveVio.Mobile.ViewModels
     public class BookReviewViewModel : BindableViewModel
     {
         /// <summary>
-        /// Null means no rating value. RatingCount is stored in the field named review.
+        /// Null means no rating value.
         /// </summary>
         private double? rating;
-        private int review;
+        private int ratingCount;
 
         public double? Rating
         {
@@ -16,8 +16,8 @@ namespace TalveVio.Mobile.ViewModels
 
         public int RatingCount
         {
-            get => review;
-            set => SetProperty(ref review, value);
+            get => ratingCount;
+            set => SetProperty(ref ratingCount, value);
         }
     }
 }
