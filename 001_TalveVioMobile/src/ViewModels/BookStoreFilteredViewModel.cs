@@ -203,10 +203,10 @@ namespace TalveVio.Mobile.ViewModels
             {
                 if (item is BookStoreItemViewModel selectedBook)
                 {
-                    var isBookInShelex = await bookShelfRepoService.CheckBookExistsInShelfAsync(selectedBook.Id);
+                    var isBookInShelf = await bookShelfRepoService.CheckBookExistsInShelfAsync(selectedBook.Id);
                     // The shelf copy opens only when the user is also signed in. Otherwise the store
                     // details open, even for a book already on the shelf.
-                    if (isBookInShelex && IsUserLoggedIn)
+                    if (isBookInShelf && IsUserLoggedIn)
                     {
                         var parameters = new NavigationParameters
                         {
