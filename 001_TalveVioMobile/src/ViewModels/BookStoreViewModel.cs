@@ -471,7 +471,7 @@ namespace TalveVio.Mobile.ViewModels
                 // For that reason the additions to the bound collection are marshalled to the main
                 // thread below. A null result becomes a null list, and a non-null result is
                 // materialised once so Any and foreach do not enumerate it twice.
-                var nextBatch = await bookStoreService.GetAudioBooksOnlyAsync(BookStoreAudioBooksCurrentPage, BookStorePageSize).ConfigureAwait(false) is { } retv ? retv.ToList() : null;
+                var nextBatch = (await bookStoreService.GetAudioBooksOnlyAsync(BookStoreAudioBooksCurrentPage, BookStorePageSize).ConfigureAwait(false))?.ToList();
                 if (nextBatch != null && nextBatch.Any())
                 {
                     await Device.InvokeOnMainThreadAsync(() =>
@@ -515,7 +515,7 @@ namespace TalveVio.Mobile.ViewModels
 
                 AuthorsCurrentPage++;
 
-                var allAuthorsList = await authorProfileService.GetAllAuthorsAsync(AuthorsCurrentPage, AuthorsPageSize).ConfigureAwait(false) is { } retv ? retv.ToList() : null;
+                var allAuthorsList = (await authorProfileService.GetAllAuthorsAsync(AuthorsCurrentPage, AuthorsPageSize).ConfigureAwait(false))?.ToList();
                 if (allAuthorsList != null && allAuthorsList.Any())
                 {
                     await Device.InvokeOnMainThreadAsync(() =>
@@ -555,7 +555,7 @@ namespace TalveVio.Mobile.ViewModels
                 IsLoadingAllBooks = true;
                 IsBusy = true;
                 BookStoreAllBooksCurrentPage++;
-                var nextBatch = await bookStoreService.GetBooksAsync(BookStoreAllBooksCurrentPage, BookStorePageSize).ConfigureAwait(false) is { } retv ? retv.ToList() : null;
+                var nextBatch = (await bookStoreService.GetBooksAsync(BookStoreAllBooksCurrentPage, BookStorePageSize).ConfigureAwait(false))?.ToList();
                 if (nextBatch != null && nextBatch.Any())
                 {
                     await Device.InvokeOnMainThreadAsync(() =>
@@ -599,7 +599,7 @@ namespace TalveVio.Mobile.ViewModels
                 IsLoadingEBooks = true;
                 IsBusy = true;
                 BookStoreEBooksCurrentPage++;
-                var nextBatch = await bookStoreService.GetEBooksOnlyAsync(BookStoreEBooksCurrentPage, BookStorePageSize).ConfigureAwait(false) is { } retv ? retv.ToList() : null;
+                var nextBatch = (await bookStoreService.GetEBooksOnlyAsync(BookStoreEBooksCurrentPage, BookStorePageSize).ConfigureAwait(false))?.ToList();
                 if (nextBatch != null && nextBatch.Any())
                 {
                     await Device.InvokeOnMainThreadAsync(() =>
@@ -639,7 +639,7 @@ namespace TalveVio.Mobile.ViewModels
                 IsLoadingFreeBooks = true;
                 IsBusy = true;
                 BookStoreFreeBooksCurrentPage++;
-                var nextBatch = await bookStoreService.GetFreeBooksAsync(BookStoreFreeBooksCurrentPage, BookStorePageSize).ConfigureAwait(false) is { } retv ? retv.ToList() : null;
+                var nextBatch = (await bookStoreService.GetFreeBooksAsync(BookStoreFreeBooksCurrentPage, BookStorePageSize).ConfigureAwait(false))?.ToList();
                 if (nextBatch != null && nextBatch.Any())
                 {
                     await Device.InvokeOnMainThreadAsync(() =>
