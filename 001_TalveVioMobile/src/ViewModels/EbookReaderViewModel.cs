@@ -290,7 +290,7 @@ namespace TalveVio.Mobile.ViewModels
             {
                 // For a section starting at 1000 and 500 long, in a 10000-character book, the
                 // fraction is 0.15 when opening on the last page and 0.10 otherwise.
-                ReadingProgressFraction = lastPage ? (double)(CurrentLoadedSection.StartCharacterCount + CurrentLoadedSection.CharacterCount) / (double)CurrentEbookViewModel.TotalCharacterCount : (double)(CurrentLoadedSection.StartCharacterCount) / (double)CurrentEbookViewModel.TotalCharacterCount;
+                ReadingProgressFraction = lastPage ? (double)(CurrentLoadedSection.StartCharacterCount + CurrentLoadedSection.CharacterCount) / CurrentEbookViewModel.TotalCharacterCount : (double)CurrentLoadedSection.StartCharacterCount / CurrentEbookViewModel.TotalCharacterCount;
             }
         }
         private async Task LoadNextChapterAsync()
