@@ -838,8 +838,7 @@ namespace TalveVio.Mobile.ViewModels
                 return null;
             }
 
-            var targetItem = default(EBookNavigationItemViewModel);
-            targetItem = navigationItemList.FirstOrDefault(item => item.FilePath.Equals(key));
+            var targetItem = navigationItemList.FirstOrDefault(item => item.FilePath.Equals(key));
             if (targetItem == null)
             {
                 foreach (var item in navigationItemList)
