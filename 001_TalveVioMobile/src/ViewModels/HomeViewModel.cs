@@ -333,11 +333,11 @@ namespace TalveVio.Mobile.ViewModels
             // the deferred initial load.
             IsFirstLoad = false;
 
-            var nataTask = UpdateNewArrivalList();
-            var fataTask = UpdateFreeBooksList();
-            var taTask = UpdateTopAuthorsList();
-            var ckTask = UpdateCategorySelectedBooks(kidsCategory);
-            await Task.WhenAll(nataTask, fataTask, taTask, ckTask);
+            var newArrivalsTask = UpdateNewArrivalList();
+            var freeBooksTask = UpdateFreeBooksList();
+            var topAuthorsTask = UpdateTopAuthorsList();
+            var kidsBooksTask = UpdateCategorySelectedBooks(kidsCategory);
+            await Task.WhenAll(newArrivalsTask, freeBooksTask, topAuthorsTask, kidsBooksTask);
 
             // Reset only after all four tasks finish. That includes loaders that returned at once
             // because a load was already running.
