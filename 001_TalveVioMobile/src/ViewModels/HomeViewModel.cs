@@ -374,8 +374,8 @@ namespace TalveVio.Mobile.ViewModels
         {
             if (item is BookStoreItemViewModel selectedBook)
             {
-                var checkShelf = await bookShelfRepoService.CheckBookExistsInShelfAsync(selectedBook.Id);
-                if (checkShelf && IsUserLoggedIn)
+                var isBookInShelf = await bookShelfRepoService.CheckBookExistsInShelfAsync(selectedBook.Id);
+                if (isBookInShelf && IsUserLoggedIn)
                 {
                     // Show My Shelf
                     var parameters = new NavigationParameters { { "selectedBook", selectedBook.Id } };
