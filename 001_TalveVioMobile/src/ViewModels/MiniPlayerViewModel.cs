@@ -24,7 +24,7 @@ namespace TalveVio.Mobile.ViewModels
         private readonly ICrashReportingService crashReportingService;
         private readonly INavigationService navigationService;
         private ICommand closeMiniplayerCommand;
-        private BookShelfItem currtnBookInfo;
+        private BookShelfItem currentEBookInfo;
         private Boolean isActive;
         private IAsyncCommand openCurrentEBookCommand;
 
@@ -94,8 +94,8 @@ namespace TalveVio.Mobile.ViewModels
 
         public BookShelfItem CurrentEBookInfo
         {
-            get => currtnBookInfo;
-            set => SetProperty(ref currtnBookInfo, value);
+            get => currentEBookInfo;
+            set => SetProperty(ref currentEBookInfo, value);
         }
 
         public Boolean IsActive
