@@ -207,7 +207,6 @@ namespace TalveVio.Mobile.ViewModels
             // Set even when loading failed. LoadNextChapterAsync reads IsFree from it.
             if (selectedEBook != null)
             {
-                _ = selectedEBook;
                 CurrentEbook = selectedEBook;
             }
 
