@@ -86,7 +86,7 @@ namespace TalveVio.Mobile.ViewModels
             loadPrevChapterCommand ?? (loadPrevChapterCommand = new Command(async () => await LoadPrevChapterAsync()));
 
         public ICommand PanelToggleCommand =>
-            panelToggleCommand ?? (panelToggleCommand = new Command(() => TogglePanelsAsync()));
+            panelToggleCommand ?? (panelToggleCommand = new Command(() => TogglePanels()));
 
         /// <summary>
         /// Landscape is switched off only when leaving by back and only if this page forced it. A
@@ -340,7 +340,7 @@ namespace TalveVio.Mobile.ViewModels
             CurrentConentFilePath = section.FilePath;
             MessagingCenter.Send(this, "LoadContentOnReader", new EBookSectionData() { Html = section.HtmlContent, IsLastPage = lastPage, Marker = marker, Position = position });
         }
-        private void TogglePanelsAsync()
+        private void TogglePanels()
         {
             IsHeaderAndFooterOpen = !IsHeaderAndFooterOpen;
             // Closing the panels clears the flag, which also ends the timer at its next tick.
