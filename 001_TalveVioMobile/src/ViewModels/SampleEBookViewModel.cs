@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using MessagingCenter = Xamarin.Forms.MessagingCenter;
 
 namespace TalveVio.Mobile.ViewModels
 {
