@@ -48,7 +48,7 @@ namespace TalveVio.Mobile.ViewModels
         private ShelfItemViewModel currentEbook;
 
         private ICommand downloadBookCommand;
-        private float downloadedFileLength;
+        private float downloadedFraction;
         private bool isDownloading;
 
         private bool isOffline;
@@ -130,8 +130,8 @@ namespace TalveVio.Mobile.ViewModels
         /// </summary>
         public float DownloadedFraction
         {
-            get => downloadedFileLength;
-            set => SetProperty(ref downloadedFileLength, value);
+            get => downloadedFraction;
+            set => SetProperty(ref downloadedFraction, value);
         }
 
         public bool IsDownloading
