@@ -267,8 +267,7 @@ namespace TalveVio.Mobile.ViewModels
                 }
 
                 // Null when the ratings could not be loaded, or no book was.
-                var review = CurrentEbook is null ? null : await GetReviewForBookAsync(CurrentEbook.Id).ConfigureAwait(false);
-                Rating = review;
+                Rating = CurrentEbook is null ? null : await GetReviewForBookAsync(CurrentEbook.Id).ConfigureAwait(false);
 
                 IsBusy = false;
             }
