@@ -717,11 +717,11 @@ namespace TalveVio.Mobile.ViewModels
                 return;
             }
 
-            var p = new DialogParameters
+            var parameters = new DialogParameters
             {
                 { "selectedBook", itemVm.Id }
             };
-            var result = await dialogService.ShowDialogAsync("RateBookView", p);
+            var result = await dialogService.ShowDialogAsync("RateBookView", parameters);
             // A dismissed dialog may return no "success" key. When the key is present, its value
             // must be a bool or the cast throws.
             if (result.Parameters.ContainsKey("success") &&
