@@ -788,12 +788,11 @@ namespace TalveVio.Mobile.ViewModels
                         {
                             // Progress is matched by BookId. IsAlreadyDownloaded comes from
                             // whether the cached file exists.
-                            var bookItemVm = new ShelfItemViewModel(x)
+                            return new ShelfItemViewModel(x)
                             {
                                 Progress = readingProgressList?.FirstOrDefault(y => y.BookId.Equals(x.Id)),
                                 IsAlreadyDownloaded = localCacheService.CheckLocalCacheExistById(x.Id, x.BookType)
                             };
-                            return bookItemVm;
                         })
                         ?.ToList();
                     await Device.InvokeOnMainThreadAsync(() =>
