@@ -169,8 +169,8 @@ namespace TalveVio.Mobile.ViewModels
                     // An empty SectionMetas throws, and a section with no matching content makes
                     // LoadSectionOnReader throw. Both reach the catch and go back like a failed
                     // fetch.
-                    SectionMeta currentNavItem = CurrentEbookSample.SampleMetadata.SectionMetas[0];
-                    EBookSampleContent currentSampleSection = CurrentEbookSample.SampleContents.Find(x => x.FilePath == currentNavItem.FilePath);
+                    SectionMeta firstSection = CurrentEbookSample.SampleMetadata.SectionMetas[0];
+                    EBookSampleContent currentSampleSection = CurrentEbookSample.SampleContents.Find(x => x.FilePath == firstSection.FilePath);
 
                     // Loading runs off the UI thread. MessagingCenter delivers on the sending
                     // thread, so subscribers must marshal UI work themselves.
