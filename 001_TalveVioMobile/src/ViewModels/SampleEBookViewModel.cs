@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using MessagingCenter = Xamarin.Forms.MessagingCenter;
 
 namespace TalveVio.Mobile.ViewModels
 {
@@ -86,7 +85,7 @@ namespace TalveVio.Mobile.ViewModels
             loadPrevChapterCommand ?? (loadPrevChapterCommand = new Command(async () => await LoadPrevChapterAsync()));
 
         public ICommand PanelToggleCommand =>
-            panelToggleCommand ?? (panelToggleCommand = new Command(() => TogglePanelsAsync()));
+            panelToggleCommand ?? (panelToggleCommand = new Command(() => TogglePanels()));
 
         /// <summary>
         /// Landscape is switched off only when leaving by back and only if this page forced it. A
@@ -170,8 +169,8 @@ namespace TalveVio.Mobile.ViewModels
                     // An empty SectionMetas throws, and a section with no matching content makes
                     // LoadSectionOnReader throw. Both reach the catch and go back like a failed
                     // fetch.
-                    SectionMeta currentNavItem = CurrentEbookSample.SampleMetadata.SectionMetas[0];
-                    EBookSampleContent currentSampleSection = CurrentEbookSample.SampleContents.Find(x => x.FilePath == currentNavItem.FilePath);
+                    SectionMeta firstSection = CurrentEbookSample.SampleMetadata.SectionMetas[0];
+                    EBookSampleContent currentSampleSection = CurrentEbookSample.SampleContents.Find(x => x.FilePath == firstSection.FilePath);
 
                     // Loading runs off the UI thread. MessagingCenter delivers on the sending
                     // thread, so subscribers must marshal UI work themselves.
@@ -207,7 +206,6 @@ namespace TalveVio.Mobile.ViewModels
             // Set even when loading failed. LoadNextChapterAsync reads IsFree from it.
             if (selectedEBook != null)
             {
-                _ = selectedEBook;
                 CurrentEbook = selectedEBook;
             }
 
@@ -341,7 +339,7 @@ namespace TalveVio.Mobile.ViewModels
             CurrentConentFilePath = section.FilePath;
             MessagingCenter.Send(this, "LoadContentOnReader", new EBookSectionData() { Html = section.HtmlContent, IsLastPage = lastPage, Marker = marker, Position = position });
         }
-        private void TogglePanelsAsync()
+        private void TogglePanels()
         {
             IsHeaderAndFooterOpen = !IsHeaderAndFooterOpen;
             // Closing the panels clears the flag, which also ends the timer at its next tick.

@@ -717,11 +717,11 @@ namespace TalveVio.Mobile.ViewModels
                 return;
             }
 
-            var p = new DialogParameters
+            var parameters = new DialogParameters
             {
                 { "selectedBook", itemVm.Id }
             };
-            var result = await dialogService.ShowDialogAsync("RateBookView", p);
+            var result = await dialogService.ShowDialogAsync("RateBookView", parameters);
             // A dismissed dialog may return no "success" key. When the key is present, its value
             // must be a bool or the cast throws.
             if (result.Parameters.ContainsKey("success") &&
@@ -788,12 +788,11 @@ namespace TalveVio.Mobile.ViewModels
                         {
                             // Progress is matched by BookId. IsAlreadyDownloaded comes from
                             // whether the cached file exists.
-                            var bookItemVm = new ShelfItemViewModel(x)
+                            return new ShelfItemViewModel(x)
                             {
                                 Progress = readingProgressList?.FirstOrDefault(y => y.BookId.Equals(x.Id)),
                                 IsAlreadyDownloaded = localCacheService.CheckLocalCacheExistById(x.Id, x.BookType)
                             };
-                            return bookItemVm;
                         })
                         ?.ToList();
                     await Device.InvokeOnMainThreadAsync(() =>
