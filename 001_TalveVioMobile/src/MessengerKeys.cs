@@ -16,8 +16,8 @@ namespace TalveVio.Mobile
         /// These two names differ only in case and hold differently cased values. They count as
         /// separate messages.
         /// </summary>
-        public const string EbookPurchased = "EBookPurchased";
-        public const string EBookPurchased = "EbookPurchased";
+        public const string EBookPurchased = "EBookPurchased";
+        public const string EbookPurchased = "EbookPurchased";
         public const string LoadContentOnReader = "LoadContentOnReader";
         public const string NavigatedToAudioBook = "NavigatedToAudioBook";
         public const string NavigatedToEBook = "NavigatedToEBook";

@@ -163,7 +163,7 @@ namespace TalveVio.Mobile.ViewModels
             {
                 if (await bookShelfService.AddFreeBookToShelfAsync(CurrentEbook.Id))
                 {
-                    MessagingCenter.Send(this, MessengerKeys.EbookPurchased);
+                    MessagingCenter.Send(this, MessengerKeys.EBookPurchased);
                     await RefreshShelfStateAsync();
                     await ShowDisappearingMessage(AppResources.book_details_success_adding_ebook_to_shelf, 3);
                 }
