@@ -45,7 +45,7 @@ namespace TalveVio.Mobile.Services.Remote
         {
             string uri = UriHelper.CombineUri(settingService.BookStoreEndPoint, $"{AuthorProfileBaseUrl}/all?currentPage={currentPage}&pageSize={pageSize}");
 
-            return await GetAuthors(uri); ;
+            return await GetAuthors(uri);
         }
 
         public async Task<string> GetAuthorIdForLoggedInUser()

@@ -95,7 +95,7 @@ namespace TalveVio.Mobile.Services.Remote
             string uri = UriHelper.CombineUri(settingService.BookStoreEndPoint,
                 $"{StoreAudioOnly}?currentPage={currentPage}&pageSize={pageSize}");
 
-            return await GetBooks(uri).ConfigureAwait(false); ;
+            return await GetBooks(uri).ConfigureAwait(false);
         }
 
         public async Task<BookInfo> GetBookByIdAsync(string bookId)
@@ -134,7 +134,7 @@ namespace TalveVio.Mobile.Services.Remote
             string uri = UriHelper.CombineUri(settingService.BookStoreEndPoint,
                 $"{StoreUrl}?currentPage={currentPage}&pageSize={pageSize}");
 
-            return await GetBooks(uri).ConfigureAwait(false); ;
+            return await GetBooks(uri).ConfigureAwait(false);
         }
 
         public async Task<IEnumerable<BookInfo>> GetEBooksOnlyAsync()
@@ -149,7 +149,7 @@ namespace TalveVio.Mobile.Services.Remote
             string uri = UriHelper.CombineUri(settingService.BookStoreEndPoint,
                 $"{StoreEBookOnly}?currentPage={currentPage}&pageSize={pageSize}");
 
-            return await GetBooks(uri).ConfigureAwait(false); ;
+            return await GetBooks(uri).ConfigureAwait(false);
         }
 
         public async Task<IEnumerable<BookInfo>> GetFreeBooksAsync()
@@ -164,7 +164,7 @@ namespace TalveVio.Mobile.Services.Remote
             string uri = UriHelper.CombineUri(settingService.BookStoreEndPoint,
                 $"{StoreFreeBooks}?currentPage={currentPage}&pageSize={pageSize}");
 
-            return await GetBooks(uri).ConfigureAwait(false); ;
+            return await GetBooks(uri).ConfigureAwait(false);
         }
 
         public async Task<IEnumerable<BookInfo>> GetNewArrivalsAsync()
@@ -179,7 +179,7 @@ namespace TalveVio.Mobile.Services.Remote
             string uri = UriHelper.CombineUri(settingService.BookStoreEndPoint,
                 $"{NewArrivalsUrl}?currentPage={currentPage}&pageSize={pageSize}");
 
-            return await GetBooks(uri).ConfigureAwait(false); ;
+            return await GetBooks(uri).ConfigureAwait(false);
         }
 
         public async Task<IEnumerable<BookInfo>> GetTopSellersAsync()
